@@ -1,0 +1,12 @@
+/// <summary>
+/// Has no members; the constructor is empty.
+/// </summary>
+public class GeneralState
+{
+    /// <summary>
+    /// Конструктор состояния
+    /// </summary>
+    public GeneralState()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LevelChooser : MonoBehaviour {
+    public string levelNumber;
+
+    void OnGUI() {
+    }
+}

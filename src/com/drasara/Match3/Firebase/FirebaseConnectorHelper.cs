@@ -1,0 +1,16 @@
+namespace Com.Drasara.Match3.Firebase
+{
+    using Com.Drasara.Firebase;
+    using Com.Drasara.Match3.Clicker;
+
+    internal static class FirebaseConnectorHelper
+    {
+        /// <summary>
+        /// Only pack.equivalent reaches InAppInfo. No other pack field is passed on.
+        /// </summary>
+        internal static InAppInfo ToInAppInfo(this CoinPack pack)
+        {
+            return new InAppInfo(pack.equivalent);
+        }
+    }
+}
