@@ -1,11 +1,6 @@
 using UnityEngine;
 using UnityEngine.Serialization;
 using System.Collections.Generic;
-using Com.Drasara.Utils;
-using c = Com.Drasara.Match3.Constants;
-using e = Com.Drasara.Match3.Enums;
-using Com.Drasara.Packages.Match3;
-using Com.Drasara.Packages.Match3Impl;
 using Com.Drasara.Match3;
 using com.drasara.core.assetBundle;
 

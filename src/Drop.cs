@@ -82,7 +82,7 @@ public class Drop : MonoBehaviour {
 		}
 	}
 
-	public void DropTo(Vector3 position, Action callback, bool isLocal = false) {
+	public void DropTo(Vector3 position, Action callback = null, bool isLocal = false) {
 		mIsLocal = isLocal;
 		mCallback = callback;
 		Vector3 myPosition = isLocal ? transform.localPosition : transform.position;

@@ -745,7 +745,7 @@ public class GUIManager : MonoBehaviour, IRouletteListener, IEventManagerListene
         return retVal;
     }
 
-    public void OnShowTopPanel(Action callback) {
+    public void OnShowTopPanel(Action callback = null) {
         m_Container.topPanelController.gameObject.SetActive(true);
         m_Container.topPanelController.OnSwitchShow(
             () => {
@@ -754,7 +754,7 @@ public class GUIManager : MonoBehaviour, IRouletteListener, IEventManagerListene
             });
     }
 
-    public void OnHideTopPanel(Action callback) {
+    public void OnHideTopPanel(Action callback = null) {
         m_Container.topPanelController.OnDefaultHide(
             () => {
                 m_Container.topPanelController.gameObject.SetActive(false);
@@ -1496,7 +1496,7 @@ public class GUIManager : MonoBehaviour, IRouletteListener, IEventManagerListene
 
     /// SocialNetwork
     void OnSocialNetworkSelected(SocialNetworkType networkType) {
-        if (networkType == SocialNetworkType.Unknown)
+        if (networkType == SocialNetworkType.Undefined)
             return;
 
 		SetEnabledPurshareLoader(true);

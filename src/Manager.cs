@@ -160,7 +160,7 @@ public class Manager : MonoBehaviour ,ISQBAPurshareListener
     #region SQBA
     void ISQBAPurshareListener.OnPurshareCallback(SQBAResult res)
     {
-        if (res == null || string.IsNullOrEmpty(res.text) || res.purshareType == SQBAResult.PurshareEnum.None)
+        if (res == null || string.IsNullOrEmpty(res.text) || res.purshareType == SQBAResult.PurshareEnum.NotAPurshare)
             return;
         BuyDelegate callback = null;
         if(mInAppIdToWaitingCallbacks.ContainsKey(res.text))

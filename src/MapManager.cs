@@ -1,5 +1,4 @@
 using UnityEngine;
-using Com.Drasara.DwarfRush.Model.Versions.Special;
 using Com.Drasara.Match3.Controller.Map;
 using System;
 

@@ -212,7 +212,7 @@ public abstract class MatchThreeManager : GameStateSender
             {
                 // Waits for the player to confirm or cancel the mini-game. A cancel, or a level
                 // that does not qualify, falls back to the normal win state.
-                State.GlobalGameState =(CanStartMiniGame ? GameState.GlobalGameStates.MiniGameStart : GameState.GlobalGameStates.PlayerWin);
+                State.GlobalGameState =(CanStartMiniGame ? GameState.GlobalGameStates.MiniGame : GameState.GlobalGameStates.PlayerWin);
                 if (State.GlobalGameState != GameState.GlobalGameStates.PlayerWin)
                 {
                     State.Level.miniIsCompleted = true;
@@ -1244,15 +1244,15 @@ public abstract class MatchThreeManager : GameStateSender
 
             // Remove exploded gems from game
 
-            foreach (Gem gem in unitGems)
+            foreach (Gem unitGem in unitGems)
             {
-                if (gem == null || !gem.IsDestroyed)
+                if (unitGem == null || !unitGem.IsDestroyed)
                 {
                     continue;
                 }
-                State.GemField.Remove(gem.Point);
-                Delegate.GemUnited(gem);
-                RemoveGem(gem);
+                State.GemField.Remove(unitGem.Point);
+                Delegate.GemUnited(unitGem);
+                RemoveGem(unitGem);
             }
             if (specGem != null)
             {

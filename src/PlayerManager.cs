@@ -566,7 +566,7 @@ public class PlayerManager : ISaveManagerListener
         if (!m_State.IslandInformation.Contains(island))
             m_State.IslandInformation.Add(island);
             
-        if(island.type == Island.IslandType.Normal)      // open first level on new island
+        if(island.type == Island.IslandType.Default)      // open first level on new island
             OpenLevel(island.levelsId[0]);
 
         if (island.type == Island.IslandType.Paywall)
@@ -888,7 +888,7 @@ public class PlayerManager : ISaveManagerListener
             OpenLevel(nextLevelId);                   // we have new level on current island
         else
         {
-            if(currentIsland.type == Island.IslandType.Normal)
+            if(currentIsland.type == Island.IslandType.Default)
                 OpenNextIsland(currentIsland.id, true);          // it is last level, we need open next island level by notification
         }
             

@@ -110,7 +110,7 @@ namespace SocialNetwork {
 			if(PlayerManager.instance.state == null) {
 				return;
 			}
-			if(PlayerManager.instance.state.NetworkLoginedType == SocialNetworkType.None) {
+			if(PlayerManager.instance.state.NetworkLoginedType == SocialNetworkType.Undefined) {
 				return;
 			}
 			// adapter is used below without a null check, so every logged-in network type needs an
@@ -364,7 +364,7 @@ namespace SocialNetwork {
 			if(PlayerManager.instance.state == null) {
 				return;
 			}
-			if(PlayerManager.instance.state.NetworkLoginedType == SocialNetworkType.None) {
+			if(PlayerManager.instance.state.NetworkLoginedType == SocialNetworkType.Undefined) {
 				return;
 			}
 			SocialNetworkAdapter adapter = this.GetAdapterByType(PlayerManager.instance.state.NetworkLoginedType);

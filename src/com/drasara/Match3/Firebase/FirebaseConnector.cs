@@ -12,7 +12,7 @@ namespace Com.Drasara.Match3.Firebase
             Manager.instance.OnCoinPackBuyed += CoinPackBuyed;
         }
 
-        private void CoinPackBuyed(Clicker.CoinPack pack)
+        private void CoinPackBuyed(CoinPack pack)
         {
             // A null pack sends no purchase event.
             if (pack == null)

@@ -1,7 +1,6 @@
 namespace Com.Drasara.Match3.Firebase
 {
     using Com.Drasara.Firebase;
-    using Com.Drasara.Match3.Clicker;
 
     internal static class FirebaseConnectorHelper
     {

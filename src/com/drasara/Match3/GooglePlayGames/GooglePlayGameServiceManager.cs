@@ -147,27 +147,46 @@ namespace Com.Drasara.Match3.GooglePlayGames
 
         public void Activate()
         {
+            IsActivated = true;
         }
 
         public void Authenticate()
         {
+            if (_onAuthentication || IsAuthenticated)
+                return;
+            _onAuthentication = true;
+            Social.localUser.Authenticate(success =>
+            {
+                _onAuthentication = false;
+                IsAuthenticated = success;
+            });
         }
 
 
         public void UnlockAchievement(string achievementName)
         {
+            string id;
+            if (IsWorking && m_AchievementKeyToId.TryGetValue(achievementName, out id))
+                Social.ReportProgress(id, 100.0, x => { });
         }
 
         public void ReportScore(string leaderboardName, long score)
         {
+            string id;
+            if (IsWorking && m_LeaderboardKeyToId.TryGetValue(leaderboardName, out id))
+                Social.ReportScore(score, id, x => { });
         }
 
         public void ShowAchievements()
         {
+            if (IsWorking)
+                Social.ShowAchievementsUI();
         }
 
         public void ShowLeaderboard(string leaderboardName = null)
         {
+            if (IsWorking)
+                Social.ShowLeaderboardUI();
         }
 
         #endregion

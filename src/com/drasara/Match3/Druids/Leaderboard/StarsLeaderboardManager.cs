@@ -1,5 +1,4 @@
 using Com.Drasara.Match3.GooglePlayGames;
-using Com.Drasara.Match3.Druids.Bubbles;
 using UnityEngine;
 
 namespace Com.Drasara.Match3.Druids.Leaderboard

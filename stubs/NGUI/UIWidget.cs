@@ -1,0 +1,41 @@
+// Stand-in for NGUI 2.x's UIWidget, the base of labels, sprites and textures: draws nothing, holds the colour.
+using UnityEngine;
+
+public abstract class UIWidget : MonoBehaviour
+{
+    [SerializeField] Color mColor = Color.white;
+
+    GameObject mGo;
+    Transform mTrans;
+
+    public Color color
+    {
+        get { return mColor; }
+        set { mColor = value; }
+    }
+
+    public GameObject cachedGameObject
+    {
+        get
+        {
+            if (mGo == null)
+                mGo = gameObject;
+            return mGo;
+        }
+    }
+
+    public Transform cachedTransform
+    {
+        get
+        {
+            if (mTrans == null)
+                mTrans = transform;
+            return mTrans;
+        }
+    }
+
+    // Would size the widget to its sprite's pixels; there are no pixels here.
+    public virtual void MakePixelPerfect()
+    {
+    }
+}
