@@ -44,7 +44,8 @@ namespace UnityEngine
         {
             if (typeof(ReturnType) == typeof(AndroidJavaObject))
             {
-                return (ReturnType)(object)(value as AndroidJavaObject ?? new AndroidJavaObject(value, value == null ? "null" : value.GetType().Name));
+                AndroidJavaObject wrapped = value as AndroidJavaObject;
+                return (ReturnType)(object)(wrapped ?? new AndroidJavaObject(value, value == null ? "null" : value.GetType().Name));
             }
             if (value == null)
             {

@@ -145,8 +145,10 @@ namespace UnityEngine
                 asset.name = name;
                 return asset;
             }
-            if (ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft)
-                && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            // A [Serializable] class of the game's or a library's own (not a .NET one).
+            bool plainClass = ft.IsClass && ft.IsSerializable && !typeof(Delegate).IsAssignableFrom(ft)
+                && ft.Assembly != typeof(object).Assembly;
+            if (plainClass && ft.GetConstructor(Fields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null)
             {
                 object plain = Activator.CreateInstance(ft, true);
                 Fill(plain, owner, new List<object>(chain) { plain });

@@ -8,7 +8,8 @@ namespace UnityEngine.StandIn
 {
     public static class Host
     {
-        static Dictionary<string, KeyValuePair<Type, Action<GameObject>>> prefabTable = new Dictionary<string, KeyValuePair<Type, Action<GameObject>>>();
+        static Dictionary<string, KeyValuePair<Type, Action<GameObject>>> prefabTable =
+            new Dictionary<string, KeyValuePair<Type, Action<GameObject>>>();
         static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static Dictionary<string, object> natives = new Dictionary<string, object>();
         static List<string[]> nativeAnswers = new List<string[]>();
@@ -44,6 +45,7 @@ namespace UnityEngine.StandIn
             Input.mouse = Vector3.zero;
             Random.Reset();
             Social.Reset();
+            global::AppMetrica.ReportedEvents.Clear();
             DataPath = Directory.GetCurrentDirectory();
             PersistentDataPath = Path.Combine(Path.GetTempPath(), "standin-persistent");
             Language = SystemLanguage.English;
@@ -79,7 +81,15 @@ namespace UnityEngine.StandIn
             prefabs[path] = made;
             if (entry.Value != null)
             {
-                entry.Value(made);
+                Engine.buildingPrefab++;
+                try
+                {
+                    entry.Value(made);
+                }
+                finally
+                {
+                    Engine.buildingPrefab--;
+                }
             }
             return made;
         }

@@ -1,0 +1,30 @@
+// The start: `dotnet run --project example [-- --save DIR] [--lang Russian] [--server URL] < commands.txt`
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        string save = Path.Combine(Path.GetTempPath(), "match3-save");
+        SystemLanguage language = SystemLanguage.English;
+        string server = null;
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--save")
+                save = args[i + 1];
+            else if (args[i] == "--lang")
+                language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), args[i + 1]);
+            else if (args[i] == "--server")
+                server = args[i + 1];
+        }
+        GameStart.Launch(save, language, server);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            Console.WriteLine("> " + line);
+            Console.Write(GameStart.Command(line));
+        }
+    }
+}

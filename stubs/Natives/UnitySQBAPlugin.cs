@@ -1,0 +1,123 @@
+// Stand-in for the native SQBA Android plug-in (Java class com.drasara.sqba.UnitySQBAPlugin, not here): it hands out
+// the paths of the defaults and levels files that ship with the game, keeps the local notifications it is given,
+// records the dialogs, mails and rate requests, and answers as the store would for a player who does not pay:
+// a purchase is cancelled unless a test's own call sets AnswerPaid. Answers go back through UnitySendMessage.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine.StandIn;
+
+namespace Natives
+{
+    public class UnitySQBAPlugin
+    {
+        public const string JavaClass = "com.drasara.sqba.UnitySQBAPlugin";
+
+        readonly string dataFolder;
+        string answerTo;
+
+        /// <summary>Only a test's own call sets this: the store then answers a purchase as paid.</summary>
+        public bool AnswerPaid;
+        public string Price = "0.99 USD";
+        public readonly string Token = Guid.NewGuid().ToString("N");
+        public readonly Dictionary<int, string> Notifications = new Dictionary<int, string>();
+        public readonly List<string> Requests = new List<string>();
+
+        public UnitySQBAPlugin(string dataFolder)
+        {
+            this.dataFolder = dataFolder;
+        }
+
+        void Answer(string method, string text)
+        {
+            Host.UnitySendMessage(answerTo, method, text);
+        }
+
+        static string Quote(string text)
+        {
+            return "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+        }
+
+        public void init(string gameObjectName)
+        {
+            answerTo = gameObjectName;
+            Answer("OnInitComplete", "");
+        }
+
+        public void getDefaultsFilePath()
+        {
+            Answer("OnDefaultsFilePath", "{\"path\":" + Quote(new Uri(Path.Combine(dataFolder, "defaults.json")).AbsoluteUri) + "}");
+        }
+
+        public void getLevelsFilePath()
+        {
+            Answer("OnLevelsFilePath", "{\"path\":" + Quote(new Uri(Path.Combine(dataFolder, "levels.json")).AbsoluteUri) + "}");
+        }
+
+        public void getInAppPrices(string[] packs)
+        {
+            List<string> prices = new List<string>();
+            foreach (string pack in packs)
+                prices.Add(Quote(pack) + ":" + Quote(Price));
+            Answer("OnPricesGetSuccess", "{\"prices\":{" + string.Join(",", prices) + "}}");
+        }
+
+        public void inAppPurshareRequest(string inAppId)
+        {
+            Requests.Add("purchase " + inAppId);
+            Answer(AnswerPaid ? "OnPurshareSuccess" : "OnPurshareCanceled", "{\"iap\":" + Quote(inAppId) + "}");
+        }
+
+        public void registerForPushes()
+        {
+            Answer("OnTokenUpdate", "{\"token\":" + Quote(Token) + "}");
+        }
+
+        public string getRemoteToken()
+        {
+            return Token;
+        }
+
+        public bool isMusicEnabled()
+        {
+            return true;
+        }
+
+        public bool isSoundsEnabled()
+        {
+            return true;
+        }
+
+        public void generateFacebookNetworkImage(string text)
+        {
+            Requests.Add("image " + text);
+            Answer("OnFacebookImageGenerated", "post_image_" + Requests.Count + ".png");
+        }
+
+        public void postFacebook(string imageName, string text)
+        {
+            Requests.Add("post " + imageName + " " + text);
+            Answer("OnFBPostSuccess", "");
+        }
+
+        public void addLocalNotification(int id, int delaySeconds, string body, string title, string ticker, string repeat)
+        {
+            Notifications[id] = title + ": " + body + " in " + delaySeconds + "s (" + repeat + ")";
+        }
+
+        public void removeAllLocalNotifications(int[] ids)
+        {
+            foreach (int id in ids)
+                Notifications.Remove(id);
+        }
+
+        public void pushStatInfo(string stat) { Requests.Add("stat " + stat); }
+        public void gameCenterLogin() { Answer("OnGCLoginSuccess", ""); }
+        public void sendToGameCenterNewScore(string score, string leaderboard) { Requests.Add("score " + leaderboard + " " + score); }
+        public void openGameCenterLeaderboard() { Requests.Add("leaderboard"); }
+        public void openRateWindow(string appId) { Requests.Add("rate " + appId); }
+        public void sendMailMessage(string mailAddress, string topic, string body) { Requests.Add("mail " + mailAddress + " " + topic); }
+        public void showSystemAlert(string title, string text) { Requests.Add("alert " + title); }
+        public void closeApplicationRequest(string title, string message, string ok, string cancel) { Requests.Add("close " + title); }
+    }
+}

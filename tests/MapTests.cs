@@ -1,0 +1,25 @@
+using Xunit;
+
+public class MapTests : GameTest
+{
+    [Fact]
+    public void StartReachesTheMapAndIslandOneListsItsLevels()
+    {
+        Launch();
+        string map = Run("show");
+        Assert.Contains("moneyCount: 200", map);
+        Assert.Contains("life5: life", map);
+
+        string levels = Run("island 1", "show");
+        Assert.Contains("m_AltarNameTextMesh: First Island", levels);
+        Assert.Contains("m_NumberMesh: 1", levels);
+    }
+
+    [Fact]
+    public void ClosedIslandIsRefused()
+    {
+        Launch();
+        string shown = Run("island 3", "show");
+        Assert.DoesNotContain("m_AltarNameTextMesh", shown);
+    }
+}
