@@ -19,6 +19,7 @@ public static partial class GameStart
 
     public static Natives.UnitySQBAPlugin Sqba { get; private set; }
     public static Natives.VkSocialUnityConnector Vk { get; private set; }
+    public static Natives.SocialManager SocialCore { get; private set; }
 
     /// <summary>The game's data folder: src/ of this checkout (it holds Resources/ and StreamingAssets/).</summary>
     public static string FindDataPath()
@@ -35,18 +36,24 @@ public static partial class GameStart
     public static void Launch(string savePath, SystemLanguage language = SystemLanguage.English, string serverUrl = null)
     {
         RestartProcessStatics();
+        SeedRandom();
         Host.Reset();
         Host.DataPath = FindDataPath();
         Host.PersistentDataPath = savePath;
         Host.Language = language;
         Directory.CreateDirectory(savePath);
         if (serverUrl != null)
+        {
             ServerConnector.SERVER_URL = serverUrl;
+            StatCollector.STATS_URL = serverUrl + "stats";
+        }
 
         Sqba = new Natives.UnitySQBAPlugin(Path.Combine(Host.DataPath, "StreamingAssets"));
         Vk = new Natives.VkSocialUnityConnector();
         Host.RegisterNative(Natives.UnitySQBAPlugin.JavaClass, Sqba);
         Host.RegisterNative(Natives.VkSocialUnityConnector.JavaClass, Vk);
+        SocialCore = new Natives.SocialManager();
+        Host.RegisterNative(Natives.SocialManager.JavaClass, SocialCore);
 
         // Unity keeps the panels of the container inactive until the GUI opens them.
         Host.RegisterPrefab(PanelPrefabPath, typeof(GUIContainer), container =>
@@ -57,6 +64,7 @@ public static partial class GameStart
             SetUpShopPanels(container.GetComponent<GUIContainer>());
             SetUpMiniGamePanels(container.GetComponent<GUIContainer>());
             SetUpSocialPanels(container.GetComponent<GUIContainer>());
+            SetUpMiscPanels(container.GetComponent<GUIContainer>());
             // The top panel shows one sprite a life.
             TopPanelUIController top = container.GetComponent<GUIContainer>().topPanelController;
             top.activeSpriteName = "life";
@@ -70,7 +78,7 @@ public static partial class GameStart
         });
         foreach (string[] field in PrefabFields)
             Host.RegisterPrefab("Prefabs/" + field[2], Type.GetType(field[2] + ", Game"));
-        Host.RegisterPrefab("Prefabs/Map", typeof(MapViewController));
+        Host.RegisterPrefab("Prefabs/Map", typeof(MapViewController), map => SetUpMapArt(map));
         foreach (KeyValuePair<int, Type> cell in CellViews)
             Host.RegisterPrefab("Prefabs/Cells/Cell_" + cell.Key, cell.Value);
 
@@ -96,6 +104,8 @@ public static partial class GameStart
         Host.CreateBlank("NotificationManager", typeof(com.drasara.notification.NotificationManager));
         Host.CreateBlank("PersonageBackgroundSelector", typeof(PersonageBackgroundSelector));
         Host.CreateBlank("GemFxPull", typeof(GemFxPull));
+        Host.CreateBlank("FirebaseConnector", typeof(Com.Drasara.Match3.Firebase.FirebaseConnector));
+        SetUpStarsLeaderboard(manager, Host.CreateBlank("StarsLeaderboardManager", typeof(Com.Drasara.Match3.Druids.Leaderboard.StarsLeaderboardManager)));
         Host.EndScene();
 
         Host.Advance(1f);
@@ -106,6 +116,9 @@ public static partial class GameStart
     static partial void SetUpShopPanels(GUIContainer container);
     static partial void SetUpMiniGamePanels(GUIContainer container);
     static partial void SetUpSocialPanels(GUIContainer container);
+    static partial void SetUpMiscPanels(GUIContainer container);
+    // The island art pieces of the map prefab.
+    static partial void SetUpMapArt(GameObject map);
 
     static readonly Dictionary<int, Type> CellViews = new Dictionary<int, Type>
     {
@@ -184,6 +197,7 @@ public static partial class GameStart
     /// <summary>
     /// Runs one typed command and returns what it printed. Commands:
     /// wait S | press Type Method [arg] | island N | level N | swap X1 Y1 X2 Y2 | touch X Y | back | show | pause | resume
+    /// | records [word]
     /// </summary>
     public static string Command(string line)
     {
@@ -240,6 +254,8 @@ public static partial class GameStart
                 break;
             case "show":
                 return Show();
+            case "records":
+                return Records(w.Length > 1 ? w[1] : "");
             default:
                 return "unknown command: " + line + "\n";
         }
@@ -250,7 +266,8 @@ public static partial class GameStart
     static object ParseArg(string arg)
     {
         int number;
-        return int.TryParse(arg, out number) ? (object)number : arg;
+        bool flag;
+        return int.TryParse(arg, out number) ? (object)number : bool.TryParse(arg, out flag) ? (object)flag : arg;
     }
 
     static IEnumerable<Component> Active(string typeName)
@@ -261,6 +278,18 @@ public static partial class GameStart
     static GemViewController GemAt(int x, int y)
     {
         return Host.FindActive<GemViewController>().FirstOrDefault(g => g.model != null && g.model.Point != null && g.model.Point.x == x && g.model.Point.y == y);
+    }
+
+    /// <summary>What the stand-ins were given (the lines holding the word): engine records, SQBA requests and
+    /// notifications, social core posts and avatars, AppMetrica events.</summary>
+    public static string Records(string word)
+    {
+        IEnumerable<string> lines = Host.Records.Concat(Sqba.Requests.Select(r => "sqba " + r))
+            .Concat(SocialCore.Requests.Select(r => "social " + r))
+            .Concat(Sqba.Notifications.Select(n => "sqba notification " + n.Key + " " + n.Value))
+            .Concat(AppMetrica.ReportedEvents.Select(e => "appmetrica " + e.Key + " "
+                + string.Join(",", e.Value.Keys.Cast<object>().Select(k => k + "=" + e.Value[k]))));
+        return string.Concat(lines.Where(l => l.Contains(word)).Select(l => l + "\n"));
     }
 
     /// <summary>What the screen says: every active text, and the field as a grid of gem colours while a level is open.</summary>

@@ -1,4 +1,5 @@
 // The start: `dotnet run --project example [-- --save DIR] [--lang Russian] [--server URL] < commands.txt`
+// (without --server it runs the stand-in game server of stubs/GameServer)
 using System;
 using System.IO;
 using UnityEngine;
@@ -19,6 +20,9 @@ public static class Program
             else if (args[i] == "--server")
                 server = args[i + 1];
         }
+        // Without --server the start runs the stand-in game server on 127.0.0.1 and prints what it answers.
+        if (server == null)
+            server = new Servers.GameServer { Log = Console.Out }.Url;
         GameStart.Launch(save, language, server);
         string line;
         while ((line = Console.ReadLine()) != null)

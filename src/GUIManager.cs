@@ -1492,6 +1492,11 @@ public class GUIManager : MonoBehaviour, IRouletteListener, IEventManagerListene
     }
 
     void OnSocialNetworkConnectRequest() {
+        if (isBlocked)
+            return;
+
+        m_Container.socialNetworkSelectController.gameObject.SetActive(true);
+        _activePanels.AddLast(m_Container.socialNetworkSelectController);
     }
 
     /// SocialNetwork

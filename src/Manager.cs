@@ -974,7 +974,11 @@ public class Manager : MonoBehaviour ,ISQBAPurshareListener
     {
         if (callback == null)
             return;
-        callback(false);
+        SocialNetworkAdapter adapter = SocialNetwork.SocialManager.instance.GetAdapterByType(networkType);
+        if (adapter == null)
+            callback(false);
+        else
+            adapter.PostToTheWall(callback, type);
     }
 
 

@@ -439,14 +439,13 @@ public class PlayerManager : ISaveManagerListener
         if (!m_State.WaitFriendsCount)
             return;
         
-        switch (m_State.NetworkLoginedType)
-        {
-            case SocialNetworkType.VK:
-                break;
+        SocialNetworkAdapter networkAdapter = SocialNetwork.SocialManager.instance.GetAdapterByType(m_State.NetworkLoginedType);
+        if (networkAdapter == null || !networkAdapter.friendsLoaded)
+            return;
 
-            case SocialNetworkType.Facebook:
-                break;
-        }
+        m_State.StartFriendCount = networkAdapter.friendsCount;
+        m_State.WaitFriendsCount = false;
+        SaveManager.instance.Save();
     }
 
     public void CheckLivesAfterPause()
@@ -1282,7 +1281,7 @@ public class PlayerManager : ISaveManagerListener
 
             case SocialNetworkType.Facebook:
             case SocialNetworkType.VK:
-                return false;
+                return CheckUserLogin(networkType, SocialNetwork.SocialManager.instance.GetAdapterByType(networkType));
         }
 
         return false;

@@ -74,7 +74,14 @@ public class PlayerState : IPlayerState
     public bool CanForceShowRoullete { get; set; }
     public RoulleteItem[] RoulleteItems { get; set; }
     public string ConfigVersion { get; set; }
-    public bool MaxLivesIsUpdated { get; set; }
+
+    /// <summary>
+    /// The extension is bought once: it raised the cap above the configured maximum.
+    /// </summary>
+    public bool MaxLivesIsUpdated
+    {
+        get { return MaxLives > Configuration.MAX_LIVES; }
+    }
 
     /// <summary>
     /// Seconds until the next life; -1 when no life is pending.

@@ -8,6 +8,9 @@ using UnityEngine;
 /// </summary>
 public class StatCollector : MonoBehaviour 
 {
+    // The stats endpoint is a setting pointed at this machine: no run calls an outside address.
+    public static String STATS_URL = "http://127.0.0.1:8080/stats";
+
     private int _maxUniteCount;
     private Dictionary<int, int> _colorsCount = new Dictionary<int, int>();
 
@@ -113,7 +116,7 @@ public class StatCollector : MonoBehaviour
     /// </summary>
     public void SendToServer()
     {
-        String url = "http://stats.example/api/send";
+        String url = STATS_URL;
 
         WWWForm form = new WWWForm();
 
@@ -155,15 +158,14 @@ public class StatCollector : MonoBehaviour
                     collectScore = true;
                     if (collectOver)
                     {
-                        // Score with a time condition gives 2 from the other branch; the names
-                        // collectOver and collectTime are swapped relative to the conditions that
-                        // set them.
-                        form.AddField("level_type", 1);
+                        // collectOver is set by the time condition and collectTime by the step
+                        // condition: score with time is type 2, score with steps type 1.
+                        form.AddField("level_type", 2);
                         writed = true;
                     }
                     else if (collectTime)
                     {
-                        form.AddField("level_type", 2);
+                        form.AddField("level_type", 1);
                         writed = true;
                     }
                     break;
@@ -212,6 +214,8 @@ public class StatCollector : MonoBehaviour
 
         WWW www = new WWW(url, form);
         this.StartCoroutine(WaitForRequest(www));
+        // Only an unplayable field's end clears the collector (Manager.OnGameEnd); the next level starts afresh.
+        Clear();
 
     }
     

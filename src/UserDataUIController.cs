@@ -97,6 +97,7 @@ public class UserDataUIController
         championObject.gameObject.SetActive(model.isChampion);
 
         gameObject.SetActive(true);
+        SocialNetwork.SocialManager.instance.GetAvatarForSocialData(model.socialData, OnAvatarLoaded);
     }
 
     private void ClearAvatarTexture()

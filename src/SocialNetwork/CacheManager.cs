@@ -43,6 +43,11 @@ namespace SocialNetwork
             return string.Format("{0}_{1}.png", data.networkType, data.userNetworkID);
         }
 
+        public string GetSavePath(string fileName)
+        {
+            return Path.Combine(CacheFolder, fileName);
+        }
+
         public bool HaveFile(string fileName)
         {
             return mTextures.ContainsKey(fileName) || File.Exists(Path.Combine(CacheFolder, fileName));

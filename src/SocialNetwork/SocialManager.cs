@@ -51,6 +51,9 @@ namespace SocialNetwork {
 		/// Все друзья Вконтакте, которые только заходили в игру
 		/// </summary>
 		Dictionary<string,SocialData> mAllVkRecentlyUsers = new Dictionary<string, SocialData>();
+
+		SocialNetworkAdapter mVKAdapter;
+		SocialNetworkAdapter mFBAdapter;
 		
 		#region ISocialNetworkAdapterListener implementation
 
@@ -66,7 +69,21 @@ namespace SocialNetwork {
 		/// Получение активного адаптера социальной сети по типу
 		/// </summary>
 		public SocialNetworkAdapter GetAdapterByType(SocialNetworkType networkType){
+			switch(networkType){
+			case SocialNetworkType.Facebook:       return mFBAdapter;
+			case SocialNetworkType.VK:             return mVKAdapter;
+			}
 			return null;
+		}
+
+		/// <summary>
+		/// Each adapter lives on an object named after its class: the native part answers to that name.
+		/// </summary>
+		T AddAdapter<T>() where T : SocialNetworkAdapter {
+			T adapter = new GameObject(typeof(T).Name).AddComponent<T>();
+			adapter.transform.parent = transform;
+			adapter.AddListener(this);
+			return adapter;
 		}
 
 		/// <summary>
@@ -97,6 +114,8 @@ namespace SocialNetwork {
 				return;
 			}
 			instance = this;
+			mVKAdapter = AddAdapter<NativeAdapter.NativeVKAdapter>();
+			mFBAdapter = AddAdapter<NativeAdapter.NativeFacebookAdapter>();
 		}
 
 		void Update () {
@@ -237,11 +256,9 @@ namespace SocialNetwork {
 		/// Процесс логина
 		/// </summary>
 		public void Login(SocialNetworkType networkType, Action callback){
-			switch(networkType){
-			case SocialNetworkType.Facebook:	
-				   break;
-			case SocialNetworkType.VK: 			
-				break;
+			SocialNetworkAdapter adapter = GetAdapterByType(networkType);
+			if(adapter != null){
+				adapter.Login(callback);
 			}
 		}
 
@@ -310,12 +327,10 @@ namespace SocialNetwork {
 			if(CacheManager.instance.HaveFile(filename)){
 				CacheManager.instance.GetTexture(filename, callback, data);
 			} else {
-				switch(data.networkType){
-				case SocialNetworkType.VK: 
-					break;
-				
-				case SocialNetworkType.Facebook:
-					break;
+				SocialNetworkAdapter adapter = GetAdapterByType(data.networkType);
+				if(adapter != null){
+					// A failed download leaves no file, so the cache answers with a null texture.
+					adapter.DownloadAvatarForSocialData(data, CacheManager.instance.GetSavePath(filename), (isSuccess) => CacheManager.instance.GetTexture(filename, callback, data));
 				}
 			}
 		}

@@ -136,7 +136,11 @@ namespace UnityEngine
             {
                 GameObject child = Child(owner, name);
                 Component c = child.AddComponent(ft);
-                Fill(c, child, new List<object>(chain) { c });
+                // The components it requires (RequireComponent) are blank too.
+                foreach (Component added in child.components.ToArray())
+                {
+                    Fill(added, child, new List<object>(chain) { added });
+                }
                 return c;
             }
             if (typeof(Object).IsAssignableFrom(ft))
@@ -241,20 +245,36 @@ namespace UnityEngine
         }
 
         // Copies every instance field declared below `stop` (Behaviour.enabled too), shallow per field, with
-        // references into the copied tree (also inside arrays and lists) pointing to the copies.
+        // references into the copied tree (also inside arrays and lists) pointing to the copies. Of the game's
+        // own classes only the fields Unity serializes are copied; the others keep what the constructor gave.
         static void CopyFields(object from, object to, Type stop, Dictionary<object, object> map)
         {
             for (Type t = from.GetType(); t != null && t != stop && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
-                    if (t == typeof(Behaviour) && f.Name.Contains("enabledCalled") || t == typeof(MonoBehaviour))
+                    if (t == typeof(Behaviour) && f.Name.Contains("enabledCalled") || t == typeof(MonoBehaviour)
+                        || t.Assembly != typeof(Object).Assembly && !(Serialized(f) && SerializedType(f.FieldType)))
                     {
                         continue;
                     }
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
+        }
+
+        // The field types Unity serializes: plain values, strings, engine objects, [Serializable] classes and
+        // structs, and arrays or lists of them (not dictionaries, linked lists, interfaces or delegates).
+        static bool SerializedType(Type t)
+        {
+            if (t.IsArray || t.IsGenericType)
+            {
+                Type elem = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                return (t.IsArray || t.GetGenericTypeDefinition() == typeof(List<>)) && SerializedType(elem);
+            }
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || t.IsValueType && t.Assembly == typeof(Object).Assembly
+                || t.IsSerializable && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
         }
 
         static object Remap(object v, Dictionary<object, object> map)

@@ -306,8 +306,8 @@ namespace UnityEngine
             }
         }
 
-        // The most derived declaration of that name: a 1-parameter one when a fitting value is given,
-        // else a 0-parameter one (also called when a value is given).
+        // The most derived declaration of that name: a 1-parameter one when a fitting value is given (of
+        // overloads, the one whose parameter fits), else a 0-parameter one (also called when a value is given).
         static bool SendTo(Component c, string name, object value, bool hasValue)
         {
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
@@ -324,7 +324,8 @@ namespace UnityEngine
                     {
                         none = m;
                     }
-                    else if (ps.Length == 1)
+                    else if (ps.Length == 1 && (one == null || hasValue && (ps[0].ParameterType.IsInstanceOfType(value)
+                        || value == null && !ps[0].ParameterType.IsValueType)))
                     {
                         one = m;
                     }

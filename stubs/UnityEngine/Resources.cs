@@ -134,7 +134,9 @@ namespace UnityEngine
                     Finish(null, "Cannot resolve destination host (the stand-in sends nothing out): " + uri.Host);
                     return;
                 }
-                request = form == null ? client.GetByteArrayAsync(uri) : Post(uri, form);
+                request = Task.Run(() => form == null ? client.GetByteArrayAsync(uri) : Post(uri, form));
+                // The local server answers within the frame (as it would beside a device's frame), so runs repeat.
+                ((IAsyncResult)request).AsyncWaitHandle.WaitOne(client.Timeout);
                 return;
             }
             string file = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring(7) : url;

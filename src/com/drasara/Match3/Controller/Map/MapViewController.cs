@@ -78,5 +78,11 @@ namespace Com.Drasara.Match3.Controller.Map
         {
             MapBlockPosition = blockPosition;
         }
+
+        // The island art pieces of the prefab (AssetTextureLoader, TexturePositionLoader) tell the map when a sprite
+        // comes or goes; the map has nothing to redraw for it.
+        void OnArtChanged()
+        {
+        }
     }
 }

@@ -1,0 +1,110 @@
+// The start, level part (jobs J3-J8): the scene values a blank can't give to the panels, gems and effects of a level.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static partial class GameStart
+{
+    static partial void SetUpLevelPanels(GUIContainer container)
+    {
+        // The mission box plays its show animation when a level opens.
+        container.gamePanelController.missionContainer.AddComponent<Animation>();
+
+        // The spell list and the spell's usage message answer to the game panel.
+        GamePanelUIController game = container.gamePanelController;
+        game.spellListController.reciever = game.gameObject;
+        game.spellUsageInfoController.reciever = game.gameObject;
+
+        // The pregame, win and lose panels show three stars; a star shows one sprite when taken, another when not.
+        container.pregamePanelController.stars = ThreeStars(container.pregamePanelController.stars);
+        container.winPanelController.stars = ThreeStars(container.winPanelController.stars);
+        container.loosePanelController.stars = ThreeStars(container.loosePanelController.stars);
+        foreach (StarView star in Children<StarView>(container.transform))
+        {
+            star.takenObject.AddComponent<UISprite>().spriteName = "star";
+            star.notTakenObject.AddComponent<UISprite>().spriteName = "no star";
+        }
+
+        // The main camera shakes when a special gem or spell explodes; the water camera has the water effect.
+        Host.AllObjects<Manager>().First().mainCamera.gameObject.AddComponent<CameraShakeController>();
+        Host.AllObjects<GUIManager>().First().WaterCamera.gameObject.AddComponent<WaterEffect>();
+
+        // A cell view plays its clips on its own animation; lava's particles draw on their own layer.
+        foreach (KeyValuePair<int, Type> cell in CellViews)
+            Host.RegisterPrefab("Prefabs/Cells/Cell_" + cell.Key, cell.Value, CellPrefab);
+
+        // The gem factory and the effect pool of the scene hold prefabs, not objects of the scene.
+        GemControllerFactory factory = Host.AllObjects<GemControllerFactory>().First();
+        factory.defaultGemPrefab = GemPrefab<GemViewController>(factory.defaultGemPrefab, "Gem");
+        factory.horisontalGemPrefab = GemPrefab<LineGemViewController>(factory.horisontalGemPrefab, "HorisontalGem");
+        factory.verticalGemPrefab = GemPrefab<LineGemViewController>(factory.verticalGemPrefab, "VerticalGem");
+        factory.bombGemPrefab = GemPrefab<BombGemViewController>(factory.bombGemPrefab, "BombGem");
+        factory.destroyerGemPrefab = GemPrefab<DestroyerGemViewController>(factory.destroyerGemPrefab, "DestroyerGem");
+        // The particle a destroyer sends to each gem it destroys flies there.
+        GameObject particle = factory.destroyerGemPrefab.destroyOtherParticleSystem.gameObject;
+        particle.AddComponent<Renderer>();
+        particle.AddComponent<StepParticleController>();
+        factory.stoneGemPrefab = GemPrefab<StoneGemViewController>(factory.stoneGemPrefab, "StoneGem");
+        factory.bonusMoneyGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusMoneyGemPrefab, "BonusMoneyGem");
+        factory.bonusEnergyGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusEnergyGemPrefab, "BonusEnergyGem");
+        factory.bonusSpellGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusSpellGemPrefab, "BonusSpellGem");
+    }
+
+    // A gem view prefab: its own animation (landing shake) and its container's (add, hint, unite clips).
+    static T GemPrefab<T>(T sceneBlank, string name) where T : GemViewController
+    {
+        if (sceneBlank != null)
+            UnityEngine.Object.DestroyImmediate(sceneBlank.gameObject);
+        string path = "Prefabs/Gems/" + name;
+        Host.RegisterPrefab(path, typeof(T), gem =>
+        {
+            gem.AddComponent<Animation>();
+            gem.GetComponent<T>().container.gameObject.AddComponent<Animation>();
+        });
+        return Resources.Load<GameObject>(path).GetComponent<T>();
+    }
+
+    static void CellPrefab(GameObject cell)
+    {
+        cell.AddComponent<Animation>();
+        LavaViewController lava = cell.GetComponent<LavaViewController>();
+        if (lava != null)
+            lava.destroyParticleSystem.gameObject.AddComponent<Renderer>();
+    }
+
+    static StarView[] ThreeStars(StarView[] blank)
+    {
+        StarView[] stars = new StarView[3];
+        for (int i = 0; i < stars.Length; i++)
+        {
+            stars[i] = Host.CreateBlank("star" + (i + 1), typeof(StarView)).GetComponent<StarView>();
+            stars[i].transform.SetParent(blank[0].transform.parent, false);
+        }
+        UnityEngine.Object.DestroyImmediate(blank[0].gameObject);
+        return stars;
+    }
+
+    static IEnumerable<T> Children<T>(Transform parent)
+    {
+        foreach (Transform child in parent)
+        {
+            foreach (T found in child.gameObject.GetComponents<T>().Concat(Children<T>(child)))
+                yield return found;
+        }
+    }
+
+    /// <summary>
+    /// The game's static generators (gem colours, lava) are `new System.Random()`, which Unity's Mono seeds from the
+    /// clock. The stand-in host gives them a fixed seed instead, so a run of typed commands repeats.
+    /// </summary>
+    static void SeedRandom()
+    {
+        foreach (FieldInfo field in typeof(Manager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => f.FieldType == typeof(System.Random) && !f.IsInitOnly))
+            field.SetValue(null, new System.Random(1));
+    }
+}

@@ -1,0 +1,76 @@
+// Stand-in for the native social core (Java class com.drasara.unity.socialcore.SocialManager, an Android plug-in
+// with the VK and Facebook SDKs, not here): sign-in answers a local player with no friends, a post succeeds and is
+// recorded, an avatar download writes a blank picture to the path asked for. Answers go back through
+// UnitySendMessage to the object named at init, as the SDKs' answers would.
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Natives
+{
+    public class SocialManager
+    {
+        public const string JavaClass = "com.drasara.unity.socialcore.SocialManager";
+
+        readonly Dictionary<string, string> answerTo = new Dictionary<string, string>();
+
+        /// <summary>What was asked: "vk login", "fb friends", "vk post ID TEXT IMAGE", "fb avatar ID".</summary>
+        public readonly List<string> Requests = new List<string>();
+
+        static string Quote(string text)
+        {
+            return "\"" + (text ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+        }
+
+        void Answer(string network, string method, string text)
+        {
+            Host.UnitySendMessage(answerTo[network], method, text);
+        }
+
+        // Nobody is signed in at init; sign-in answers the local player.
+        void Init(string network, string objectName)
+        {
+            answerTo[network] = objectName;
+            Answer(network, "OnInitialised", "{}");
+        }
+
+        void Login(string network)
+        {
+            Requests.Add(network + " login");
+            Answer(network, "OnLogin", "{\"user\":{\"first_name\":\"Local\",\"last_name\":\"Player\",\"id\":" + Quote(network + "-local") + "}}");
+        }
+
+        void GetFriends(string network)
+        {
+            Requests.Add(network + " friends");
+            Answer(network, "OnGetFriends", "{\"friends\":[]}");
+        }
+
+        void PostImage(string network, string postId, string text, string image)
+        {
+            Requests.Add(network + " post " + postId + " " + text + " " + image);
+            Answer(network, "OnPostImage", "{\"postId\":" + Quote(postId) + "}");
+        }
+
+        void DownloadUserAvatar(string network, string userId, string savePath)
+        {
+            Requests.Add(network + " avatar " + userId);
+            Directory.CreateDirectory(Path.GetDirectoryName(savePath));
+            File.WriteAllBytes(savePath, new Texture2D(100, 100).EncodeToPNG());
+            Answer(network, "OnDownloadUserAvatar", "{\"userId\":" + Quote(userId) + "}");
+        }
+
+        public void vkUnityInit(string objectName) { Init("vk", objectName); }
+        public void vkUnityLogin() { Login("vk"); }
+        public void vkUnityPostImage(string postId, string text, string image) { PostImage("vk", postId, text, image); }
+        public void vkUnityDownloadUserAvatar(string userId, string savePath) { DownloadUserAvatar("vk", userId, savePath); }
+        public void vkUnityGetFriends() { GetFriends("vk"); }
+
+        public void fbUnityInit(string objectName) { Init("fb", objectName); }
+        public void fbUnityLogin() { Login("fb"); }
+        public void fbUnityPostImage(string postId, string text, string image) { PostImage("fb", postId, text, image); }
+        public void fbUnityDownloadUserAvatar(string userId, string savePath) { DownloadUserAvatar("fb", userId, savePath); }
+        public void fbUnityGetFriends() { GetFriends("fb"); }
+    }
+}

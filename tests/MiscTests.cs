@@ -1,0 +1,110 @@
+using System.IO;
+using System.Linq;
+using com.drasara.notification;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>Notifications, sound, language, save, statistics, exit and map art (jobs J18 to J26).</summary>
+public class MiscTests : GameTest
+{
+    static readonly string[] WinLevelOne =
+    {
+        "island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 0 2 1 2", "wait 3",
+    };
+
+    static readonly string[] LeaveLevelEarly =
+    {
+        "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "back",
+        "press GameExitPanelUIController OnAcceptButtonPressed", "wait 3",
+    };
+
+    [Fact]
+    public void PauseAddsTheLocalNotificationsAndResumeRemovesThem()
+    {
+        Launch();
+        Assert.Equal(GameStart.Sqba.Token, NotificationManager.instance.state.remoteToken);
+
+        Run("pause");
+        Assert.Equal(new[] { 1, 2 }, GameStart.Sqba.Notifications.Keys.OrderBy(k => k));
+        Assert.Contains("The wheel of prizes is waiting for you!", GameStart.Sqba.Notifications[1]);
+        Run("resume");
+        Assert.Empty(GameStart.Sqba.Notifications);
+
+        // With a life missing the "lives full" reminder comes too, due when the lives are full again.
+        Run("island 1", "level 1");
+        Run(LeaveLevelEarly);
+        Run("pause");
+        Assert.Contains("Your lives are full", GameStart.Sqba.Notifications[0]);
+        Run("resume");
+        Assert.Empty(GameStart.Sqba.Notifications);
+    }
+
+    [Fact]
+    public void SoundSwitchTurnsMusicAndSoundsOffAndIsSaved()
+    {
+        Launch();
+        Assert.Contains("soundSprite: sound off", Run("press MapPanelUIController OnSoundSwitchButtonPressed", "show"));
+        Assert.False(SoundManager.instance.soundEnabled);
+        Assert.False(MusicManager.instance.soundEnabled);
+
+        Launch();
+        Assert.False(SoundManager.instance.soundEnabled);
+        Run("back", "press MapPanelUIController OnSoundSwitchButtonPressed");
+        Assert.True(MusicManager.instance.soundEnabled);
+    }
+
+    [Fact]
+    public void TextsComeFromTheSystemLanguageFileOrTheDefaultOne()
+    {
+        Launch(SystemLanguage.Russian);
+        Assert.Contains("m_AltarNameTextMesh: Первый остров", Run("island 1", "show"));
+
+        Directory.Delete(SavePath, true);
+        Launch(SystemLanguage.German);
+        Assert.Contains("m_AltarNameTextMesh: First Island", Run("island 1", "show"));
+    }
+
+    [Fact]
+    public void BackOnTheMapAsksSqbaToCloseTheGameOnlyWhenNoPanelIsOpen()
+    {
+        Launch();
+        Run("island 1", "back");
+        Assert.DoesNotContain(GameStart.Sqba.Requests, r => r.StartsWith("close"));
+        Run("back");
+        Assert.Contains("close Exit", GameStart.Sqba.Requests);
+    }
+
+    [Fact]
+    public void LevelEndsPostStatsToThisMachineAndAWinIsReportedToAppMetrica()
+    {
+        Launch();
+        Run(WinLevelOne);
+        Run("press WinPanelUIController OnPlayNextLevelButtonPressed", "wait 1");
+        Run(LeaveLevelEarly);
+
+        string[] stats = Host.Records.Where(r => r.Contains("stats")).ToArray();
+        Assert.Equal(2, stats.Length);
+        Assert.StartsWith("POST http://127.0.0.1:", stats[0]);
+        Assert.EndsWith("level=1&user_score=30&level_score=30&level_type=1", stats[0]);
+        Assert.EndsWith("level=2&user_score=0&level_score=60&level_type=1", stats[1]);
+        Assert.Single(AppMetrica.ReportedEvents);
+        Assert.Equal("Level complete", AppMetrica.ReportedEvents[0].Key);
+        Assert.Equal(1, AppMetrica.ReportedEvents[0].Value["Level id"]);
+        Assert.All(Host.Records.Where(r => r.Contains("http")), r => Assert.Contains("//127.0.0.1:", r));
+    }
+
+    [Fact]
+    public void MapLoadsTheArtOfNearIslandsFromTheShippedBundles()
+    {
+        Launch();
+        Run("wait 1");
+        Assert.True(File.Exists(Path.Combine(SavePath, "AssetBundles", "island_3_1", "ground.png")));
+        string[] shown = Host.FindActive<AssetTextureLoader>()
+            .Select(a => a.transform.parent.name + ": " + (a.GetComponent<SpriteRenderer>().sprite == null ? "none" : a.GetComponent<SpriteRenderer>().sprite.name))
+            .OrderBy(s => s).ToArray();
+        Assert.Equal(new[] { "island_1 art: ground", "island_2 art: ground", "island_3 art: none" }, shown);
+        Assert.Equal("sea", Host.FindActive<TexturePositionLoader>().Single().spriteRenderer.sprite.name);
+        Assert.Empty(Host.Errors);
+    }
+}

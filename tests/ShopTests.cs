@@ -1,0 +1,296 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>Lives (J9), shop (J10), paywall (J11), roulette (J12) and the VK bonus (J17), from the start.</summary>
+public class ShopTests : GameTest
+{
+    static readonly string[] LeaveLevelOne =
+    {
+        "island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3",
+        "press GamePanelUIController OnExitButtonPressed", "press GamePanelUIController OnExitAcceptButtonPressed", "wait 5",
+    };
+
+    static readonly string[] BackToMap =
+    {
+        "press LoosePanelUIController OnCloseButtonPressed", "press LevelSelectPanelUIController OnDeclineButtonPressed",
+    };
+
+    string SaveFile
+    {
+        get { return Path.Combine(SavePath, "save.xml"); }
+    }
+
+    // The save as the game wrote it, with one element's text replaced (a saved time, say).
+    void RewriteSave(string element, string text)
+    {
+        string save = File.ReadAllText(SaveFile);
+        File.WriteAllText(SaveFile, Regex.Replace(save, "<" + element + ">[^<]*</" + element + ">", "<" + element + ">" + text + "</" + element + ">"));
+    }
+
+    static string Time(DateTime time)
+    {
+        return XmlConvert.ToString(time, XmlDateTimeSerializationMode.RoundtripKind);
+    }
+
+    static void Click(int row)
+    {
+        Host.FindActive<CoinPackView>()[row].gameObject.SendMessage("OnClick");
+        Host.Advance(0.5f);
+    }
+
+    [Fact]
+    public void LostLifeComesBackAfterTheRestoreTime()
+    {
+        Launch();
+        Run(LeaveLevelOne);
+        Run("press LiveGiftPanelController CloseButtonPressed");
+        Run(BackToMap);
+        string lost = Run("show");
+        Assert.Contains("life4: life", lost);
+        Assert.Contains("life5: no life", lost);
+        Assert.Matches("timerMesh: 4:[45]", lost);
+
+        Assert.Contains("life5: no life", Run("wait 290", "show"));
+        Assert.Contains("life5: life", Run("wait 10", "show"));
+    }
+
+    [Fact]
+    public void LivesComeBackForTheTimeTheGameWasClosed()
+    {
+        Launch();
+        Run(LeaveLevelOne);
+        Run("press LiveGiftPanelController CloseButtonPressed", "press LoosePanelUIController OnRestartButtonPressed");
+        Run(LeaveLevelOne.Skip(2).ToArray());
+        Run("press LiveGiftPanelController CloseButtonPressed");
+        Run(BackToMap);
+        Run("pause");
+        Assert.Contains("life4: no life", Run("show"));
+
+        // Closed for 400 seconds: one life for the running timer, the rest starts the next one.
+        RewriteSave("lastSaveTime", Time(DateTime.Now.AddSeconds(-400)));
+        Launch();
+        string back = Run("show");
+        Assert.Contains("life4: life", back);
+        Assert.Contains("life5: no life", back);
+        Assert.Matches("timerMesh: [23]:", back);
+    }
+
+    [Fact]
+    public void GiftIsOfferedAfterALossOnlyWhenDue()
+    {
+        Launch();
+        Run(LeaveLevelOne);
+        Assert.Contains("m_LivesCountText: 1", Run("show"));
+        Assert.Contains("life5: life", Run("press LiveGiftPanelController GetLiveGiftButtonPressed", "show"));
+
+        Run("press LoosePanelUIController OnRestartButtonPressed");
+        Run(LeaveLevelOne.Skip(2).ToArray());
+        string second = Run("show");
+        Assert.DoesNotContain("m_LivesCountText", second);
+        Assert.Contains("levelNumberMesh: 1/1", second);
+        Assert.Contains("life5: no life", second);
+    }
+
+    [Fact]
+    public void RestoreTakesCoinsAndShortMoneyOpensTheShop()
+    {
+        Launch();
+        Run(LeaveLevelOne);
+        Run("press LiveGiftPanelController CloseButtonPressed");
+        Run(BackToMap);
+        string offer = Run("press TopPanelUIController OnBuyLivesButtonPressed", "show");
+        Assert.Contains("RestoreLivePriceMesh: 100", offer);
+        Assert.Contains("RestoreExtendLivePriceMesh: 150", offer);
+
+        string restored = Run("press RestorePanelUIController OnRestoreButtonPressed", "show");
+        Assert.Contains("moneyCount: 100", restored);
+        Assert.Contains("life5: life", restored);
+
+        string refused = Run("press TopPanelUIController OnBuyLivesButtonPressed", "press RestorePanelUIController OnRestoreExtendButtonPressed", "show");
+        Assert.Contains("moneyCount: 100", refused);
+        Assert.DoesNotContain("life6", refused);
+        Assert.Contains("countMesh: 1200", refused);
+    }
+
+    [Fact]
+    public void ExtendedLivesAreBoughtOnce()
+    {
+        Launch();
+        string extended = Run("press TopPanelUIController OnBuyLivesButtonPressed", "press RestorePanelUIController OnRestoreExtendButtonPressed", "show");
+        Assert.Contains("moneyCount: 50", extended);
+        Assert.Contains("life7: life", extended);
+
+        string again = Run("press TopPanelUIController OnBuyLivesButtonPressed", "show");
+        Assert.DoesNotContain("RestoreExtendLivePriceMesh", again);
+    }
+
+    [Fact]
+    public void PurchaseAnsweredUnpaidAddsNoCoins()
+    {
+        Launch();
+        string shop = Run("press TopPanelUIController OnBuyMoneyButtonPressed", "show");
+        Assert.Contains("countMesh: 550", shop);
+        Assert.Contains("priceMesh: " + GameStart.Sqba.Price, shop);
+        int recorded = Com.Drasara.Firebase.Firebase.Purchases.Count;
+
+        Click(0);
+        Assert.Contains("purchase com.example.match3.coins_100", GameStart.Sqba.Requests);
+        Assert.Contains("moneyCount: 200", Run("show"));
+        Assert.Empty(Host.FindActive<PurshareLoaderController>());
+        Assert.Equal(recorded, Com.Drasara.Firebase.Firebase.Purchases.Count);
+    }
+
+    [Fact]
+    public void PaidPurchaseAddsThePackCoinsAndIsRecorded()
+    {
+        Launch();
+        Run("press TopPanelUIController OnBuyMoneyButtonPressed");
+        int recorded = Com.Drasara.Firebase.Firebase.Purchases.Count;
+        GameStart.Sqba.AnswerPaid = true;
+
+        Click(1);
+        Assert.Contains("moneyCount: 750", Run("show"));
+        Assert.Equal(recorded + 1, Com.Drasara.Firebase.Firebase.Purchases.Count);
+        Assert.Equal(4.99f, Com.Drasara.Firebase.Firebase.Purchases.Last().equivalent);
+    }
+
+    [Fact]
+    public void ShutPaywallShowsTheKeysItNeeds()
+    {
+        Launch();
+        string shut = Run("island 2", "show");
+        Assert.Contains("notTakenObject: no key", shut);
+        Assert.DoesNotContain("m_BuyPaywallPriceMesh", shut);
+        Run("press PaywallInactivePanelUIController OnPaywallCloseRequest");
+        Assert.DoesNotContain("m_AltarNameTextMesh", Run("island 3", "show"));
+    }
+
+    [Fact]
+    public void PaywallIsRefusedForWantOfKeysAndCoinsThenBoughtAfterAPaidPurchase()
+    {
+        // A player who finished the first island with one star a level: the paywall is open, no key was earned.
+        Launch();
+        Run("pause");
+        string levels = string.Concat(Enumerable.Range(1, 7).Select(id => "<Level><Id>" + id + "</Id><isOpen>true</isOpen>"
+            + "<starsCollected>1</starsCollected><collectedScore>100</collectedScore><isCompleted>true</isCompleted></Level>"));
+        string save = File.ReadAllText(SaveFile);
+        save = Regex.Replace(save, "<LevelInformation>.*</LevelInformation>", "<LevelInformation>" + levels + "</LevelInformation>", RegexOptions.Singleline);
+        save = Regex.Replace(save, "<IslandInformation>.*</IslandInformation>", "<IslandInformation><Island><id>1</id><isOpen>true</isOpen></Island>"
+            + "<Island><id>2</id><isOpen>true</isOpen></Island></IslandInformation>", RegexOptions.Singleline);
+        File.WriteAllText(SaveFile, save);
+        Launch();
+        Run("back");
+
+        string paywall = Run("island 2", "show");
+        Assert.Contains("notTakenObject: no key", paywall);
+        Assert.Contains("m_BuyPaywallPriceMesh: 500", paywall);
+        Assert.Contains("m_BuyPaywallPriceMesh: 500", Run("press PaywallPanelUIController OnOpenPaywallPressed", "show"));
+
+        string shop = Run("press PaywallPanelUIController OnBuyPaywallPressed", "show");
+        Assert.Contains("countMesh: 1200", shop);
+        Click(0);
+        Assert.Contains("moneyCount: 200", Run("show"));
+        Run("press ShopPanelUIController OnCloseButtonPressed", "press PaywallPanelUIController OnClosePaywallPressed");
+        Assert.DoesNotContain("m_AltarNameTextMesh", Run("island 3", "show"));
+
+        GameStart.Sqba.AnswerPaid = true;
+        Run("island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
+        Click(2);
+        Run("press RatePanelUIController OnRateLaterRequest");
+        Assert.Contains("moneyCount: 900", Run("show"));
+        Assert.Contains("m_AltarNameTextMesh: Second Island", Run("island 3", "show"));
+    }
+
+    // Spins the wheel and returns the prize it took (the sector it emptied) with what the player had before.
+    static RoulleteItem Spin(out long money, out int spells)
+    {
+        IPlayerState state = PlayerManager.instance.state;
+        RoulleteItem[] before = (RoulleteItem[])state.RoulleteItems.Clone();
+        money = state.Money;
+        spells = state.SpellsDescription.Sum(s => s.count);
+        GameStart.Command("press RouletteViewController OnPress true");
+        GameStart.Command("press RouletteViewController OnPress false");
+        GameStart.Command("wait 8");
+        return before.Where((item, i) => item != null && state.RoulleteItems[i] == null).Single();
+    }
+
+    static void AssertPrizeAdded(RoulleteItem prize, long money, int spells)
+    {
+        IPlayerState state = PlayerManager.instance.state;
+        Assert.Equal(money + (prize.itemType == RoulleteItem.ItemType.money ? prize.count : 0), state.Money);
+        Assert.Equal(spells + (prize.itemType == RoulleteItem.ItemType.spell ? prize.count : 0), state.SpellsDescription.Sum(s => s.count));
+    }
+
+    [Fact]
+    public void FreeSpinAddsThePrizeAndARespinCostsCoins()
+    {
+        Launch();
+        Run("press MapPanelUIController OnRoulleteButtonPressed");
+        Assert.Equal(6, Run("show").Split('\n').Count(l => l.StartsWith("countMesh:")));
+
+        long money;
+        int spells;
+        RoulleteItem prize = Spin(out money, out spells);
+        AssertPrizeAdded(prize, money, spells);
+        string wheel = Run("show");
+        Assert.Equal(5, wheel.Split('\n').Count(l => l.StartsWith("countMesh:")));
+        Assert.Contains("m_RespinButtonMesh: 30", wheel);
+
+        money = PlayerManager.instance.state.Money;
+        Run("press RouletteViewController OnRespinPressed");
+        Assert.Equal(money - 30, PlayerManager.instance.state.Money);
+        prize = Spin(out money, out spells);
+        AssertPrizeAdded(prize, money, spells);
+
+        // Both spins are spent: the wheel closes and stays shut until the timeout has passed.
+        Assert.Contains("timerToRoulleteActivation: 23:59:", Run("show"));
+        Assert.DoesNotContain("countMesh", Run("press MapPanelUIController OnRoulleteButtonPressed", "show"));
+    }
+
+    [Fact]
+    public void WheelOpensByItselfOnALaterStartOnceTheTimeoutHasPassed()
+    {
+        Launch();
+        Run("press MapPanelUIController OnRoulleteButtonPressed", "press RouletteViewController OnPress true", "press RouletteViewController OnPress false", "wait 8");
+        Run("press RouletteViewController OnTakePressed", "pause");
+        Launch();
+        Assert.Empty(Host.FindActive<RoulletePanelUIController>());
+
+        RewriteSave("NewRoulleteCreateTime", Time(DateTime.UtcNow.AddSeconds(-1)));
+        Launch();
+        Assert.Single(Host.FindActive<RoulletePanelUIController>());
+        long money;
+        int spells;
+        Run("press RoulletePanelUIController OnStartForceSpin");
+        AssertPrizeAdded(Spin(out money, out spells), money, spells);
+    }
+
+    [Fact]
+    public void VkBonusCreditsWhatTheConnectorGivesInRussianOnly()
+    {
+        Launch();
+        Assert.Contains("soundSprite", Run("show"));
+        Assert.Contains("no active VKButtonController", Run("press VKButtonController OnOpenVKRequest"));
+
+        // A later start opens the wheel by itself first.
+        Launch(SystemLanguage.Russian);
+        Run("back");
+        Run("press VKButtonController OnOpenVKRequest");
+        Assert.Equal(1, GameStart.Vk.Shows);
+        Assert.Contains("moneyCount: 200", Run("show"));
+
+        GameStart.Vk.MoneyToGive = 100;
+        Run("press VKButtonController OnOpenVKRequest");
+        string prize = Run("show");
+        Assert.Contains("moneyCount: 300", prize);
+        Assert.Contains("m_PrizeTextMesh: 100", prize);
+        Run("press VKPrizePanelUIController OnCloseRequest");
+        Assert.Empty(Host.FindActive<VKPrizePanelUIController>());
+    }
+}

@@ -1,0 +1,83 @@
+using System.IO;
+using System.Linq;
+using Servers;
+using Xunit;
+
+/// <summary>Social sign-in and posting (J15), the level leaderboards (J16) and the game server sync (J23).</summary>
+public class SocialServerTests : GameTest
+{
+    [Theory]
+    [InlineData("OnVKSocialNetworkSelected", "vk")]
+    [InlineData("OnFBSocialNetworkSelected", "fb")]
+    public void ChoosingANetworkSignsInLoadsFriendsAndSendsTheAccountToTheServer(string button, string network)
+    {
+        using (GameServer server = new GameServer())
+        {
+            Launch(server: server.Url);
+            string output = Run("island 1", "level 1", "press PregamePanelUIController OnSocialNetworkConnectRequest",
+                                "press SocialNetworkSelectPanelUIController " + button, "wait 61");
+
+            Assert.Equal("", output);
+            Assert.Equal(new[] { network + " login", network + " friends" }, GameStart.SocialCore.Requests);
+            Assert.Contains(server.Requests, r => r.StartsWith("update player_id=1 nick=Local Player ")
+                                                  && r.Contains(" network=" + network + " soc_id=" + network + "-local "));
+            Assert.Equal("no active SocialNetworkSelectPanelUIController\n", Run("press SocialNetworkSelectPanelUIController OnCancelButtonSelected"));
+        }
+    }
+
+    [Fact]
+    public void RegistrationIsKeptAcrossStartsAndTheNextStartOnlyUpdates()
+    {
+        using (GameServer server = new GameServer())
+        {
+            Launch(server: server.Url);
+            Assert.Equal("register", server.Requests[0].Split(' ')[0]);
+            Assert.StartsWith("update player_id=1 ", server.Requests[1]);
+
+            Launch(server: server.Url);
+            Assert.Single(server.Requests, r => r.StartsWith("register"));
+        }
+    }
+
+    [Fact]
+    public void AWinIsSentToTheServerAndTheWinPanelShowsThePlaceAmongThePlayers()
+    {
+        using (GameServer server = new GameServer())
+        {
+            server.AddPlayer("Rival", 1, 100);
+            Launch(server: server.Url);
+            string pregame = Run("island 1", "level 1", "press PregamePanelUIController OnSocialNetworkConnectRequest",
+                                 "press SocialNetworkSelectPanelUIController OnVKSocialNetworkSelected", "show");
+            Assert.Contains("firstNameMesh: Rival", pregame);
+            Assert.Contains("scoreMesh: 100", pregame);
+
+            string won = Run("press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 2 0 3 0", "wait 5", "show");
+            Assert.Contains("points: Your place: 1", won);
+            Assert.Contains("firstNameMesh: Local", won);
+            Assert.Contains(server.Requests, r => r.StartsWith("result player_id=2 level=1 score=30 star=1 "));
+            Assert.Contains("Social.ReportScore leaderboard_stars 1", GameStart.Command("records ReportScore"));
+            Assert.Contains("vk avatar vk-local", GameStart.SocialCore.Requests);
+            Assert.True(File.Exists(Path.Combine(SavePath, "AvatarCache", "VK_vk-local.png")));
+        }
+    }
+
+    [Fact]
+    public void AResultTheServerCouldNotTakeStaysQueuedOverARestartAndGoesOnceWhenItAnswers()
+    {
+        using (GameServer server = new GameServer())
+        {
+            Launch(server: server.Url);
+            server.Unavailable = true;
+            Run("island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 2 0 3 0", "wait 10");
+            Launch(server: server.Url);
+            Run("wait 10");
+            Assert.DoesNotContain(server.Requests, r => r.StartsWith("result"));
+
+            server.Unavailable = false;
+            Run("wait 10");
+            Assert.Single(server.Requests, r => r.StartsWith("result player_id=1 level=1 score=30 star=1 "));
+            Launch(server: server.Url);
+            Assert.Single(server.Requests, r => r.StartsWith("result"));
+        }
+    }
+}
