@@ -10,11 +10,21 @@ public static partial class GameStart
 {
     static partial void SetUpLevelPanels(GUIContainer container)
     {
-        // The mission box plays its show animation when a level opens.
-        container.gamePanelController.missionContainer.AddComponent<Animation>();
+        // The mission box plays its show animation when a level opens; the counters are named for what they count.
+        GamePanelUIController game = container.gamePanelController;
+        game.missionContainer.AddComponent<Animation>();
+        ((GameStepCountView)typeof(GamePanelUIController).GetField("m_StepCountView", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(game)).countMesh.gameObject.name = "moves";
+        game.pointsPanelController.pointsMesh.gameObject.name = "score";
+        game.taskPanelController.pointsMesh.gameObject.name = "pointsToGo";
+
+        // The offer of a mini game after a won level (levels 2 and 3) waits hidden in the game panel.
+        GameObject offer = ((Component)typeof(GamePanelUIController).GetField("m_MiniGameRequestController",
+            BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game)).gameObject;
+        offer.SetActive(false);
+        offer.AddComponent<UISprite>().spriteName = "mini game offer";
 
         // The spell list and the spell's usage message answer to the game panel.
-        GamePanelUIController game = container.gamePanelController;
         game.spellListController.reciever = game.gameObject;
         game.spellUsageInfoController.reciever = game.gameObject;
 
@@ -51,6 +61,10 @@ public static partial class GameStart
         factory.bonusMoneyGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusMoneyGemPrefab, "BonusMoneyGem");
         factory.bonusEnergyGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusEnergyGemPrefab, "BonusEnergyGem");
         factory.bonusSpellGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusSpellGemPrefab, "BonusSpellGem");
+        GemFxPull fxPull = Host.AllObjects<GemFxPull>().First();
+        UnityEngine.Object.DestroyImmediate(fxPull.fxPrefabs[0].gameObject);
+        Host.RegisterPrefab("Prefabs/Fx/Explosion", typeof(BigBombExplodeFx));
+        fxPull.fxPrefabs = new[] { Resources.Load<GameObject>("Prefabs/Fx/Explosion").GetComponent<BigBombExplodeFx>() };
     }
 
     // A gem view prefab: its own animation (landing shake) and its container's (add, hint, unite clips).

@@ -21,6 +21,7 @@ public static partial class GameStart
         for (int i = 0; i < rows.Length; i++)
         {
             rows[i] = i < shop.coinPacks.Length ? shop.coinPacks[i] : Host.CreateBlank("coinPack" + (i + 1), typeof(CoinPackView)).GetComponent<CoinPackView>();
+            rows[i].name = "coinPack" + (i + 1);
             rows[i].transform.parent = shop.transform;
         }
         shop.coinPacks = rows;

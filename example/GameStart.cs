@@ -196,7 +196,7 @@ public static partial class GameStart
 
     /// <summary>
     /// Runs one typed command and returns what it printed. Commands:
-    /// wait S | press Type Method [arg] | island N | level N | swap X1 Y1 X2 Y2 | touch X Y | back | show | pause | resume
+    /// wait S | press Type[:object] Method [arg] | island N | level N | swap X1 Y1 X2 Y2 | touch X Y | back | show | pause | resume
     /// | records [word]
     /// </summary>
     public static string Command(string line)
@@ -210,7 +210,9 @@ public static partial class GameStart
                 Host.Advance(float.Parse(w[1], CultureInfo.InvariantCulture));
                 return "";
             case "press":
-                Component panel = Active(w[1]).FirstOrDefault();
+                // Type:name picks the object of that name when a panel holds two of a type (its VK and FB buttons).
+                string[] target = w[1].Split(':');
+                Component panel = Active(target[0]).FirstOrDefault(c => target.Length == 1 || c.gameObject.name == target[1]);
                 if (panel == null)
                     return "no active " + w[1] + "\n";
                 if (w.Length > 3)

@@ -50,8 +50,63 @@ public class MiscTests : GameTest
 
         Launch();
         Assert.False(SoundManager.instance.soundEnabled);
+        // A second start opens the daily wheel first; back closes it.
         Run("back", "press MapPanelUIController OnSoundSwitchButtonPressed");
         Assert.True(MusicManager.instance.soundEnabled);
+    }
+
+    // Starts on example/rate-save (island 1 finished, 600 coins), buys the open paywall and presses a rate panel button.
+    void BuyPaywallAndPress(string ratePanelButton)
+    {
+        File.Copy(Path.Combine(GameStart.FindDataPath(), "..", "example", "rate-save", "save.xml"), Path.Combine(SavePath, "save.xml"), true);
+        Launch();
+        Run("back", "island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
+        Assert.Equal("", Run("press RatePanelUIController " + ratePanelButton));
+    }
+
+    [Fact]
+    public void RatePanelAfterAPaywallSendsAMailOrOpensTheStoreRateWindowOnce()
+    {
+        Directory.CreateDirectory(SavePath);
+        BuyPaywallAndPress("OnSendMessageRequest");
+        Assert.Contains("mail support@example.com Match-3 feedback", GameStart.Sqba.Requests);
+        Assert.True(PlayerManager.instance.state.CanRateGame);
+
+        BuyPaywallAndPress("OnOpenStoreRequest");
+        Assert.Contains("rate com.example.match3", GameStart.Sqba.Requests);
+        Assert.False(PlayerManager.instance.state.CanRateGame);
+    }
+
+    // What the save keeps of the player: lives, coins, stars, open levels, free spells and the sound switch.
+    static string Progress()
+    {
+        IPlayerState state = PlayerManager.instance.state;
+        return "lives " + state.Lives + ", coins " + state.Money + ", stars " + string.Join(" ", Configuration.LEVELS.Values
+            .Where(l => l.isOpen).Select(l => l.Id + ":" + l.starsCollected)) + ", spells "
+            + string.Join(" ", state.SpellsDescription.Select(d => d.id + ":" + d.count)) + ", sound " + state.SoundOn;
+    }
+
+    [Fact]
+    public void SecondStartRestoresLivesCoinsStarsOpenLevelsAndSpells()
+    {
+        Launch();
+        string[] spin = { "press RouletteViewController OnPress true", "press RouletteViewController OnPress false", "wait 8" };
+        Run("press MapPanelUIController OnRoulleteButtonPressed");
+        Run(spin);
+        Run("press RouletteViewController OnRespinPressed");
+        Run(spin);
+        Run(WinLevelOne);
+        Run("press WinPanelUIController OnPlayNextLevelButtonPressed", "wait 1");
+        Run(LeaveLevelEarly);
+        Run("press LiveGiftPanelController CloseButtonPressed", "press LoosePanelUIController OnCloseButtonPressed",
+            "press LevelSelectPanelUIController OnDeclineButtonPressed", "press MapPanelUIController OnSoundSwitchButtonPressed");
+        string progress = Progress();
+        Assert.StartsWith("lives 4, coins ", progress);
+        Assert.Contains("stars 1:1 2:0, spells ", progress);
+        Assert.EndsWith("sound False", progress);
+
+        Launch();
+        Assert.Equal(progress, Progress());
     }
 
     [Fact]
@@ -60,6 +115,7 @@ public class MiscTests : GameTest
         Launch(SystemLanguage.Russian);
         Assert.Contains("m_AltarNameTextMesh: Первый остров", Run("island 1", "show"));
 
+        // A new player again (a returning one first gets the daily wheel); German has no file of its own.
         Directory.Delete(SavePath, true);
         Launch(SystemLanguage.German);
         Assert.Contains("m_AltarNameTextMesh: First Island", Run("island 1", "show"));

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Linq;
 using Servers;
 using Xunit;
 
@@ -23,6 +22,22 @@ public class SocialServerTests : GameTest
                                                   && r.Contains(" network=" + network + " soc_id=" + network + "-local "));
             Assert.Equal("no active SocialNetworkSelectPanelUIController\n", Run("press SocialNetworkSelectPanelUIController OnCancelButtonSelected"));
         }
+    }
+
+    [Fact]
+    public void SharingALevelWonOnTheFifthTryPostsThroughEachNetworksAdapter()
+    {
+        Launch();
+        Run("island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3");
+        for (int i = 0; i < 4; i++)
+            Run("back", "press GameExitPanelUIController OnAcceptButtonPressed", "wait 3", "press LiveGiftPanelController CloseButtonPressed",
+                "wait 2", "press LoosePanelUIController OnRestartButtonPressed", "wait 3", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3");
+
+        Assert.Contains("priceCountText: 20", Run("swap 1 0 2 0", "wait 5", "press WinPanelUIController OnCloseButtonPressed", "wait 3", "show"));
+        Assert.Contains("priceCountText: 10", Run("press SocialButtonUIController:vkButtonController OnClick", "wait 1", "show"));
+        Assert.DoesNotContain("priceCountText", Run("press SocialButtonUIController:facebookButtonController OnClick", "wait 3", "show"));
+        Assert.Equal(new[] { "vk login", "vk post 1 I passed a level! vk_post_image", "fb post 1 I passed a level! fb_def_post" },
+                     GameStart.SocialCore.Requests);
     }
 
     [Fact]

@@ -83,6 +83,7 @@ namespace SocialNetwork {
 			T adapter = new GameObject(typeof(T).Name).AddComponent<T>();
 			adapter.transform.parent = transform;
 			adapter.AddListener(this);
+			adapter.Initialise();
 			return adapter;
 		}
 

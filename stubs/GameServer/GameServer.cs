@@ -1,6 +1,7 @@
 // Stand-in for the game's own server (not here; the game names no address): an HTTP server on 127.0.0.1 and a free
 // port that keeps players and their best level scores in memory and answers ServerConnector's form POSTs to
-// register, update, result and users with {"error_code":0,"response":{...}} (an unknown player gets error_code 1).
+// register, update, result and users with {"error_code":0,"response":{...}} (an unknown player gets error_code 1);
+// it also takes the statistics POST (stats) that the start points at it. Every request is recorded.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -106,6 +107,8 @@ namespace Servers
         {
             if (path == "register")
                 return Ok("{\"player_id\":\"" + Register(Field(form, "nick")).id + "\"}");
+            if (path == "stats")
+                return Ok("{}");
 
             long id;
             Player player;

@@ -1,0 +1,252 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>Playing a level from the level select to its result (J3-J8), from the start.</summary>
+public class LevelTests : GameTest
+{
+    static readonly string[] StartLevelOne =
+    {
+        "island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3",
+    };
+
+    const string PlayNext = "press WinPanelUIController OnPlayNextLevelButtonPressed";
+    const string Accept = "press PregamePanelUIController OnAcceptButtonPressed";
+
+    // The field `show` prints while a level is open (rows of gem colours, '.' where no plain gem is), or null.
+    static string[] Field(string shown)
+    {
+        string[] lines = shown.Split('\n');
+        int at = Array.IndexOf(lines, "field:");
+        return at < 0 ? null : lines.Skip(at + 1).TakeWhile(l => l.Length > 0 && !l.Contains(':')).ToArray();
+    }
+
+    static bool HasLine(char[][] g)
+    {
+        for (int y = 0; y < g.Length; y++)
+            for (int x = 0; x < g[y].Length; x++)
+            {
+                char c = g[y][x];
+                if (char.IsDigit(c) && (x + 2 < g[y].Length && g[y][x + 1] == c && g[y][x + 2] == c
+                    || y + 2 < g.Length && g[y + 1][x] == c && g[y + 2][x] == c))
+                    return true;
+            }
+        return false;
+    }
+
+    // A swap of two neighbouring plain gems of different colours that makes a line of three (or makes none),
+    // searched from the top row down (or from the bottom up).
+    static string Swap(string[] field, bool match, bool fromBottom = false)
+    {
+        for (int i = 0; i < field.Length; i++)
+        {
+            int y = fromBottom ? field.Length - 1 - i : i;
+            for (int x = 0; x < field[y].Length; x++)
+                foreach (int[] d in new[] { new[] { 1, 0 }, new[] { 0, 1 } })
+                {
+                    int x2 = x + d[0], y2 = y + d[1];
+                    if (y2 >= field.Length || x2 >= field[y2].Length || !char.IsDigit(field[y][x])
+                        || !char.IsDigit(field[y2][x2]) || field[y][x] == field[y2][x2])
+                        continue;
+                    char[][] g = field.Select(r => r.ToCharArray()).ToArray();
+                    g[y][x] = field[y2][x2];
+                    g[y2][x2] = field[y][x];
+                    if (HasLine(g) == match)
+                        return string.Format("swap {0} {1} {2} {3}", x, y, x2, y2);
+                }
+        }
+        return null;
+    }
+
+    static int Number(string shown, string name)
+    {
+        Match m = Regex.Match(shown, "^" + name + ": ([0-9 ,]+)$", RegexOptions.Multiline);
+        return m.Success ? int.Parse(Regex.Replace(m.Groups[1].Value, "[^0-9]", "")) : -1;
+    }
+
+    static int Count(string shown, string line)
+    {
+        return shown.Split('\n').Count(l => l == line);
+    }
+
+    // Plays matching swaps until the level is over (no field) or its moves ran out; the offer of a mini game
+    // after a won level is declined. Returns what the screen shows then.
+    string Play(bool fromBottom = true)
+    {
+        for (int turn = 0; turn < 80; turn++)
+        {
+            string shown = Run("show");
+            if (shown.Contains("m_AddStepTextMesh"))
+                return shown;
+            if (shown.Contains("mini game offer"))
+            {
+                Run("press GamePanelUIController OnCancelMinigameButtonPressed", "wait 5");
+                continue;
+            }
+            string[] field = Field(shown);
+            if (field == null)
+                return shown;
+            string swap = Swap(field, true, fromBottom);
+            Run(swap ?? "wait 1", "wait 3");
+        }
+        throw new Exception("the level did not end: " + Run("show"));
+    }
+
+    // Wins levels 1 to 3 of island 1 and plays level 4 (clear the jelly in 20 moves) away from the jelly at the
+    // bottom until its moves run out.
+    string LoseLevelFour()
+    {
+        Run(StartLevelOne);
+        Play();
+        for (int level = 2; level <= 4; level++)
+        {
+            Run(PlayNext, "wait 3", Accept, "wait 3");
+            if (level < 4)
+                Assert.Contains("levelNumberMesh: 1/" + level, Play());
+        }
+        string shown = Play(false);
+        Assert.Contains("moves: 0", shown);
+        return shown;
+    }
+
+    [Fact]
+    public void SelectedLevelShowsItsMissionAndStartsWithItsMovesAndScore()
+    {
+        Launch();
+        string pregame = Run("island 1", "level 1", "show");
+        Assert.Contains("leveNumberMesh: 1/1", pregame);
+        Assert.Contains("missionTextMesh: Score 30 points in 10 moves", pregame);
+        Assert.Equal(3, Count(pregame, "notTakenObject: no star"));
+
+        string game = Run(Accept, "wait 3", "show");
+        Assert.Contains("moves: 10", game);
+        Assert.Contains("score: 0", game);
+        Assert.Contains("pointsToGo: 30", game);
+        Assert.Equal(new[] { 5, 5, 5, 5, 5 }, Field(game).Select(r => r.Length));
+        Assert.DoesNotContain("life5: life", game);
+    }
+
+    [Fact]
+    public void StartWithNoLivesOpensTheRestorePanelInstead()
+    {
+        Launch();
+        Run("island 1", "level 1");
+        for (int life = 5; life > 0; life--)
+        {
+            Run(Accept, "wait 3", "press GamePanelUIController OnExitButtonPressed",
+                "press GameExitPanelUIController OnAcceptButtonPressed", "wait 5",
+                "press LiveGiftPanelController CloseButtonPressed", "press LoosePanelUIController OnRestartButtonPressed");
+        }
+        string none = Run("show");
+        for (int life = 1; life <= 5; life++)
+            Assert.Contains("life" + life + ": no life", none);
+
+        string refused = Run(Accept, "wait 3", "show");
+        Assert.Null(Field(refused));
+        Assert.Contains("RestoreLivePriceMesh: 100", refused);
+    }
+
+    [Fact]
+    public void SwapWithoutMatchIsTakenBackAndSwapWithMatchScores()
+    {
+        Launch();
+        string[] before = Field(Run(StartLevelOne.Concat(new[] { "show" }).ToArray()));
+
+        string back = Run(Swap(before, false), "wait 1", "show");
+        Assert.Equal(before, Field(back));
+        Assert.Contains("moves: 10", back);
+        Assert.Contains("score: 0", back);
+
+        string scored = Run(Swap(before, true), "show");
+        Assert.NotEqual(before, Field(scored));
+        Assert.Contains("moves: 9", scored);
+        Assert.True(Number(scored, "score") >= 30);
+    }
+
+    [Fact]
+    public void WinShowsItsStarsAndOpensTheNextLevelWhichIsSaved()
+    {
+        Launch();
+        Run(StartLevelOne);
+        string won = Play();
+        Assert.Contains("levelNumberMesh: 1/1", won);
+        Assert.Equal(1, Count(won, "takenObject: star"));
+        Assert.Contains("life5: life", won);
+
+        Assert.Contains("leveNumberMesh: 1/2", Run(PlayNext, "wait 3", "show"));
+        Run(Accept, "wait 3");
+        Assert.Contains("levelNumberMesh: 1/2", Play());
+
+        Launch();
+        Assert.Contains("missionTextMesh: Score 60 points in 15 moves", Run("back", "island 1", "level 3", "show"));
+    }
+
+    [Fact]
+    public void LevelLostWhenItsMovesRunOutSpendsALifeAndCanBeRestarted()
+    {
+        Launch();
+        LoseLevelFour();
+        string lost = Run("press GamePanelUIController OnLooseButtonPressed", "wait 5",
+            "press LiveGiftPanelController CloseButtonPressed", "show");
+        Assert.Contains("levelNumberMesh: 1/4", lost);
+        Assert.Contains("life4: life", lost);
+        Assert.Contains("life5: no life", lost);
+
+        Assert.Contains("missionTextMesh: Clear all the jelly in 20 moves",
+            Run("press LoosePanelUIController OnRestartButtonPressed", "show"));
+    }
+
+    [Fact]
+    public void LeavingThroughTheExitDialogCountsAsALoss()
+    {
+        Launch();
+        string asked = Run(StartLevelOne.Concat(new[] { "back", "show" }).ToArray());
+        Assert.Contains("messageMesh: Leave the level? It counts as a loss.", asked);
+
+        string left = Run("press GameExitPanelUIController OnAcceptButtonPressed", "wait 5",
+            "press LiveGiftPanelController CloseButtonPressed", "show");
+        Assert.Null(Field(left));
+        Assert.Contains("levelNumberMesh: 1/1", left);
+        Assert.Contains("life5: no life", left);
+        Assert.Contains("life4: life", left);
+    }
+
+    [Fact]
+    public void ExtraMovesArePaidWithCoinsOrAnAdAndTooFewCoinsOpenTheShop()
+    {
+        Launch();
+        string lost = LoseLevelFour();
+        Assert.Contains("m_AddStepTextMesh: +5 moves", lost);
+        Assert.Contains("m_PriceTextMesh: 50", lost);
+
+        string bought = Run("press GamePanelUIController OnBuyDefaultStepAfterLosePressed", "wait 3", "show");
+        Assert.Contains("moves: 5", bought);
+
+        // Two spells leave 30 coins: too few for the next 5 moves, so the shop opens.
+        for (int spell = 0; spell < 2; spell++)
+            Run("press SpellUIController OnClick", "press GamePanelUIController OnSpellUsageAccepted", "touch 0 0", "wait 3");
+        Assert.Contains("moves: 0", Play(false));
+        string shop = Run("press GamePanelUIController OnBuyDefaultStepAfterLosePressed", "wait 3", "show");
+        Assert.Contains("moneyCount: 30", shop);
+        Assert.Contains("countMesh: 1200", shop);
+
+        string ad = Run("press ShopPanelUIController OnCloseButtonPressed", "wait 3",
+            "press GamePanelUIController OnBuyByAdsStepAfterLosePressed", "wait 3", "show");
+        Assert.Contains("moves: 3", ad);
+    }
+
+    [Fact]
+    public void SpellIsPaidAndClearsTheRowAndColumnOfTheTouchedGem()
+    {
+        Launch();
+        string offered = Run(StartLevelOne.Concat(new[] { "press SpellUIController OnClick", "show" }).ToArray());
+        Assert.Contains("spellDescriptionMesh: Clears a whole row and column", offered);
+        Assert.Contains("priceMesh: 60", offered);
+
+        string used = Run("press GamePanelUIController OnSpellUsageAccepted", "touch 2 2", "wait 5", "show");
+        Assert.Contains("moneyCount: 140", used);
+        Assert.Contains("levelNumberMesh: 1/1", used);
+        Assert.Equal(3, Count(used, "takenObject: star"));
+    }
+}
