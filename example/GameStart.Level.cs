@@ -16,7 +16,12 @@ public static partial class GameStart
         ((GameStepCountView)typeof(GamePanelUIController).GetField("m_StepCountView", BindingFlags.Instance | BindingFlags.NonPublic)
             .GetValue(game)).countMesh.gameObject.name = "moves";
         game.pointsPanelController.pointsMesh.gameObject.name = "score";
-        game.taskPanelController.pointsMesh.gameObject.name = "pointsToGo";
+        // The task panel shows the count of the level's task only (points to go, stones, jelly) in its box.
+        TaskPanelController task = game.taskPanelController;
+        task.pointsMesh.gameObject.name = "pointsToGo";
+        task.pointsMesh.transform.SetParent(task.pointsMissionContainer.transform, false);
+        task.gemsMesh.transform.SetParent(task.gemMissionContainer.transform, false);
+        task.jellyMesh.transform.SetParent(task.jellyMissionContainer.transform, false);
 
         // The offer of a mini game after a won level (levels 2 and 3) waits hidden in the game panel.
         GameObject offer = ((Component)typeof(GamePanelUIController).GetField("m_MiniGameRequestController",
@@ -53,21 +58,22 @@ public static partial class GameStart
         factory.verticalGemPrefab = GemPrefab<LineGemViewController>(factory.verticalGemPrefab, "VerticalGem");
         factory.bombGemPrefab = GemPrefab<BombGemViewController>(factory.bombGemPrefab, "BombGem");
         factory.destroyerGemPrefab = GemPrefab<DestroyerGemViewController>(factory.destroyerGemPrefab, "DestroyerGem");
-        // The particle a destroyer sends to each gem it destroys flies there.
-        GameObject particle = factory.destroyerGemPrefab.destroyOtherParticleSystem.gameObject;
-        particle.AddComponent<Renderer>();
-        particle.AddComponent<StepParticleController>();
         factory.stoneGemPrefab = GemPrefab<StoneGemViewController>(factory.stoneGemPrefab, "StoneGem");
         factory.bonusMoneyGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusMoneyGemPrefab, "BonusMoneyGem");
         factory.bonusEnergyGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusEnergyGemPrefab, "BonusEnergyGem");
         factory.bonusSpellGemPrefab = GemPrefab<BonusGemViewController>(factory.bonusSpellGemPrefab, "BonusSpellGem");
+        // The particle a destroyer sends to each gem it destroys flies there.
+        GameObject particle = factory.destroyerGemPrefab.destroyOtherParticleSystem.gameObject;
+        particle.AddComponent<Renderer>();
+        particle.AddComponent<StepParticleController>();
+        // One explosion effect serves every kind the field asks the pool for.
         GemFxPull fxPull = Host.AllObjects<GemFxPull>().First();
         UnityEngine.Object.DestroyImmediate(fxPull.fxPrefabs[0].gameObject);
         Host.RegisterPrefab("Prefabs/Fx/Explosion", typeof(BigBombExplodeFx));
         fxPull.fxPrefabs = new[] { Resources.Load<GameObject>("Prefabs/Fx/Explosion").GetComponent<BigBombExplodeFx>() };
     }
 
-    // A gem view prefab: its own animation (landing shake) and its container's (add, hint, unite clips).
+    // A gem view prefab: its own animation (landing shake), its container's (add, hint, unite clips) and its time icon's.
     static T GemPrefab<T>(T sceneBlank, string name) where T : GemViewController
     {
         if (sceneBlank != null)
@@ -77,6 +83,7 @@ public static partial class GameStart
         {
             gem.AddComponent<Animation>();
             gem.GetComponent<T>().container.gameObject.AddComponent<Animation>();
+            gem.GetComponent<T>().gemTimeController.gameObject.AddComponent<Animation>();
         });
         return Resources.Load<GameObject>(path).GetComponent<T>();
     }

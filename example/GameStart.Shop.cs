@@ -1,5 +1,6 @@
 // The start, lives, shop, paywall, roulette and VK bonus part (jobs J9-J12, J17): the scene values a blank can't
 // give to their panels, set on the panel prefab.
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -20,7 +21,7 @@ public static partial class GameStart
         CoinPackView[] rows = new CoinPackView[3];
         for (int i = 0; i < rows.Length; i++)
         {
-            rows[i] = i < shop.coinPacks.Length ? shop.coinPacks[i] : Host.CreateBlank("coinPack" + (i + 1), typeof(CoinPackView)).GetComponent<CoinPackView>();
+            rows[i] = i < shop.coinPacks.Length ? shop.coinPacks[i] : Host.CreateBlank("coinPack", typeof(CoinPackView)).GetComponent<CoinPackView>();
             rows[i].name = "coinPack" + (i + 1);
             rows[i].transform.parent = shop.transform;
         }
@@ -41,9 +42,9 @@ public static partial class GameStart
         // respin price is on its button, the time to the next free spin on the message shown while it can't spin;
         // its spell list stays hidden until a spell is won and plays its clips on its own object.
         RouletteViewController wheel = container.roulleteController.roulleteViewController;
-        foreach (RoulleteItemView blank in (System.Collections.Generic.List<RoulleteItemView>)FieldOf(wheel, "ItemVCs"))
+        foreach (RoulleteItemView blank in (List<RoulleteItemView>)FieldOf(wheel, "ItemVCs"))
             Object.DestroyImmediate(blank.gameObject);
-        SetField(wheel, "ItemVCs", new System.Collections.Generic.List<RoulleteItemView>());
+        SetField(wheel, "ItemVCs", new List<RoulleteItemView>());
         RoulleteItemView item = ((GameObject)FieldOf(wheel, "m_ItemPrefab")).GetComponent<RoulleteItemView>();
         item.icon.transform.parent = item.content.transform;
         item.countMesh.transform.parent = item.content.transform;

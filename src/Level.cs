@@ -39,6 +39,8 @@ public class Level
         Id = other.Id;
         levelNumber = other.levelNumber;
         islandNumber = other.islandNumber;
+        width = other.width;
+        height = other.height;
         miniIsCompleted = other.miniIsCompleted;
         if (other.conditions != null)
         {

@@ -27,7 +27,7 @@ public abstract class MatchThreeManager : GameStateSender
     protected bool m_TimeIsRunningOut = false;
 
     //Random class needed for different destriperations with grid
-    protected System.Random mRandom = new System.Random();
+    protected static System.Random mRandom = new System.Random();
 
     //! Выиграл ли игрок
     public abstract bool IsWin { get; }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class MemoryMiniGameState : IMemoryMiniGameState
 {
     private static int CARD_GROUP_MAX_COUNT = 2;
-    System.Random mRandom = new System.Random();
+    static System.Random mRandom = new System.Random();
 
     public MemoryMiniGameState()
     {

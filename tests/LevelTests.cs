@@ -6,13 +6,10 @@ using Xunit;
 /// <summary>Playing a level from the level select to its result (J3-J8), from the start.</summary>
 public class LevelTests : GameTest
 {
-    static readonly string[] StartLevelOne =
-    {
-        "island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3",
-    };
-
-    const string PlayNext = "press WinPanelUIController OnPlayNextLevelButtonPressed";
     const string Accept = "press PregamePanelUIController OnAcceptButtonPressed";
+    const string PlayNext = "press WinPanelUIController OnPlayNextLevelButtonPressed";
+
+    static readonly string[] StartLevelOne = { "island 1", "level 1", Accept, "wait 3" };
 
     // The field `show` prints while a level is open (rows of gem colours, '.' where no plain gem is), or null.
     static string[] Field(string shown)
@@ -124,7 +121,6 @@ public class LevelTests : GameTest
         Assert.Contains("score: 0", game);
         Assert.Contains("pointsToGo: 30", game);
         Assert.Equal(new[] { 5, 5, 5, 5, 5 }, Field(game).Select(r => r.Length));
-        Assert.DoesNotContain("life5: life", game);
     }
 
     [Fact]

@@ -38,12 +38,6 @@ public class ShopTests : GameTest
         return XmlConvert.ToString(time, XmlDateTimeSerializationMode.RoundtripKind);
     }
 
-    static void Click(int row)
-    {
-        Host.FindActive<CoinPackView>()[row].gameObject.SendMessage("OnClick");
-        Host.Advance(0.5f);
-    }
-
     [Fact]
     public void LostLifeComesBackAfterTheRestoreTime()
     {
@@ -139,7 +133,7 @@ public class ShopTests : GameTest
         Assert.Contains("priceMesh: " + GameStart.Sqba.Price, shop);
         int recorded = Com.Drasara.Firebase.Firebase.Purchases.Count;
 
-        Click(0);
+        Run("press CoinPackView:coinPack1 OnClick");
         Assert.Contains("purchase com.example.match3.coins_100", GameStart.Sqba.Requests);
         Assert.Contains("moneyCount: 200", Run("show"));
         Assert.Empty(Host.FindActive<PurshareLoaderController>());
@@ -154,7 +148,7 @@ public class ShopTests : GameTest
         int recorded = Com.Drasara.Firebase.Firebase.Purchases.Count;
         GameStart.Sqba.AnswerPaid = true;
 
-        Click(1);
+        Run("press CoinPackView:coinPack2 OnClick");
         Assert.Contains("moneyCount: 750", Run("show"));
         Assert.Equal(recorded + 1, Com.Drasara.Firebase.Firebase.Purchases.Count);
         Assert.Equal(4.99f, Com.Drasara.Firebase.Firebase.Purchases.Last().equivalent);
@@ -174,16 +168,9 @@ public class ShopTests : GameTest
     [Fact]
     public void PaywallIsRefusedForWantOfKeysAndCoinsThenBoughtAfterAPaidPurchase()
     {
-        // A player who finished the first island with one star a level: the paywall is open, no key was earned.
-        Launch();
-        Run("pause");
-        string levels = string.Concat(Enumerable.Range(1, 7).Select(id => "<Level><Id>" + id + "</Id><isOpen>true</isOpen>"
-            + "<starsCollected>1</starsCollected><collectedScore>100</collectedScore><isCompleted>true</isCompleted></Level>"));
-        string save = File.ReadAllText(SaveFile);
-        save = Regex.Replace(save, "<LevelInformation>.*</LevelInformation>", "<LevelInformation>" + levels + "</LevelInformation>", RegexOptions.Singleline);
-        save = Regex.Replace(save, "<IslandInformation>.*</IslandInformation>", "<IslandInformation><Island><id>1</id><isOpen>true</isOpen></Island>"
-            + "<Island><id>2</id><isOpen>true</isOpen></Island></IslandInformation>", RegexOptions.Singleline);
-        File.WriteAllText(SaveFile, save);
+        // The save of example/paywall-save: island 1 finished with one star a level, no key, 200 coins.
+        Directory.CreateDirectory(SavePath);
+        File.Copy(Path.Combine(Path.GetDirectoryName(GameStart.FindDataPath()), "example", "paywall-save", "save.xml"), SaveFile);
         Launch();
         Run("back");
 
@@ -194,14 +181,14 @@ public class ShopTests : GameTest
 
         string shop = Run("press PaywallPanelUIController OnBuyPaywallPressed", "show");
         Assert.Contains("countMesh: 1200", shop);
-        Click(0);
+        Run("press CoinPackView:coinPack1 OnClick");
         Assert.Contains("moneyCount: 200", Run("show"));
         Run("press ShopPanelUIController OnCloseButtonPressed", "press PaywallPanelUIController OnClosePaywallPressed");
         Assert.DoesNotContain("m_AltarNameTextMesh", Run("island 3", "show"));
 
         GameStart.Sqba.AnswerPaid = true;
         Run("island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
-        Click(2);
+        Run("press CoinPackView:coinPack3 OnClick");
         Run("press RatePanelUIController OnRateLaterRequest");
         Assert.Contains("moneyCount: 900", Run("show"));
         Assert.Contains("m_AltarNameTextMesh: Second Island", Run("island 3", "show"));

@@ -1,0 +1,47 @@
+using System.IO;
+using System.Linq;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>The two mini games offered after a won level (jobs J13, J14), played from the start.</summary>
+public class MiniGameTests : GameTest
+{
+    // Runs the typed commands of an example file (levels 1 to 3 are won there with the same swaps each run) on a
+    // new save, up to the comment line that starts with `until`, and returns what the screen shows then.
+    string Play(string file, string until = null)
+    {
+        string[] lines = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(GameStart.FindDataPath()), "example", file));
+        if (Directory.Exists(SavePath))
+            Directory.Delete(SavePath, true);
+        Launch();
+        Run(lines.TakeWhile(l => until == null || !l.StartsWith("# " + until)).ToArray());
+        return Run("show");
+    }
+
+    [Fact]
+    public void MatchThreeMiniGamePaysTheBonusGemsBroughtDownAndIsNotOfferedAgain()
+    {
+        string won = Play("minigame-match3.txt", "The free spell");
+        Assert.Contains("Advertisement.Show ", Host.Records);
+        Assert.Contains("levelNumberMesh: 1/2", won);
+        Assert.Contains("moneyCount: 240", won);
+        Assert.Equal(240, PlayerManager.instance.state.Money);
+        Assert.Equal(2, PlayerManager.instance.state.SpellsDescription.Sum(s => s.count));
+        Assert.True(PlayerManager.instance.state.LevelInformation.First(l => l.Id == 2).miniIsCompleted);
+    }
+
+    [Fact]
+    public void MemoryGamePaysTheCoinsLeftAndNothingWhenTheyRunOut()
+    {
+        string won = Play("minigame-memory.txt");
+        Assert.Contains("Advertisement.Show ", Host.Records);
+        Assert.Contains("levelNumberMesh: 1/3", won);
+        Assert.Contains("moneyCount: 210", won);
+        Assert.Equal(210, PlayerManager.instance.state.Money);
+
+        string lost = Play("minigame-memory-lost.txt");
+        Assert.Contains("levelNumberMesh: 1/3", lost);
+        Assert.Contains("moneyCount: 200", lost);
+        Assert.Equal(200, PlayerManager.instance.state.Money);
+    }
+}
