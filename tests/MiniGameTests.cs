@@ -21,7 +21,7 @@ public class MiniGameTests : GameTest
     [Fact]
     public void MatchThreeMiniGamePaysTheBonusGemsBroughtDownAndIsNotOfferedAgain()
     {
-        string won = Play("minigame-match3.txt", "The free spell");
+        string won = Play("minigame-match3.txt", "The free spells");
         Assert.Contains("Advertisement.Show ", Host.Records);
         Assert.Contains("levelNumberMesh: 1/2", won);
         Assert.Contains("moneyCount: 240", won);
