@@ -8,13 +8,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    // Clips have no length: a clip that is played is sampled once, so it plays until the end of that frame.
     public sealed class Animation : Behaviour, IEnumerable
     {
         List<AnimationState> states = new List<AnimationState>();
+        string playingName;
+        int playingFrame = -1;
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
-        public bool isPlaying { get { return false; } }
+        public bool isPlaying { get { return playingFrame == Engine.frame; } }
 
         public AnimationState this[string name]
         {
@@ -35,25 +38,32 @@ namespace UnityEngine
 
         public bool Play()
         {
-            return true;
+            return Play(clip == null ? "" : clip.name);
         }
 
         public bool Play(string animation)
         {
-            return this[animation] != null;
+            playingName = this[animation].name;
+            playingFrame = Engine.frame;
+            return true;
         }
 
         public bool IsPlaying(string name)
         {
-            return false;
+            return isPlaying && playingName == name;
         }
 
         public void Stop()
         {
+            playingFrame = -1;
         }
 
         public void Stop(string name)
         {
+            if (playingName == name)
+            {
+                Stop();
+            }
         }
 
         public void RemoveClip(string clipName)
