@@ -214,7 +214,7 @@ public class StatCollector : MonoBehaviour
 
         WWW www = new WWW(url, form);
         this.StartCoroutine(WaitForRequest(www));
-        // Only an unplayable field's end clears the collector (Manager.OnGameEnd); the next level starts afresh.
+        // The next level is counted afresh.
         Clear();
 
     }
