@@ -31,19 +31,4 @@ public static class LevelPositionHelper
             mPositionsByIsland[islandId] = positions;
         }
     }
-
-    /// <summary>
-    /// levelIndex counts from 0 in the island's level list; false when the file has no place for it.
-    /// </summary>
-    public static bool TryGetLevelPosition(int islandId, int levelIndex, out Vector2 position)
-    {
-        position = Vector2.zero;
-        Vector2[] positions;
-        if (!mPositionsByIsland.TryGetValue(islandId, out positions) || levelIndex < 0 || levelIndex >= positions.Length)
-        {
-            return false;
-        }
-        position = positions[levelIndex];
-        return true;
-    }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public abstract class UnityEventBase
     {
     }
@@ -26,25 +24,6 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in listeners.ToArray())
-            {
-                call(arg0);
-            }
-        }
     }
 }
 
