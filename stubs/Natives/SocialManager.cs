@@ -1,5 +1,6 @@
 // Stand-in for the native social core (Java class com.drasara.unity.socialcore.SocialManager, an Android plug-in
-// with the VK and Facebook SDKs, not here): sign-in answers a local player with no friends, a post succeeds and is
+// with the VK and Facebook SDKs, not here): sign-in answers a local player with no friends and, as the SDKs keep
+// their session in the app's storage, the next init answers that player again; a post succeeds and is
 // recorded, an avatar download writes a blank picture to the path asked for. Answers go back through
 // UnitySendMessage to the object named at init, as the SDKs' answers would.
 using System.Collections.Generic;
@@ -28,17 +29,28 @@ namespace Natives
             Host.UnitySendMessage(answerTo[network], method, text);
         }
 
-        // Nobody is signed in at init; sign-in answers the local player.
+        static string Session(string network)
+        {
+            return Path.Combine(Application.persistentDataPath, "socialcore-" + network);
+        }
+
+        static string User(string network)
+        {
+            return "{\"user\":{\"first_name\":\"Local\",\"last_name\":\"Player\",\"id\":" + Quote(network + "-local") + "}}";
+        }
+
+        // At init the session kept by an earlier sign-in answers its player; with none, nobody is signed in.
         void Init(string network, string objectName)
         {
             answerTo[network] = objectName;
-            Answer(network, "OnInitialised", "{}");
+            Answer(network, "OnInitialised", File.Exists(Session(network)) ? User(network) : "{}");
         }
 
         void Login(string network)
         {
             Requests.Add(network + " login");
-            Answer(network, "OnLogin", "{\"user\":{\"first_name\":\"Local\",\"last_name\":\"Player\",\"id\":" + Quote(network + "-local") + "}}");
+            File.WriteAllText(Session(network), network + "-local");
+            Answer(network, "OnLogin", User(network));
         }
 
         void GetFriends(string network)
