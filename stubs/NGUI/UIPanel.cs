@@ -6,9 +6,6 @@ public class UIPanel : MonoBehaviour
 {
     [SerializeField] Vector4 mClipRange;
 
-    GameObject mGo;
-    Transform mTrans;
-
     public Vector4 clipRange
     {
         get { return mClipRange; }
@@ -17,21 +14,11 @@ public class UIPanel : MonoBehaviour
 
     public GameObject cachedGameObject
     {
-        get
-        {
-            if (mGo == null)
-                mGo = gameObject;
-            return mGo;
-        }
+        get { return gameObject; }
     }
 
     public Transform cachedTransform
     {
-        get
-        {
-            if (mTrans == null)
-                mTrans = transform;
-            return mTrans;
-        }
+        get { return transform; }
     }
 }

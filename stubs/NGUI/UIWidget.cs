@@ -5,9 +5,6 @@ public abstract class UIWidget : MonoBehaviour
 {
     [SerializeField] Color mColor = Color.white;
 
-    GameObject mGo;
-    Transform mTrans;
-
     public Color color
     {
         get { return mColor; }
@@ -16,22 +13,12 @@ public abstract class UIWidget : MonoBehaviour
 
     public GameObject cachedGameObject
     {
-        get
-        {
-            if (mGo == null)
-                mGo = gameObject;
-            return mGo;
-        }
+        get { return gameObject; }
     }
 
     public Transform cachedTransform
     {
-        get
-        {
-            if (mTrans == null)
-                mTrans = transform;
-            return mTrans;
-        }
+        get { return transform; }
     }
 
     // Would size the widget to its sprite's pixels; there are no pixels here.
