@@ -19,7 +19,6 @@ namespace Servers
         {
             public long id;
             public string nick = "";
-            public string token = "";
             public string network = "";
             public string socId = "";
             public Dictionary<int, int> scores = new Dictionary<int, int>();
@@ -118,7 +117,6 @@ namespace Servers
             {
                 case "update":
                     player.nick = Field(form, "nick");
-                    player.token = Field(form, "token");
                     player.network = Field(form, "network");
                     player.socId = Field(form, "soc_id");
                     return Ok("{}");

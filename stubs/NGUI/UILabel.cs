@@ -9,12 +9,10 @@ public class UILabel : UIWidget
     public UIFont font
     {
         get { return mFont; }
-        set { mFont = value; }
     }
 
     public string text
     {
         get { return mText; }
-        set { mText = value ?? ""; }
     }
 }

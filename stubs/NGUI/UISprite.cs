@@ -13,12 +13,10 @@ public class UISprite : UIWidget
 
     [SerializeField] string mSpriteName = "";
     [SerializeField] float mFillAmount = 1f;
-    [SerializeField] Type mType = Type.Simple;
 
     public virtual Type type
     {
-        get { return mType; }
-        set { mType = value; }
+        get { return Type.Simple; }
     }
 
     public string spriteName
@@ -33,7 +31,8 @@ public class UISprite : UIWidget
         set { mFillAmount = Mathf.Clamp01(value); }
     }
 
-    public override void MakePixelPerfect()
+    // Would size the widget to its sprite's pixels; there are no pixels here.
+    public void MakePixelPerfect()
     {
     }
 }

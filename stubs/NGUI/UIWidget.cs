@@ -20,9 +20,4 @@ public abstract class UIWidget : MonoBehaviour
     {
         get { return transform; }
     }
-
-    // Would size the widget to its sprite's pixels; there are no pixels here.
-    public virtual void MakePixelPerfect()
-    {
-    }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the native VK platform connector (Java class com.drasara.vkSocialPlatform.VkSocialUnityConnector,
-// an Android plug-in that is not here). It keeps the callback and base parameters it is given; show() answers
-// through UnitySendMessage with the coins it was set to give (default nothing).
+// an Android plug-in that is not here). It keeps the callback it is given and takes the base parameters without
+// use; show() answers through UnitySendMessage with the coins it was set to give (default nothing).
 using UnityEngine.StandIn;
 
 namespace Natives
@@ -12,7 +12,6 @@ namespace Natives
         string callbackObject;
         string callbackMethod;
 
-        public string BaseParameters { get; private set; }
         public int Shows { get; private set; }
         public long MoneyToGive;
 
@@ -29,7 +28,6 @@ namespace Natives
 
         public void setBaseParameters(string parameters)
         {
-            BaseParameters = parameters;
         }
 
         public void show()

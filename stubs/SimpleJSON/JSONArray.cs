@@ -16,13 +16,6 @@ namespace SimpleJSON
                     return new JSONLazyCreator(this, null);
                 return mItems[aIndex];
             }
-            set
-            {
-                if (aIndex < 0 || aIndex >= mItems.Count)
-                    Add(value);
-                else
-                    mItems[aIndex] = value ?? new JSONData(null, JSONData.Kind.Null);
-            }
         }
 
         public override int Count

@@ -29,11 +29,6 @@ namespace SimpleJSON
                     return new JSONLazyCreator(this, null);
                 return mItems[mKeys[aIndex]];
             }
-            set
-            {
-                if (aIndex >= 0 && aIndex < mKeys.Count)
-                    mItems[mKeys[aIndex]] = value ?? new JSONData(null, JSONData.Kind.Null);
-            }
         }
 
         public override int Count

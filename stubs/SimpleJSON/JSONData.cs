@@ -20,7 +20,6 @@ namespace SimpleJSON
         public override string Value
         {
             get { return mKind == Kind.Null ? "" : mText; }
-            set { SetText(value, value == null ? Kind.Null : Kind.String); }
         }
 
         protected override bool IsNullNode

@@ -17,13 +17,11 @@ namespace SimpleJSON
         public virtual JSONNode this[int aIndex]
         {
             get { return new JSONLazyCreator(this, null); }
-            set { }
         }
 
         public virtual string Value
         {
             get { return ""; }
-            set { SetText(value, value == null ? JSONData.Kind.Null : JSONData.Kind.String); }
         }
 
         public virtual int Count
@@ -70,7 +68,6 @@ namespace SimpleJSON
                 double d;
                 return TryDouble(out d) ? (float)d : 0f;
             }
-            set { SetText(value.ToString("R", CultureInfo.InvariantCulture), JSONData.Kind.Number); }
         }
 
         public virtual double AsDouble
@@ -80,7 +77,6 @@ namespace SimpleJSON
                 double d;
                 return TryDouble(out d) ? d : 0d;
             }
-            set { SetText(value.ToString("R", CultureInfo.InvariantCulture), JSONData.Kind.Number); }
         }
 
         // "true"/"false" (any case); a number is true when it is not 0; other text is true when not empty.
@@ -97,7 +93,6 @@ namespace SimpleJSON
                     return d != 0;
                 return !string.IsNullOrEmpty(v);
             }
-            set { SetText(value ? "true" : "false", JSONData.Kind.Bool); }
         }
 
         private bool TryDouble(out double d)

@@ -25,11 +25,6 @@ namespace UnityEngine
             Invoke(methodName, args);
         }
 
-        public ReturnType Call<ReturnType>(string methodName, params object[] args)
-        {
-            return Result<ReturnType>(Invoke(methodName, args));
-        }
-
         public void CallStatic(string methodName, params object[] args)
         {
             Invoke(methodName, args);

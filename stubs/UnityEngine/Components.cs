@@ -15,8 +15,7 @@ namespace UnityEngine
         string playingName;
         int playingFrame = -1;
 
-        public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
+        public AnimationClip clip { get; }
         public bool isPlaying { get { return playingFrame == Engine.frame; } }
 
         public AnimationState this[string name]
@@ -97,14 +96,11 @@ namespace UnityEngine
 
         public string name { get; set; }
         public float speed { get; set; } = 1f;
-        public float time { get; set; }
         public AnimationClip clip { get; private set; }
-        public float length { get { return 0f; } }
     }
 
     public sealed class AnimationClip : Object
     {
-        public float length { get { return 0f; } }
     }
 
     public class Animator : Behaviour
@@ -120,7 +116,6 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        public float length { get { return 0f; } }
     }
 
     public sealed class AudioListener : Behaviour
@@ -131,7 +126,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool mute { get; set; }
-        public bool loop { get; set; }
         public float volume { get; set; } = 1f;
         public bool isPlaying { get { return false; } }
 
@@ -155,7 +149,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
         public int pixelWidth { get { return (int)(rect.width * Screen.width); } }
         public int pixelHeight { get { return (int)(rect.height * Screen.height); } }
@@ -245,13 +238,8 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         public float duration { get { return 0f; } }
-        public bool isPlaying { get { return false; } }
 
         public void Play()
-        {
-        }
-
-        public void Stop()
         {
         }
     }
@@ -260,11 +248,11 @@ namespace UnityEngine
     {
         public string text { get; set; } = "";
         public Color color { get; set; } = Color.white;
-        public float characterSize { get; set; } = 1f;
-        public Font font { get; set; }
-        public FontStyle fontStyle { get; set; }
-        public int fontSize { get; set; }
-        public TextAnchor anchor { get; set; }
+        public float characterSize { get; } = 1f;
+        public Font font { get; }
+        public FontStyle fontStyle { get; }
+        public int fontSize { get; }
+        public TextAnchor anchor { get; }
     }
 
     public sealed class Sprite : Object
@@ -369,8 +357,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        Dictionary<string, float> floats = new Dictionary<string, float>();
-
         Material()
         {
         }
@@ -385,12 +371,6 @@ namespace UnityEngine
 
         public void SetFloat(string propertyName, float value)
         {
-            floats[propertyName] = value;
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            return floats.TryGetValue(propertyName, out float v) ? v : 0f;
         }
     }
 

@@ -42,7 +42,6 @@ namespace UnityEngine.StandIn
             Errors.Clear();
             Input.next.Clear();
             Input.down.Clear();
-            Input.mouse = Vector3.zero;
             Random.Reset();
             Social.Reset();
             global::AppMetrica.ReportedEvents.Clear();
@@ -52,12 +51,6 @@ namespace UnityEngine.StandIn
             ScreenWidth = 720;
             ScreenHeight = 1280;
             DeltaTime = 1f / 30f;
-        }
-
-        public static Vector3 MousePosition
-        {
-            get { return Input.mouse; }
-            set { Input.mouse = value; }
         }
 
         public static void RegisterPrefab(string resourcesPath, Type rootComponent, Action<GameObject> setup = null)

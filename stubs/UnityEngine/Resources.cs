@@ -16,7 +16,6 @@ namespace UnityEngine
         string content = "";
 
         public string text { get { return content; } }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
 
         internal static TextAsset Make(string name, string text)
         {
@@ -27,7 +26,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public class ResourceRequest : AsyncOperation

@@ -74,27 +74,15 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile
+    public interface ILocalUser
     {
-        string userName { get; }
-        string id { get; }
-    }
-
-    public interface ILocalUser : IUserProfile
-    {
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
     internal sealed class LocalUser : ILocalUser
     {
-        public string userName { get { return "Player"; } }
-        public string id { get { return "local"; } }
-        public bool authenticated { get; private set; }
-
         public void Authenticate(Action<bool> callback)
         {
-            authenticated = true;
             Host.Records.Add("Social.Authenticate");
             if (callback != null)
             {

@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine's static services (Unity is the host and is not here): Application (Android, settings
-// from Host), Screen, Time (fixed step), Input (keys pressed through Host), Debug (console), QualitySettings,
-// SystemInfo, and their enums.
+// Stand-in for UnityEngine's static services (Unity is the host and is not here): Application (settings from
+// Host), Screen, Time (fixed step), Input (keys pressed through Host; the mouse stays at 0,0), Debug (console),
+// QualitySettings, SystemInfo, and their enums.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,21 +10,14 @@ namespace UnityEngine
 {
     public sealed class Application
     {
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return Host.Language; } }
         public static string persistentDataPath { get { return Host.PersistentDataPath; } }
         public static string streamingAssetsPath { get { return Path.Combine(Host.DataPath, "StreamingAssets"); } }
-        public static string dataPath { get { return Host.DataPath; } }
         public static int targetFrameRate { get; set; }
 
         public static void OpenURL(string url)
         {
             Host.Records.Add("OpenURL " + url);
-        }
-
-        public static void Quit()
-        {
-            Host.Records.Add("Quit");
         }
     }
 
@@ -37,18 +30,15 @@ namespace UnityEngine
     public sealed class Time
     {
         public static float deltaTime { get { return Host.DeltaTime; } }
-        public static float time { get { return (float)Engine.time; } }
         public static float realtimeSinceStartup { get { return (float)Engine.time; } }
-        public static int frameCount { get { return Engine.frame; } }
     }
 
     public sealed class Input
     {
         internal static HashSet<KeyCode> next = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
-        internal static Vector3 mouse;
 
-        public static Vector3 mousePosition { get { return mouse; } }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
 
         public static bool GetKeyDown(KeyCode key)
         {
@@ -93,17 +83,6 @@ namespace UnityEngine
     public sealed class SystemInfo
     {
         public static bool supportsImageEffects { get { return true; } }
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
     }
 
     public enum KeyCode
