@@ -13,8 +13,7 @@ public static partial class GameStart
         // The mission box plays its show animation when a level opens; the counters are named for what they count.
         GamePanelUIController game = container.gamePanelController;
         game.missionContainer.AddComponent<Animation>();
-        ((GameStepCountView)typeof(GamePanelUIController).GetField("m_StepCountView", BindingFlags.Instance | BindingFlags.NonPublic)
-            .GetValue(game)).countMesh.gameObject.name = "moves";
+        ((GameStepCountView)FieldOf(game, "m_StepCountView")).countMesh.gameObject.name = "moves";
         game.pointsPanelController.pointsMesh.gameObject.name = "score";
         // The task panel shows the count of the level's task only (points to go, stones, jelly) in its box.
         TaskPanelController task = game.taskPanelController;
@@ -24,8 +23,7 @@ public static partial class GameStart
         task.jellyMesh.transform.SetParent(task.jellyMissionContainer.transform, false);
 
         // The offer of a mini game after a won level (levels 2 and 3) waits hidden in the game panel.
-        GameObject offer = ((Component)typeof(GamePanelUIController).GetField("m_MiniGameRequestController",
-            BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game)).gameObject;
+        GameObject offer = ((Component)FieldOf(game, "m_MiniGameRequestController")).gameObject;
         offer.SetActive(false);
         offer.AddComponent<UISprite>().spriteName = "mini game offer";
 
@@ -123,9 +121,7 @@ public static partial class GameStart
     /// </summary>
     static void SeedRandom()
     {
-        foreach (FieldInfo field in typeof(Manager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            .Where(f => f.FieldType == typeof(System.Random) && !f.IsInitOnly))
+        foreach (FieldInfo field in GameStatics().Where(f => f.FieldType == typeof(System.Random) && !f.IsInitOnly))
             field.SetValue(null, new System.Random(1));
     }
 }

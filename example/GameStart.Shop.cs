@@ -1,7 +1,6 @@
 // The start, lives, shop, paywall, roulette and VK bonus part (jobs J9-J12, J17): the scene values a blank can't
 // give to their panels, set on the panel prefab.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -69,10 +68,5 @@ public static partial class GameStart
     {
         UISprite picture = holder.GetComponent<UISprite>();
         return picture != null ? picture : holder.AddComponent<UISprite>();
-    }
-
-    static object FieldOf(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 }

@@ -167,9 +167,7 @@ public static partial class GameStart
     /// </summary>
     static void RestartProcessStatics()
     {
-        List<FieldInfo> fields = typeof(Manager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
-            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            .Where(f => !f.IsLiteral).ToList();
+        List<FieldInfo> fields = GameStatics().Where(f => !f.IsLiteral).ToList();
         if (firstStatics == null)
         {
             foreach (Type type in fields.Select(f => f.DeclaringType).Distinct())
@@ -189,9 +187,21 @@ public static partial class GameStart
         }
     }
 
+    /// <summary>Every static field the game's own types declare.</summary>
+    static IEnumerable<FieldInfo> GameStatics()
+    {
+        return typeof(Manager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+    }
+
     static void SetField(object target, string name, object value)
     {
         target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    static object FieldOf(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 
     /// <summary>
