@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Com.Drasara.Match3.Druids.Controller.LevelItem;
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -11,9 +12,13 @@ public static partial class GameStart
     static partial void SetUpLevelPanels(GUIContainer container)
     {
         // The mission box plays its show animation when a level opens; the counters are named for what they count.
+        // The panel has one place for the moves or the time left: the step view's text.
         GamePanelUIController game = container.gamePanelController;
         game.missionContainer.AddComponent<Animation>();
-        ((GameStepCountView)FieldOf(game, "m_StepCountView")).countMesh.gameObject.name = "moves";
+        TextMesh moves = ((GameStepCountView)FieldOf(game, "m_StepCountView")).countMesh;
+        moves.gameObject.name = "moves";
+        UnityEngine.Object.DestroyImmediate(((TextMesh)FieldOf(game, "m_StepCountMesh")).gameObject);
+        SetField(game, "m_StepCountMesh", moves);
         game.pointsPanelController.pointsMesh.gameObject.name = "score";
         // The task panel shows the count of the level's task only (points to go, stones, jelly) in its box.
         TaskPanelController task = game.taskPanelController;
@@ -27,19 +32,35 @@ public static partial class GameStart
         offer.SetActive(false);
         offer.AddComponent<UISprite>().spriteName = "mini game offer";
 
-        // The spell list and the spell's usage message answer to the game panel.
+        // The spell list and the spell's usage message answer to the game panel; a spell's count and the moves-end
+        // panel's ad offer text sit in the boxes the code shows and hides.
         game.spellListController.reciever = game.gameObject;
         game.spellUsageInfoController.reciever = game.gameObject;
+        SpellUIController spell = game.spellListController.prefab.GetComponent<SpellUIController>();
+        spell.countMesh.transform.parent = spell.countContainer.transform;
+        ((Component)FieldOf(game.movesEndPanelController, "m_AddStepByAdsTextMesh")).transform.parent =
+            ((GameObject)FieldOf(game.movesEndPanelController, "m_BuyStepByAdsContainer")).transform;
+
+        // The level select makes its entries from the level item prefab: three stars as the pregame panel, a lock.
+        LevelSelectPanelUIController select = container.LevelSelectPanelController;
+        UnityEngine.Object.DestroyImmediate(((Component)FieldOf(select, "m_LevelItemPrefab")).gameObject);
+        Host.RegisterPrefab("Prefabs/LevelItem", typeof(LevelItemViewController), item =>
+        {
+            LevelItemViewController view = item.GetComponent<LevelItemViewController>();
+            StarView[] stars = ThreeStars((StarView[])FieldOf(view, "m_Stars"));
+            foreach (StarView star in stars)
+                StarPictures(star);
+            SetField(view, "m_Stars", stars);
+            ((GameObject)FieldOf(view, "m_LockedObject")).AddComponent<UISprite>().spriteName = "lock";
+        });
+        SetField(select, "m_LevelItemPrefab", Resources.Load<GameObject>("Prefabs/LevelItem").GetComponent<LevelItemViewController>());
 
         // The pregame, win and lose panels show three stars; a star shows one sprite when taken, another when not.
         container.pregamePanelController.stars = ThreeStars(container.pregamePanelController.stars);
         container.winPanelController.stars = ThreeStars(container.winPanelController.stars);
         container.loosePanelController.stars = ThreeStars(container.loosePanelController.stars);
         foreach (StarView star in Children<StarView>(container.transform))
-        {
-            star.takenObject.AddComponent<UISprite>().spriteName = "star";
-            star.notTakenObject.AddComponent<UISprite>().spriteName = "no star";
-        }
+            StarPictures(star);
 
         // The main camera shakes when a special gem or spell explodes; the water camera has the water effect.
         Host.AllObjects<Manager>().First().mainCamera.gameObject.AddComponent<CameraShakeController>();
@@ -82,6 +103,14 @@ public static partial class GameStart
             gem.AddComponent<Animation>();
             gem.GetComponent<T>().container.gameObject.AddComponent<Animation>();
             gem.GetComponent<T>().gemTimeController.gameObject.AddComponent<Animation>();
+            // The bomb's glow animator is on the gem; its explode clip's event ends the explosion.
+            BombGemViewController bomb = gem.GetComponent<BombGemViewController>();
+            if (bomb != null)
+            {
+                UnityEngine.Object.DestroyImmediate(bomb.bombGlowAnimator.gameObject);
+                bomb.bombGlowAnimator = gem.AddComponent<Animator>();
+                bomb.bombGlowAnimator.clipEvents["OnExplode"] = "OnExplodeEnd";
+            }
         });
         return Resources.Load<GameObject>(path).GetComponent<T>();
     }
@@ -92,6 +121,12 @@ public static partial class GameStart
         LavaViewController lava = cell.GetComponent<LavaViewController>();
         if (lava != null)
             lava.destroyParticleSystem.gameObject.AddComponent<Renderer>();
+    }
+
+    static void StarPictures(StarView star)
+    {
+        star.takenObject.AddComponent<UISprite>().spriteName = "star";
+        star.notTakenObject.AddComponent<UISprite>().spriteName = "no star";
     }
 
     static StarView[] ThreeStars(StarView[] blank)

@@ -25,5 +25,13 @@ public static partial class GameStart
         }
         // The money left at the end flies to the top panel on a curve.
         memory.curveMoveScoreMesh.gameObject.AddComponent<CurveMover>();
+
+        // The match-3 mini game panel shows one sprite a life, as the top panel.
+        MatchThreeMiniGameUIController match3 = container.matchThreeMiniGamePanelController;
+        foreach (UISprite blank in match3.energy)
+            Object.DestroyImmediate(blank.gameObject);
+        match3.energy = LifeSprites(match3.transform);
+        match3.energyEnabledSpriteName = "life";
+        match3.energyDisabledSpriteName = "no life";
     }
 }

@@ -1,5 +1,5 @@
-// Scene values of the misc part that a blank can't give: the sound button's sprites on the panel prefab, and the
-// island art pieces of the map prefab.
+// Scene values of the misc part that a blank can't give: the sound button's sprites and the rate panel on the panel
+// prefab, and the island art pieces of the map prefab.
 using Com.Drasara.Match3.Controller.Map;
 using UnityEngine;
 
@@ -10,6 +10,29 @@ public static partial class GameStart
         // The map panel's sound button shows one sprite for sound on and one for off.
         SetField(container.mapController, "soundOnSpriteName", "sound on");
         SetField(container.mapController, "soundOffSpriteName", "sound off");
+
+        // The rate panel's view sends its buttons to the panel; its five stars send their number to the view.
+        RateViewController rate = container.rateController.rateController;
+        Object.DestroyImmediate(rate.reciever);
+        rate.reciever = container.rateController.gameObject;
+        rate.OnLaterRateMessage = "OnRateLaterRequest";
+        rate.OnMailMessage = "OnSendMessageRequest";
+        rate.OnRateMessage = "OnRateRequest";
+        rate.OnGoodRateSelectedMessage = "OnOpenStoreRequest";
+        foreach (RateStarViewController blank in rate.stars)
+            Object.DestroyImmediate(blank.gameObject);
+        rate.stars = new RateStarViewController[5];
+        for (int i = 0; i < rate.stars.Length; i++)
+        {
+            RateStarViewController star = rate.stars[i] = new GameObject("star" + (i + 1)).AddComponent<RateStarViewController>();
+            star.transform.parent = rate.transform;
+            star.starSprite = star.gameObject.AddComponent<UISprite>();
+            star.enabledSpriteName = "star";
+            star.disabledSpriteName = "no star";
+            star.reciever = rate.gameObject;
+            star.message = "OnStarPressed";
+            star.starNumber = i + 1;
+        }
     }
 
     // Each island's ground comes from its bundle of the defaults file (island_bundle_data); the sea is a Resources

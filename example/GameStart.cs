@@ -37,6 +37,7 @@ public static partial class GameStart
     {
         RestartProcessStatics();
         SeedRandom();
+        quit = false;
         Host.Reset();
         Host.DataPath = FindDataPath();
         Host.PersistentDataPath = savePath;
@@ -65,16 +66,11 @@ public static partial class GameStart
             SetUpMiniGamePanels(container.GetComponent<GUIContainer>());
             SetUpSocialPanels(container.GetComponent<GUIContainer>());
             SetUpMiscPanels(container.GetComponent<GUIContainer>());
-            // The top panel shows one sprite a life.
+            // The top panel shows one sprite a life, in its lives box.
             TopPanelUIController top = container.GetComponent<GUIContainer>().topPanelController;
             top.activeSpriteName = "life";
             top.inactiveSpriteName = "no life";
-            top.liveSprites = new UISprite[8];
-            for (int i = 0; i < top.liveSprites.Length; i++)
-            {
-                top.liveSprites[i] = new GameObject("life" + (i + 1)).AddComponent<UISprite>();
-                top.liveSprites[i].transform.parent = top.transform;
-            }
+            top.liveSprites = LifeSprites(top.energyObject.transform);
         });
         foreach (string[] field in PrefabFields)
             Host.RegisterPrefab("Prefabs/" + field[2], Type.GetType(field[2] + ", Game"));
@@ -109,6 +105,18 @@ public static partial class GameStart
         Host.EndScene();
 
         Host.Advance(1f);
+    }
+
+    // One sprite a life (8 at most), in the lives box of a panel.
+    static UISprite[] LifeSprites(Transform box)
+    {
+        UISprite[] lives = new UISprite[8];
+        for (int i = 0; i < lives.Length; i++)
+        {
+            lives[i] = new GameObject("life" + (i + 1)).AddComponent<UISprite>();
+            lives[i].transform.parent = box;
+        }
+        return lives;
     }
 
     // Scene values of each part of the game that a blank can't give, set on the panel prefab (one file a part).
@@ -206,8 +214,8 @@ public static partial class GameStart
 
     /// <summary>
     /// Runs one typed command and returns what it printed. Commands:
-    /// wait S | press Type[:object] Method [arg] | island N | level N | swap X1 Y1 X2 Y2 | touch X Y | back | show | pause | resume
-    /// | records [word]
+    /// wait S | press Type[:object|:N] Method [arg] | island N | level N | swap X1 Y1 X2 Y2 | touch X Y | back | show | pause
+    /// | resume | quit | records [word]
     /// </summary>
     public static string Command(string line)
     {
@@ -220,9 +228,12 @@ public static partial class GameStart
                 Host.Advance(float.Parse(w[1], CultureInfo.InvariantCulture));
                 return "";
             case "press":
-                // Type:name picks the object of that name when a panel holds two of a type (its VK and FB buttons).
+                // Type:name picks the object of that name when a panel holds two of a type (its VK and FB buttons),
+                // Type:N the Nth of them (the items of a list: the spells).
                 string[] target = w[1].Split(':');
-                Component panel = Active(target[0]).FirstOrDefault(c => target.Length == 1 || c.gameObject.name == target[1]);
+                int nth;
+                Component panel = target.Length > 1 && int.TryParse(target[1], out nth) ? Active(target[0]).ElementAtOrDefault(nth - 1)
+                    : Active(target[0]).FirstOrDefault(c => target.Length == 1 || c.gameObject.name == target[1]);
                 if (panel == null)
                     return "no active " + w[1] + "\n";
                 if (w.Length > 3)
@@ -264,6 +275,9 @@ public static partial class GameStart
                 foreach (MonoBehaviour behaviour in Host.AllObjects<MonoBehaviour>())
                     behaviour.SendMessage("OnApplicationPause", w[0] == "pause", SendMessageOptions.DontRequireReceiver);
                 break;
+            case "quit":
+                Quit();
+                return "";
             case "show":
                 return Show();
             case "records":
@@ -282,10 +296,28 @@ public static partial class GameStart
         return int.TryParse(arg, out number) ? (object)number : bool.TryParse(arg, out flag) ? (object)flag : arg;
     }
 
+    // The active components of that type on the GUI (below the UI root): a button is never a native side's receiver.
     static IEnumerable<Component> Active(string typeName)
     {
-        return Host.FindActive<Component>().Where(c => c.GetType().Name == typeName);
+        return Host.FindActive<Component>().Where(c => c.GetType().Name == typeName && OnGui(c.transform));
     }
+
+    static bool OnGui(Transform t)
+    {
+        return t != null && (t.GetComponent<UIRoot>() != null || OnGui(t.parent));
+    }
+
+    /// <summary>Closes the game as Unity does on quit: OnApplicationQuit to every behaviour (once).</summary>
+    public static void Quit()
+    {
+        if (quit)
+            return;
+        quit = true;
+        foreach (GameObject behaviour in Host.AllObjects<MonoBehaviour>().Select(b => b.gameObject).Distinct())
+            behaviour.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+    }
+
+    static bool quit;
 
     static GemViewController GemAt(int x, int y)
     {

@@ -30,5 +30,7 @@ public static class Program
             Console.WriteLine("> " + line);
             Console.Write(GameStart.Command(line));
         }
+        // Input has ended: the game is closed as Unity closes it.
+        GameStart.Quit();
     }
 }

@@ -172,10 +172,27 @@ public class LevelTests : GameTest
 
         Assert.Contains("leveNumberMesh: 1/2", Run(PlayNext, "wait 3", "show"));
         Run(Accept, "wait 3");
-        Assert.Contains("levelNumberMesh: 1/2", Play());
+        string second = Play();
+        Assert.Contains("levelNumberMesh: 1/2", second);
 
         Launch();
-        Assert.Contains("missionTextMesh: Score 60 points in 15 moves", Run("back", "island 1", "level 3", "show"));
+        string select = Run("back", "island 1", "show");
+        Assert.Equal(Count(won, "takenObject: star") + Count(second, "takenObject: star"), Count(select, "takenObject: star"));
+        Assert.Contains("missionTextMesh: Score 60 points in 15 moves", Run("level 3", "show"));
+    }
+
+    [Fact]
+    public void ExplodedBombLeavesItsPlaceToTheGemThatFallsIn()
+    {
+        Launch();
+        string[] file = System.IO.File.ReadAllLines(System.IO.Path.Combine(GameStart.FindDataPath(), "..", "example", "level-bomb.txt"));
+        string made = Run(file.TakeWhile(l => !l.StartsWith("# a match with the bomb")).ToArray());
+        Assert.Equal('B', Field(made)[4][2]);
+        string[] blown = Field(Run("swap 1 4 1 5", "wait 3", "show"));
+        Assert.DoesNotContain(blown, r => r.Contains('B'));
+        string swapped = Run("swap 2 4 1 4", "wait 3", "show");
+        Assert.Contains("moves: 17", swapped);
+        Assert.NotEqual(blown, Field(swapped));
     }
 
     [Fact]
@@ -214,6 +231,7 @@ public class LevelTests : GameTest
         Launch();
         string lost = LoseLevelFour();
         Assert.Contains("m_AddStepTextMesh: +5 moves", lost);
+        Assert.DoesNotContain("life1:", lost);
         Assert.Contains("m_PriceTextMesh: 50", lost);
 
         string bought = Run("press GamePanelUIController OnBuyDefaultStepAfterLosePressed", "wait 3", "show");
@@ -236,7 +254,9 @@ public class LevelTests : GameTest
     public void SpellIsPaidAndClearsTheRowAndColumnOfTheTouchedGem()
     {
         Launch();
-        string offered = Run(StartLevelOne.Concat(new[] { "press SpellUIController OnClick", "show" }).ToArray());
+        string bomb = Run(StartLevelOne.Concat(new[] { "press SpellUIController:2 OnClick", "show" }).ToArray());
+        Assert.Contains("spellDescriptionMesh: Blows up the gems around one gem", bomb);
+        string offered = Run("press GamePanelUIController OnSpellUsageDelcined", "press SpellUIController:1 OnClick", "show");
         Assert.Contains("spellDescriptionMesh: Clears a whole row and column", offered);
         Assert.Contains("priceMesh: 60", offered);
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class MapTests : GameTest
@@ -13,6 +14,10 @@ public class MapTests : GameTest
         string levels = Run("island 1", "show");
         Assert.Contains("m_AltarNameTextMesh: First Island", levels);
         Assert.Contains("m_NumberMesh: 1", levels);
+        // Seven entries, each with three stars; only the first is open (the item prefab is no entry).
+        Assert.Single(levels.Split('\n'), l => l.StartsWith("m_NumberMesh"));
+        Assert.Equal(6, levels.Split('\n').Count(l => l == "m_LockedObject: lock"));
+        Assert.Equal(21, levels.Split('\n').Count(l => l == "notTakenObject: no star"));
     }
 
     [Fact]

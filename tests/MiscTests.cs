@@ -38,6 +38,10 @@ public class MiscTests : GameTest
         Assert.Contains("Your lives are full", GameStart.Sqba.Notifications[0]);
         Run("resume");
         Assert.Empty(GameStart.Sqba.Notifications);
+
+        // Closing the game (as at the end of input) adds them again.
+        Run("quit");
+        Assert.Equal(new[] { 0, 1, 2 }, GameStart.Sqba.Notifications.Keys.OrderBy(k => k));
     }
 
     [Fact]
@@ -55,24 +59,25 @@ public class MiscTests : GameTest
         Assert.True(MusicManager.instance.soundEnabled);
     }
 
-    // Starts on example/rate-save (island 1 finished, 600 coins), buys the open paywall and presses a rate panel button.
-    void BuyPaywallAndPress(string ratePanelButton)
+    // Starts on example/rate-save (island 1 finished, 600 coins), buys the open paywall and presses rate panel buttons.
+    void BuyPaywallAndPress(params string[] ratePanelButtons)
     {
         File.Copy(Path.Combine(GameStart.FindDataPath(), "..", "example", "rate-save", "save.xml"), Path.Combine(SavePath, "save.xml"), true);
         Launch();
         Run("back", "island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
-        Assert.Equal("", Run("press RatePanelUIController " + ratePanelButton));
+        Assert.Equal("", Run(ratePanelButtons.Select(b => "press " + b).ToArray()));
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
     public void RatePanelAfterAPaywallSendsAMailOrOpensTheStoreRateWindowOnce()
     {
         Directory.CreateDirectory(SavePath);
-        BuyPaywallAndPress("OnSendMessageRequest");
+        BuyPaywallAndPress("RateStarViewController:star2 OnClick", "RateViewController OnMailButtonPressed");
         Assert.Contains("mail support@example.com Match-3 feedback", GameStart.Sqba.Requests);
         Assert.True(PlayerManager.instance.state.CanRateGame);
 
-        BuyPaywallAndPress("OnOpenStoreRequest");
+        BuyPaywallAndPress("RateStarViewController:star5 OnClick");
         Assert.Contains("rate com.example.match3", GameStart.Sqba.Requests);
         Assert.False(PlayerManager.instance.state.CanRateGame);
     }
@@ -128,7 +133,7 @@ public class MiscTests : GameTest
         Run("island 1", "back");
         Assert.DoesNotContain(GameStart.Sqba.Requests, r => r.StartsWith("close"));
         Run("back");
-        Assert.Contains("close Exit", GameStart.Sqba.Requests);
+        Assert.Contains("close Exit: Do you really want to quit the game? [Quit] [Cancel]", GameStart.Sqba.Requests);
     }
 
     [Fact]

@@ -118,6 +118,6 @@ namespace Natives
         public void openRateWindow(string appId) { Requests.Add("rate " + appId); }
         public void sendMailMessage(string mailAddress, string topic, string body) { Requests.Add("mail " + mailAddress + " " + topic); }
         public void showSystemAlert(string title, string text) { Requests.Add("alert " + title); }
-        public void closeApplicationRequest(string title, string message, string ok, string cancel) { Requests.Add("close " + title); }
+        public void closeApplicationRequest(string title, string message, string ok, string cancel) { Requests.Add("close " + title + ": " + message + " [" + ok + "] [" + cancel + "]"); }
     }
 }

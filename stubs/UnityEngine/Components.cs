@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's built-in components and assets (Unity is the host and is not here): Animation
-// (clips have no length, so nothing is playing once Play returns), Animator, audio (plays nothing), Camera
+// (a played clip lasts the frame it starts in), Animator (a clip's event fires the frame after its trigger),
+// audio (plays nothing), Camera
 // (orthographic projection from orthographicSize, position and Screen size), colliders, renderers, particles,
 // TextMesh, sprites, textures, materials and fonts as data holders.
 using System;
@@ -105,12 +106,30 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        /// <summary>The events the prefab gives its clips: the trigger that plays a clip -> the function its event calls.</summary>
+        public Dictionary<string, string> clipEvents = new Dictionary<string, string>();
+
         public void SetBool(string name, bool value)
         {
         }
 
+        // A clip lasts the frame it starts in (as Animation's); its event then calls its function on this object.
         public void SetTrigger(string name)
         {
+            MonoBehaviour runner = GetComponent<MonoBehaviour>();
+            if (enabled && runner != null && clipEvents.TryGetValue(name, out string function))
+            {
+                runner.StartCoroutine(ClipEvent(function));
+            }
+        }
+
+        IEnumerator ClipEvent(string function)
+        {
+            yield return null;
+            if (enabled)
+            {
+                gameObject.SendMessage(function, SendMessageOptions.DontRequireReceiver);
+            }
         }
     }
 
