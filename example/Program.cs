@@ -1,5 +1,5 @@
 // The start: `dotnet run --project example [-- --save DIR] [--lang Russian] [--server URL] < commands.txt`
-// (without --server it runs the stand-in game server of stubs/GameServer)
+// (without --server it runs the stand-in game server of stubs/GameServer, its players kept in the save folder)
 using System;
 using System.IO;
 using UnityEngine;
@@ -20,9 +20,10 @@ public static class Program
             else if (args[i] == "--server")
                 server = args[i + 1];
         }
-        // Without --server the start runs the stand-in game server on 127.0.0.1 and prints what it answers.
+        // Without --server the start runs the stand-in game server on 127.0.0.1 and prints what it answers; it keeps
+        // its players in the save folder, so a second start with the same --save is known to it.
         if (server == null)
-            server = new Servers.GameServer { Log = Console.Out }.Url;
+            server = new Servers.GameServer(Path.Combine(save, "gameserver.json")) { Log = Console.Out }.Url;
         GameStart.Launch(save, language, server);
         string line;
         while ((line = Console.ReadLine()) != null)

@@ -43,7 +43,8 @@ public class SocialServerTests : GameTest
     [Fact]
     public void RegistrationIsKeptAcrossStartsAndTheNextStartOnlyUpdates()
     {
-        using (GameServer server = new GameServer())
+        string players = Path.Combine(SavePath, "gameserver.json");
+        using (GameServer server = new GameServer(players))
         {
             Launch(server: server.Url);
             Assert.Equal("register", server.Requests[0].Split(' ')[0]);
@@ -51,6 +52,13 @@ public class SocialServerTests : GameTest
 
             Launch(server: server.Url);
             Assert.Single(server.Requests, r => r.StartsWith("register"));
+        }
+        // The next start's server reads its players back: the player is known and the update answered.
+        using (GameServer server = new GameServer(players))
+        {
+            Launch(server: server.Url);
+            Assert.StartsWith("update player_id=1 ", server.Requests[0]);
+            Assert.EndsWith("-> {\"error_code\":0,\"response\":{}}", server.Requests[0]);
         }
     }
 

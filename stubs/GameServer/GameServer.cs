@@ -1,5 +1,6 @@
 // Stand-in for the game's own server (not here; the game names no address): an HTTP server on 127.0.0.1 and a free
-// port that keeps players and their best level scores in memory and answers ServerConnector's form POSTs to
+// port that keeps players and their best level scores (in a JSON file of its own when given one, so a later server
+// on that file knows them; in memory only without) and answers ServerConnector's form POSTs to
 // register, update, result and users with {"error_code":0,"response":{...}} (an unknown player gets error_code 1);
 // it also takes the statistics POST (stats) that the start points at it. Every request is recorded.
 using System;
@@ -9,6 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace Servers
@@ -26,6 +28,8 @@ namespace Servers
 
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<long, Player> players = new Dictionary<long, Player>();
+        readonly string dataFile;
+        static readonly JsonSerializerOptions Fields = new JsonSerializerOptions { IncludeFields = true };
 
         /// <summary>Each answered request: "path field=value ... -> answer".</summary>
         public readonly List<string> Requests = new List<string>();
@@ -36,8 +40,13 @@ namespace Servers
 
         public string Url { get; private set; }
 
-        public GameServer()
+        /// <summary>A server keeping its players in dataFile (read back if it exists); with none, in memory only.</summary>
+        public GameServer(string dataFile = null)
         {
+            this.dataFile = dataFile;
+            if (dataFile != null && File.Exists(dataFile))
+                foreach (Player player in JsonSerializer.Deserialize<List<Player>>(File.ReadAllText(dataFile), Fields))
+                    players[player.id] = player;
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -55,6 +64,7 @@ namespace Servers
             {
                 Player player = Register(nick);
                 player.scores[level] = score;
+                Keep();
                 return player.id;
             }
         }
@@ -90,6 +100,7 @@ namespace Servers
                 lock (players)
                 {
                     answer = Answer(path, form);
+                    Keep();
                     string line = path + string.Concat(form.Select(f => " " + f.Key + "=" + f.Value)) + " -> " + answer;
                     Requests.Add(line);
                     if (Log != null)
@@ -143,6 +154,13 @@ namespace Servers
             Player player = new Player { id = players.Count + 1, nick = nick };
             players[player.id] = player;
             return player;
+        }
+
+        // Writes the players to the server's file, if it has one.
+        void Keep()
+        {
+            if (dataFile != null)
+                File.WriteAllText(dataFile, JsonSerializer.Serialize(players.Values.ToList(), Fields));
         }
 
         static string Field(Dictionary<string, string> form, string key)
