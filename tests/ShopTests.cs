@@ -129,15 +129,14 @@ public class ShopTests : GameTest
     {
         Launch();
         string shop = Run("press TopPanelUIController OnBuyMoneyButtonPressed", "show");
-        Assert.Contains("countMesh: 550", shop);
-        Assert.Contains("priceMesh: " + GameStart.Sqba.Price, shop);
-        int recorded = Com.Drasara.Firebase.Firebase.Purchases.Count;
+        // Each pack shows the price the store holds for its own in-app id.
+        Assert.Contains("countMesh: 100\npriceMesh: 0.99 USD\ncountMesh: 550\npriceMesh: 4.99 USD\ncountMesh: 1200\npriceMesh: 9.99 USD\n", shop);
 
         Run("press CoinPackView:coinPack1 OnClick");
         Assert.Contains("purchase com.example.match3.coins_100", GameStart.Sqba.Requests);
         Assert.Contains("moneyCount: 200", Run("show"));
         Assert.Empty(Host.FindActive<PurshareLoaderController>());
-        Assert.Equal(recorded, Com.Drasara.Firebase.Firebase.Purchases.Count);
+        Assert.Equal("", Run("records firebase"));
     }
 
     [Fact]

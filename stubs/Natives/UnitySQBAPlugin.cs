@@ -2,6 +2,7 @@
 // the paths of the defaults and levels files that ship with the game, keeps the local notifications it is given,
 // records the dialogs, mails and rate requests, and answers as the store would for a player who does not pay:
 // a purchase is cancelled unless a test's own call sets AnswerPaid. Answers go back through UnitySendMessage.
+// The store answers each product the price it holds for it (Prices, as set in a store's console).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,7 +19,12 @@ namespace Natives
 
         /// <summary>Only a test's own call sets this: the store then answers a purchase as paid.</summary>
         public bool AnswerPaid;
-        public string Price = "0.99 USD";
+        /// <summary>The store's products and their prices, as set in the store's console (the game's in-app ids).</summary>
+        public readonly Dictionary<string, string> Prices = new Dictionary<string, string>
+        {
+            { "com.example.match3.coins_100", "0.99 USD" }, { "com.example.match3.coins_550", "4.99 USD" },
+            { "com.example.match3.coins_1200", "9.99 USD" },
+        };
         public readonly string Token = Guid.NewGuid().ToString("N");
         public readonly Dictionary<int, string> Notifications = new Dictionary<int, string>();
         public readonly List<string> Requests = new List<string>();
@@ -57,8 +63,10 @@ namespace Natives
         public void getInAppPrices(string[] packs)
         {
             List<string> prices = new List<string>();
+            // An id the store does not sell gets no price.
             foreach (string pack in packs)
-                prices.Add(Quote(pack) + ":" + Quote(Price));
+                if (Prices.ContainsKey(pack))
+                    prices.Add(Quote(pack) + ":" + Quote(Prices[pack]));
             Answer("OnPricesGetSuccess", "{\"prices\":{" + string.Join(",", prices) + "}}");
         }
 
