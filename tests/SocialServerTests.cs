@@ -35,8 +35,9 @@ public class SocialServerTests : GameTest
 
         Assert.Contains("priceCountText: 20", Run("swap 1 0 2 0", "wait 5", "press WinPanelUIController OnCloseButtonPressed", "wait 3", "show"));
         Assert.Contains("priceCountText: 10", Run("press SocialButtonUIController:vkButtonController OnClick", "wait 1", "show"));
-        Assert.DoesNotContain("priceCountText", Run("press SocialButtonUIController:facebookButtonController OnClick", "wait 3", "show"));
-        Assert.Equal(new[] { "vk login", "vk post 1 I passed a level! vk_post_image", "fb post 1 I passed a level! fb_def_post" },
+        // Nobody is signed in to Facebook: the post is refused and the panel still asks 10 for it.
+        Assert.Contains("priceCountText: 10", Run("press SocialButtonUIController:facebookButtonController OnClick", "wait 3", "show"));
+        Assert.Equal(new[] { "vk login", "vk post 1 I passed a level! vk_post_image", "fb post 1 I passed a level! fb_def_post refused" },
                      GameStart.SocialCore.Requests);
     }
 

@@ -1,8 +1,8 @@
 // Stand-in for the native social core (Java class com.drasara.unity.socialcore.SocialManager, an Android plug-in
 // with the VK and Facebook SDKs, not here): sign-in answers a local player with no friends and, as the SDKs keep
-// their session in the app's storage, the next init answers that player again; a post succeeds and is
-// recorded, an avatar download writes a blank picture to the path asked for. Answers go back through
-// UnitySendMessage to the object named at init, as the SDKs' answers would.
+// their session in the app's storage, the next init answers that player again; a post is recorded and succeeds
+// when signed in, is refused when not; an avatar download writes a blank picture to the path asked for. Answers go
+// back through UnitySendMessage to the object named at init, as the SDKs' answers would.
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -59,10 +59,12 @@ namespace Natives
             Answer(network, "OnGetFriends", "{\"friends\":[]}");
         }
 
+        // With no session the post is refused with the "not logged in" error code (6) the adapters read.
         void PostImage(string network, string postId, string text, string image)
         {
-            Requests.Add(network + " post " + postId + " " + text + " " + image);
-            Answer(network, "OnPostImage", "{\"postId\":" + Quote(postId) + "}");
+            bool signedIn = File.Exists(Session(network));
+            Requests.Add(network + " post " + postId + " " + text + " " + image + (signedIn ? "" : " refused"));
+            Answer(network, "OnPostImage", "{\"postId\":" + Quote(postId) + (signedIn ? "" : ",\"error\":\"Code=6 not logged in\"") + "}");
         }
 
         void DownloadUserAvatar(string network, string userId, string savePath)
