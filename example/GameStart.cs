@@ -293,14 +293,15 @@ public static partial class GameStart
     }
 
     /// <summary>What the stand-ins were given (the lines holding the word): engine records, SQBA requests and
-    /// notifications, social core posts and avatars, AppMetrica events.</summary>
+    /// notifications, social core posts and avatars, AppMetrica and Firebase events.</summary>
     public static string Records(string word)
     {
         IEnumerable<string> lines = Host.Records.Concat(Sqba.Requests.Select(r => "sqba " + r))
             .Concat(SocialCore.Requests.Select(r => "social " + r))
             .Concat(Sqba.Notifications.Select(n => "sqba notification " + n.Key + " " + n.Value))
             .Concat(AppMetrica.ReportedEvents.Select(e => "appmetrica " + e.Key + " "
-                + string.Join(",", e.Value.Keys.Cast<object>().Select(k => k + "=" + e.Value[k]))));
+                + string.Join(",", e.Value.Keys.Cast<object>().Select(k => k + "=" + e.Value[k]))))
+            .Concat(Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Select(e => "firebase " + e));
         return string.Concat(lines.Where(l => l.Contains(word)).Select(l => l + "\n"));
     }
 

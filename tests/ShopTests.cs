@@ -144,13 +144,11 @@ public class ShopTests : GameTest
     {
         Launch();
         Run("press TopPanelUIController OnBuyMoneyButtonPressed");
-        int recorded = Com.Drasara.Firebase.Firebase.Purchases.Count;
         GameStart.Sqba.AnswerPaid = true;
 
         Run("press CoinPackView:coinPack2 OnClick");
         Assert.Contains("moneyCount: 750", Run("show"));
-        Assert.Equal(recorded + 1, Com.Drasara.Firebase.Firebase.Purchases.Count);
-        Assert.Equal(4.99f, Com.Drasara.Firebase.Firebase.Purchases.Last().equivalent);
+        Assert.Equal("firebase ecommerce_purchase value=4.99\n", Run("records firebase"));
     }
 
     [Fact]

@@ -45,6 +45,7 @@ namespace UnityEngine.StandIn
             Random.Reset();
             Social.Reset();
             global::AppMetrica.ReportedEvents.Clear();
+            global::Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Clear();
             DataPath = Directory.GetCurrentDirectory();
             PersistentDataPath = Path.Combine(Path.GetTempPath(), "standin-persistent");
             Language = SystemLanguage.English;

@@ -1,34 +1,27 @@
-using System.Collections.Generic;
-using UnityEngine;
+using Firebase.Analytics;
 
 namespace Com.Drasara.Firebase
 {
     /// <summary>
-    /// Entry point of the analytics wrapper. The analytics SDK is not here, so the platform records
-    /// the purchases it is given in Purchases and sends nothing.
+    /// Entry point of the analytics wrapper: the platform reports each purchase to the Firebase analytics SDK
+    /// as a purchase event with the pack's real-money value.
     /// </summary>
     public static class Firebase
     {
-        private static readonly RecordingFirebasePlatform mPlatform = new RecordingFirebasePlatform();
+        private static readonly AnalyticsFirebasePlatform mPlatform = new AnalyticsFirebasePlatform();
 
         internal static IFirebasePlatform Instance
         {
             get { return mPlatform; }
         }
 
-        public static List<InAppInfo> Purchases
+        private class AnalyticsFirebasePlatform : IFirebasePlatform
         {
-            get { return mPlatform.purchases; }
-        }
-
-        private class RecordingFirebasePlatform : IFirebasePlatform
-        {
-            public readonly List<InAppInfo> purchases = new List<InAppInfo>();
-
             public void OnPurchase(InAppInfo info)
             {
-                purchases.Add(info);
-                Debug.Log("Firebase purchase: " + info.equivalent);
+                // Through decimal the float gives the value as written (4.99, not 4.98999977...).
+                FirebaseAnalytics.LogEvent(FirebaseAnalytics.EventEcommercePurchase,
+                    new Parameter(FirebaseAnalytics.ParameterValue, (double)(decimal)info.equivalent));
             }
         }
     }
