@@ -35,15 +35,17 @@ public class SocialServerTests : GameTest
 
         Assert.Contains("priceCountText: 20", Run("swap 1 0 2 0", "wait 5", "press WinPanelUIController OnCloseButtonPressed", "wait 3", "show"));
         Assert.Contains("priceCountText: 10", Run("press SocialButtonUIController:vkButtonController OnClick", "wait 1", "show"));
-        Assert.DoesNotContain("priceCountText", Run("press SocialButtonUIController:facebookButtonController OnClick", "wait 3", "show"));
-        Assert.Equal(new[] { "vk login", "vk post 1 I passed a level! vk_post_image", "fb post 1 I passed a level! fb_def_post" },
+        // Nobody is signed in to Facebook: the post is refused and the panel still asks 10 for it.
+        Assert.Contains("priceCountText: 10", Run("press SocialButtonUIController:facebookButtonController OnClick", "wait 3", "show"));
+        Assert.Equal(new[] { "vk login", "vk post 1 I passed a level! vk_post_image", "fb post 1 I passed a level! fb_def_post refused" },
                      GameStart.SocialCore.Requests);
     }
 
     [Fact]
     public void RegistrationIsKeptAcrossStartsAndTheNextStartOnlyUpdates()
     {
-        using (GameServer server = new GameServer())
+        string players = Path.Combine(SavePath, "gameserver.json");
+        using (GameServer server = new GameServer(players))
         {
             Launch(server: server.Url);
             Assert.Equal("register", server.Requests[0].Split(' ')[0]);
@@ -51,6 +53,13 @@ public class SocialServerTests : GameTest
 
             Launch(server: server.Url);
             Assert.Single(server.Requests, r => r.StartsWith("register"));
+        }
+        // The next start's server reads its players back: the player is known and the update answered.
+        using (GameServer server = new GameServer(players))
+        {
+            Launch(server: server.Url);
+            Assert.StartsWith("update player_id=1 ", server.Requests[0]);
+            Assert.EndsWith("-> {\"error_code\":0,\"response\":{}}", server.Requests[0]);
         }
     }
 
