@@ -39,6 +39,7 @@ namespace UnityEngine.StandIn
             natives.Clear();
             nativeAnswers.Clear();
             Records.Clear();
+            Resources.fileTextures.Clear();
             Errors.Clear();
             Input.next.Clear();
             Input.down.Clear();

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's Resources, TextAsset, AsyncOperation/ResourceRequest, WWW and WWWForm (Unity is the
 // host and is not here). Text from <data>/Resources/<path>.json|.txt, blank prefabs from Host.RegisterPrefab,
-// named placeholders for clips/sprites/textures; WWW reads local files and talks HTTP only to the loopback host.
+// named placeholders for clips/sprites/textures; WWW reads local files and talks HTTP only to the loopback host;
+// UnloadUnusedAssets records the file textures nothing holds any more.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,8 +51,18 @@ namespace UnityEngine
             return new ResourceRequest { asset = Load(path, typeof(T)) };
         }
 
+        // Textures read from files by WWW, with their url, until UnloadUnusedAssets finds that nothing holds them
+        // (as Unity, it sweeps what is not reachable: here the garbage collector tells) and records them unloaded.
+        internal static List<KeyValuePair<WeakReference, string>> fileTextures = new List<KeyValuePair<WeakReference, string>>();
+
         public static AsyncOperation UnloadUnusedAssets()
         {
+            GC.Collect();
+            foreach (KeyValuePair<WeakReference, string> texture in fileTextures.FindAll(t => !t.Key.IsAlive))
+            {
+                Host.Records.Add("UnloadUnusedAssets " + texture.Value);
+                fileTextures.Remove(texture);
+            }
             return new AsyncOperation();
         }
 
@@ -196,6 +207,10 @@ namespace UnityEngine
                 {
                     tex = Texture2D.FromBytes(bytes);
                     tex.name = Path.GetFileNameWithoutExtension(url);
+                    if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+                    {
+                        Resources.fileTextures.Add(new KeyValuePair<WeakReference, string>(new WeakReference(tex), url));
+                    }
                 }
                 return tex;
             }
