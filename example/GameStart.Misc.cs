@@ -1,5 +1,5 @@
 // Scene values of the misc part that a blank can't give: the sound button's sprites on the panel prefab, and the
-// island art pieces of the map prefab.
+// island views and art pieces of the map prefab.
 using Com.Drasara.Match3.Controller.Map;
 using UnityEngine;
 
@@ -12,18 +12,28 @@ public static partial class GameStart
         SetField(container.mapController, "soundOffSpriteName", "sound off");
     }
 
-    // Each island's ground comes from its bundle of the defaults file (island_bundle_data); the sea is a Resources
-    // sprite. A piece shows its art while within 15 units (in y) of the map's start, so island 3 (y 20) stays bare.
+    // The island views stand 10 units apart (in y), each with a sprite that shows it open or closed and its art
+    // piece. Each island's ground comes from its bundle of the defaults file (island_bundle_data); the sea is a
+    // Resources sprite. The map moves so that the island it goes to stands at y 0, where the loaders measure from;
+    // a piece shows its art while within 5 units (in y) of it, so only the island the map stands on has its art (the
+    // sea: within 15).
     static partial void SetUpMapArt(GameObject map)
     {
         string[] bundles = { "island_1", "island_2", "island_3" };
         for (int i = 0; i < bundles.Length; i++)
         {
+            GameObject island = new GameObject("Island_" + (i + 1));
+            island.transform.parent = map.transform;
+            IslandViewController view = island.AddComponent<IslandViewController>();
+            SetField(view, "m_IslandKey", i + 1);
+            SetField(view, "m_StateSprite", island.AddComponent<UISprite>());
+            SetField(view, "m_OpenSpriteName", "open");
+            SetField(view, "m_ClosedSpriteName", "closed");
             GameObject piece = new GameObject(bundles[i] + " art");
-            piece.transform.parent = map.transform;
-            piece.transform.localPosition = new Vector3(0, 10 * i, 0);
+            piece.transform.parent = island.transform;
             AssetTextureLoader ground = new GameObject("ground").AddComponent<AssetTextureLoader>();
             ground.transform.parent = piece.transform;
+            island.transform.localPosition = new Vector3(0, 10 * i, 0);
             SetField(ground, "reciever", map);
             SetField(ground, "onLoadMessage", "OnArtChanged");
             SetField(ground, "onUnloadMessage", "OnArtChanged");
@@ -31,7 +41,7 @@ public static partial class GameStart
             BundleTextureLoader loader = piece.AddComponent<BundleTextureLoader>();
             SetField(loader, "m_ConfigBundleId", bundles[i]);
             SetField(loader, "m_AssetLoaders", new[] { ground });
-            SetField(loader, "m_ReactionPath", 15);
+            SetField(loader, "m_ReactionPath", 5);
         }
         TexturePositionLoader sea = new GameObject("sea").AddComponent<TexturePositionLoader>();
         sea.transform.parent = map.transform;

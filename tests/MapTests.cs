@@ -9,6 +9,8 @@ public class MapTests : GameTest
         string map = Run("show");
         Assert.Contains("moneyCount: 200", map);
         Assert.Contains("life5: life", map);
+        Assert.Contains("Island_1: open", map);
+        Assert.Contains("Island_3: closed", map);
 
         string levels = Run("island 1", "show");
         Assert.Contains("m_AltarNameTextMesh: First Island", levels);

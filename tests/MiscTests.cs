@@ -151,16 +151,30 @@ public class MiscTests : GameTest
     }
 
     [Fact]
-    public void MapLoadsTheArtOfNearIslandsFromTheShippedBundles()
+    public void MapOpensOnTheLastOpenIslandAndMovesToAnotherLoadingItsArtAndDroppingTheArtLeft()
     {
+        // The save of example/island3-save: islands 1 to 3 open, so the map opens on island 3.
+        Directory.CreateDirectory(SavePath);
+        File.Copy(Path.Combine(Path.GetDirectoryName(GameStart.FindDataPath()), "example", "island3-save", "save.xml"), Path.Combine(SavePath, "save.xml"));
         Launch();
-        Run("wait 1");
-        Assert.True(File.Exists(Path.Combine(SavePath, "AssetBundles", "island_3_1", "ground.png")));
-        string[] shown = Host.FindActive<AssetTextureLoader>()
-            .Select(a => a.transform.parent.name + ": " + (a.GetComponent<SpriteRenderer>().sprite == null ? "none" : a.GetComponent<SpriteRenderer>().sprite.name))
-            .OrderBy(s => s).ToArray();
-        Assert.Equal(new[] { "island_1 art: ground", "island_2 art: ground", "island_3 art: none" }, shown);
+        string map = Run("back", "wait 1", "show");
+        Assert.Contains("Island_1: open", map);
+        Assert.Contains("Island_3: open", map);
+        Assert.True(File.Exists(Path.Combine(SavePath, "AssetBundles", "island_1_1", "ground.png")));
+        Assert.Equal(new[] { "island_1 art: none", "island_2 art: none", "island_3 art: ground" }, IslandArt());
+
+        // The gate (island 2, its key given): the map scrolls to it, loads its art and drops island 3's.
+        Run("island 2", "wait 1");
+        Assert.Equal(new[] { "island_1 art: none", "island_2 art: ground", "island_3 art: none" }, IslandArt());
+        Assert.Contains("UnloadUnusedAssets file://" + Path.Combine(SavePath, "AssetBundles", "island_3_1", "ground.png"), Run("records png"));
         Assert.Equal("sea", Host.FindActive<TexturePositionLoader>().Single().spriteRenderer.sprite.name);
         Assert.Empty(Host.Errors);
+    }
+
+    static string[] IslandArt()
+    {
+        return Host.FindActive<AssetTextureLoader>()
+            .Select(a => a.transform.parent.name + ": " + (a.GetComponent<SpriteRenderer>().sprite == null ? "none" : a.GetComponent<SpriteRenderer>().sprite.name))
+            .OrderBy(s => s).ToArray();
     }
 }

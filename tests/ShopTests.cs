@@ -184,14 +184,18 @@ public class ShopTests : GameTest
         Run("press CoinPackView:coinPack1 OnClick");
         Assert.Contains("moneyCount: 200", Run("show"));
         Run("press ShopPanelUIController OnCloseButtonPressed", "press PaywallPanelUIController OnClosePaywallPressed");
-        Assert.DoesNotContain("m_AltarNameTextMesh", Run("island 3", "show"));
+        string closed = Run("island 3", "show");
+        Assert.DoesNotContain("m_AltarNameTextMesh", closed);
+        Assert.Contains("Island_3: closed", closed);
 
         GameStart.Sqba.AnswerPaid = true;
         Run("island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
         Run("press CoinPackView:coinPack3 OnClick");
         Run("press RatePanelUIController OnRateLaterRequest");
         Assert.Contains("moneyCount: 900", Run("show"));
-        Assert.Contains("m_AltarNameTextMesh: Second Island", Run("island 3", "show"));
+        string open = Run("island 3", "show");
+        Assert.Contains("m_AltarNameTextMesh: Second Island", open);
+        Assert.Contains("Island_3: open", open);
     }
 
     // Spins the wheel and returns the prize it took (the sector it emptied) with what the player had before.

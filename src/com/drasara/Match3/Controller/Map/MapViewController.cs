@@ -1,34 +1,34 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Com.Drasara.Match3.Controller.Map
 {
     /// <summary>
-    /// Root of the Map prefab: one island view for each configured island. A touched island goes to
-    /// the message reciever as "OnIslandSelected"; a paywall island also opens its panel through
-    /// "OnPaywallSelected" on the GUI.
+    /// Root of the Map prefab, which holds the island views. A touched island goes to the message reciever as
+    /// "OnIslandSelected"; a paywall island also opens its panel through "OnPaywallSelected" on the GUI.
     /// </summary>
     public class MapViewController : MonoBehaviour, IMapViewController
     {
-        private List<IIslandViewController> m_IslandViews = new List<IIslandViewController>();
+        private const float MoveTime = 0.5f;
+
+        private List<IslandViewController> m_IslandViews = new List<IslandViewController>();
         private bool m_IsEnabled = true;
 
         public GameObject GameObject { get { return gameObject; } }
         public GameObject MessageReciever { get; set; }
         public IEnumerable<IIslandViewController> IslandViewControllers { get { return m_IslandViews; } }
         public bool TouchIsBlocked { get; set; }
-        public int CurrentIslandId { get; private set; }
-        public float MapBlockPosition { get; private set; }
 
         void Awake()
         {
-            foreach (Island island in Configuration.GetAllIslands())
+            foreach (Transform child in transform)
             {
-                GameObject islandGO = new GameObject("Island_" + island.id);
-                islandGO.transform.parent = transform;
-                IslandViewController view = islandGO.AddComponent<IslandViewController>();
-                view.Init(this, island.id);
+                IslandViewController view = child.GetComponent<IslandViewController>();
+                if (view == null)
+                    continue;
+                view.Init(this);
                 m_IslandViews.Add(view);
             }
         }
@@ -43,9 +43,32 @@ namespace Com.Drasara.Match3.Controller.Map
                 GUIManager.instance.gameObject.SendMessage("OnPaywallSelected", island);
         }
 
+        /// <summary>
+        /// Scrolls the map (in y) until the island stands at y 0, where the map's art loaders measure from.
+        /// </summary>
         public void MoveToIsland(int islandId, bool smooth, Action callback)
         {
-            CurrentIslandId = islandId;
+            IslandViewController island = m_IslandViews.Find(view => view.IslandKey == islandId);
+            Vector3 target = transform.position - new Vector3(0, island == null ? 0 : island.transform.position.y, 0);
+            if (smooth)
+            {
+                StartCoroutine(Moving(target, callback));
+                return;
+            }
+            transform.position = target;
+            if (callback != null)
+                callback();
+        }
+
+        IEnumerator Moving(Vector3 target, Action callback)
+        {
+            Vector3 start = transform.position;
+            for (float t = 0; t < 1; t += Time.deltaTime / MoveTime)
+            {
+                transform.position = Vector3.Lerp(start, target, t);
+                yield return null;
+            }
+            transform.position = target;
             if (callback != null)
                 callback();
         }
@@ -74,9 +97,9 @@ namespace Com.Drasara.Match3.Controller.Map
                 callback();
         }
 
+        // The map is not dragged by the player, so there is no scroll range for the block position to limit.
         public void SetMapBlockPosition(float blockPosition)
         {
-            MapBlockPosition = blockPosition;
         }
 
         // The island art pieces of the prefab (AssetTextureLoader, TexturePositionLoader) tell the map when a sprite
