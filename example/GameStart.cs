@@ -44,10 +44,8 @@ public static partial class GameStart
         Host.Language = language;
         Directory.CreateDirectory(savePath);
         if (serverUrl != null)
-        {
             ServerConnector.SERVER_URL = serverUrl;
-            StatCollector.STATS_URL = serverUrl + "stats";
-        }
+        StatCollector.STATS_URL = ServerConnector.SERVER_URL + "stats";
 
         Sqba = new Natives.UnitySQBAPlugin(Path.Combine(Host.DataPath, "StreamingAssets"));
         Vk = new Natives.VkSocialUnityConnector();

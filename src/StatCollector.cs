@@ -8,8 +8,8 @@ using UnityEngine;
 /// </summary>
 public class StatCollector : MonoBehaviour 
 {
-    // The stats endpoint is a setting pointed at this machine: no run calls an outside address.
-    public static String STATS_URL = "http://127.0.0.1:8080/stats";
+    // The stats endpoint is a setting: the start points it at this machine.
+    public static String STATS_URL = "http://stats.example/api/send";
 
     private int _maxUniteCount;
     private Dictionary<int, int> _colorsCount = new Dictionary<int, int>();

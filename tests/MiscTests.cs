@@ -80,6 +80,10 @@ public class MiscTests : GameTest
         BuyPaywallAndPress("RateStarViewController:star5 OnClick");
         Assert.Contains("rate com.example.match3", GameStart.Sqba.Requests);
         Assert.False(PlayerManager.instance.state.CanRateGame);
+        // The paywall took 500 of the 600 coins and opened the island behind it.
+        string map = Run("show");
+        Assert.Contains("moneyCount: 100", map);
+        Assert.Contains("Island_3: open", map);
     }
 
     // What the save keeps of the player: lives, coins, stars, open levels, free spells and the sound switch.

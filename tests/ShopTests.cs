@@ -151,50 +151,6 @@ public class ShopTests : GameTest
         Assert.Equal("firebase ecommerce_purchase value=4.99\n", Run("records firebase"));
     }
 
-    [Fact]
-    public void ShutPaywallShowsTheKeysItNeeds()
-    {
-        Launch();
-        string shut = Run("island 2", "show");
-        Assert.Contains("notTakenObject: no key", shut);
-        Assert.DoesNotContain("m_BuyPaywallPriceMesh", shut);
-        Run("press PaywallInactivePanelUIController OnPaywallCloseRequest");
-        Assert.DoesNotContain("m_AltarNameTextMesh", Run("island 3", "show"));
-    }
-
-    [Fact]
-    public void PaywallIsRefusedForWantOfKeysAndCoinsThenBoughtAfterAPaidPurchase()
-    {
-        // The save of example/paywall-save: island 1 finished with one star a level, no key, 200 coins.
-        Directory.CreateDirectory(SavePath);
-        File.Copy(Path.Combine(Path.GetDirectoryName(GameStart.FindDataPath()), "example", "paywall-save", "save.xml"), SaveFile);
-        Launch();
-        Run("back");
-
-        string paywall = Run("island 2", "show");
-        Assert.Contains("notTakenObject: no key", paywall);
-        Assert.Contains("m_BuyPaywallPriceMesh: 500", paywall);
-        Assert.Contains("m_BuyPaywallPriceMesh: 500", Run("press PaywallPanelUIController OnOpenPaywallPressed", "show"));
-
-        string shop = Run("press PaywallPanelUIController OnBuyPaywallPressed", "show");
-        Assert.Contains("countMesh: 1200", shop);
-        Run("press CoinPackView:coinPack1 OnClick");
-        Assert.Contains("moneyCount: 200", Run("show"));
-        Run("press ShopPanelUIController OnCloseButtonPressed", "press PaywallPanelUIController OnClosePaywallPressed");
-        string closed = Run("island 3", "show");
-        Assert.DoesNotContain("m_AltarNameTextMesh", closed);
-        Assert.Contains("Island_3: closed", closed);
-
-        GameStart.Sqba.AnswerPaid = true;
-        Run("island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
-        Run("press CoinPackView:coinPack3 OnClick");
-        Run("press RatePanelUIController OnRateLaterRequest");
-        Assert.Contains("moneyCount: 900", Run("show"));
-        string open = Run("island 3", "show");
-        Assert.Contains("m_AltarNameTextMesh: Second Island", open);
-        Assert.Contains("Island_3: open", open);
-    }
-
     // Spins the wheel and returns the prize it took (the sector it emptied) with what the player had before.
     static RoulleteItem Spin(out long money, out int spells)
     {

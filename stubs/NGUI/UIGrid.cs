@@ -1,13 +1,10 @@
 // Stand-in for NGUI 2.x's UIGrid (with the game's extra RepositionOnUpdate): lays its active children out
-// in a row of cellWidth steps, wrapping every maxPerLine children to a new row cellHeight lower.
+// in a row of cellWidth steps.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
     public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public int maxPerLine = 0;
-    public bool hideInactive = true;
 
     bool mRepositionNext;
 
@@ -27,17 +24,11 @@ public class UIGrid : MonoBehaviour
     public void Reposition()
     {
         int x = 0;
-        int y = 0;
         foreach (Transform t in transform)
         {
-            if (hideInactive && !t.gameObject.activeSelf)
+            if (!t.gameObject.activeSelf)
                 continue;
-            t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, t.localPosition.z);
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                y++;
-            }
+            t.localPosition = new Vector3(cellWidth * x++, 0f, t.localPosition.z);
         }
     }
 

@@ -81,33 +81,6 @@ namespace Natives
             Answer("OnTokenUpdate", "{\"token\":" + Quote(Token) + "}");
         }
 
-        public string getRemoteToken()
-        {
-            return Token;
-        }
-
-        public bool isMusicEnabled()
-        {
-            return true;
-        }
-
-        public bool isSoundsEnabled()
-        {
-            return true;
-        }
-
-        public void generateFacebookNetworkImage(string text)
-        {
-            Requests.Add("image " + text);
-            Answer("OnFacebookImageGenerated", "post_image_" + Requests.Count + ".png");
-        }
-
-        public void postFacebook(string imageName, string text)
-        {
-            Requests.Add("post " + imageName + " " + text);
-            Answer("OnFBPostSuccess", "");
-        }
-
         public void addLocalNotification(int id, int delaySeconds, string body, string title, string ticker, string repeat)
         {
             Notifications[id] = title + ": " + body + " in " + delaySeconds + "s (" + repeat + ")";
@@ -119,10 +92,6 @@ namespace Natives
                 Notifications.Remove(id);
         }
 
-        public void pushStatInfo(string stat) { Requests.Add("stat " + stat); }
-        public void gameCenterLogin() { Answer("OnGCLoginSuccess", ""); }
-        public void sendToGameCenterNewScore(string score, string leaderboard) { Requests.Add("score " + leaderboard + " " + score); }
-        public void openGameCenterLeaderboard() { Requests.Add("leaderboard"); }
         public void openRateWindow(string appId) { Requests.Add("rate " + appId); }
         public void sendMailMessage(string mailAddress, string topic, string body) { Requests.Add("mail " + mailAddress + " " + topic); }
         public void showSystemAlert(string title, string text) { Requests.Add("alert " + title); }

@@ -105,15 +105,6 @@ namespace UnityEngine
             user = new LocalUser();
         }
 
-        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
-        {
-            Host.Records.Add("Social.ReportProgress " + achievementID + " " + progress);
-            if (callback != null)
-            {
-                callback(true);
-            }
-        }
-
         public static void ReportScore(long score, string board, Action<bool> callback)
         {
             Host.Records.Add("Social.ReportScore " + board + " " + score);
@@ -121,14 +112,6 @@ namespace UnityEngine
             {
                 callback(true);
             }
-        }
-
-        public static void ShowAchievementsUI()
-        {
-        }
-
-        public static void ShowLeaderboardUI()
-        {
         }
     }
 }

@@ -165,9 +165,6 @@ namespace Com.Drasara.Match3.GooglePlayGames
 
         public void UnlockAchievement(string achievementName)
         {
-            string id;
-            if (IsWorking && m_AchievementKeyToId.TryGetValue(achievementName, out id))
-                Social.ReportProgress(id, 100.0, x => { });
         }
 
         public void ReportScore(string leaderboardName, long score)
@@ -179,14 +176,10 @@ namespace Com.Drasara.Match3.GooglePlayGames
 
         public void ShowAchievements()
         {
-            if (IsWorking)
-                Social.ShowAchievementsUI();
         }
 
         public void ShowLeaderboard(string leaderboardName = null)
         {
-            if (IsWorking)
-                Social.ShowLeaderboardUI();
         }
 
         #endregion
