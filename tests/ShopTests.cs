@@ -137,6 +137,9 @@ public class ShopTests : GameTest
         Assert.Contains("moneyCount: 200", Run("show"));
         Assert.Empty(Host.FindActive<PurshareLoaderController>());
         Assert.Equal("", Run("records firebase"));
+        // A typed command reaches the GUI only: it can't answer for the store.
+        Assert.Equal("no active AndroidSQBA\n", Run("press AndroidSQBA OnPurshareSuccess {\"iap\":\"com.example.match3.coins_1200\"}"));
+        Assert.Equal(200, PlayerManager.instance.state.Money);
     }
 
     [Fact]
