@@ -966,8 +966,9 @@ public abstract class MatchThreeManager : GameStateSender
         foreach (Gem gem in tempMovedGems)
         {
             // WasProcessed keeps a gem that already joined a union in this call from starting a
-            // second, overlapping one. Every flag is cleared at the end of the method.
-            if (gem.WasProcessed)
+            // second, overlapping one. Every flag is cleared at the end of the method. Stones and
+            // bonus gems share one colour and start no union.
+            if (gem.WasProcessed || gem is StoneGem)
                 continue;
             gem.WasProcessed = true;
 

@@ -10,7 +10,7 @@ public class StoneGem : Gem
   	}
 	
 	/// <summary>
-	/// Colour -1 keeps stones out of any colour match.
+	/// Colour -1 matches no gem colour; CheckUnions skips stones, so they do not match each other.
 	/// </summary>
 	public StoneGem(int id, GamePoint point) : base(id, -1, point)
 	{

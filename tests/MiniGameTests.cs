@@ -21,12 +21,12 @@ public class MiniGameTests : GameTest
     [Fact]
     public void MatchThreeMiniGamePaysTheBonusGemsBroughtDownAndIsNotOfferedAgain()
     {
-        string won = Play("minigame-match3.txt", "The free spells");
+        string won = Play("minigame-match3.txt", "The free spell is");
         Assert.Contains("Advertisement.Show ", Host.Records);
         Assert.Contains("levelNumberMesh: 1/2", won);
-        Assert.Contains("moneyCount: 240", won);
-        Assert.Equal(240, PlayerManager.instance.state.Money);
-        Assert.Equal(2, PlayerManager.instance.state.SpellsDescription.Sum(s => s.count));
+        Assert.Contains("moneyCount: 220", won);
+        Assert.Equal(220, PlayerManager.instance.state.Money);
+        Assert.Equal(1, PlayerManager.instance.state.SpellsDescription.Sum(s => s.count));
         Assert.True(PlayerManager.instance.state.LevelInformation.First(l => l.Id == 2).miniIsCompleted);
     }
 
