@@ -196,15 +196,15 @@ public class ServerManager : MonoBehaviour, ISaveManagerListener
 
     /// <summary>
     /// Sends at most one queued result at a time, oldest first; the next starts only after the
-    /// callback clears mCurrentResultMessage.
+    /// callback clears mCurrentResultMessage and the pause after the last send has passed.
     /// </summary>
     private void CheckImportantOutcommingMessages()
     {
         if (mCurrentResultMessage != null)
             return;
-        // This timer is counted down and reset but never checked here, so it does not delay the
-        // next send.
         mTimerToNextResultMessage -= Time.deltaTime;
+        if (mTimerToNextResultMessage > 0.0f)
+            return;
 
         while (mCurrentResultMessage == null && mState.resultOutcommingMessages.Count > 0)
         {
@@ -229,7 +229,7 @@ public class ServerManager : MonoBehaviour, ISaveManagerListener
     }
     /// <summary>
     /// The message stays queued unless the server confirms it without an error code, so failed
-    /// results are retried on a later frame and survive restarts.
+    /// results are retried after the pause and survive restarts.
     /// </summary>
     private void OnResultOutcommingMessageSended(ServerMessage message)
     {

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Servers;
 using Xunit;
 
@@ -96,7 +97,15 @@ public class SocialServerTests : GameTest
             Launch(server: server.Url);
             Run("wait 10");
             Assert.DoesNotContain(server.Requests, r => r.StartsWith("result"));
+            // A server that does not know player 1 refuses it (error_code 1): it goes again only after the 5 s pause.
+            using (GameServer other = new GameServer())
+            {
+                Launch(server: other.Url);
+                Run("wait 12");
+                Assert.Equal(3, other.Requests.Count(r => r.StartsWith("result player_id=1 level=1 ")));
+            }
 
+            Launch(server: server.Url);
             server.Unavailable = false;
             Run("wait 10");
             Assert.Single(server.Requests, r => r.StartsWith("result player_id=1 level=1 score=30 star=1 "));
