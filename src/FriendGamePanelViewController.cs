@@ -95,6 +95,7 @@ public class FriendGamePanelViewController : MonoBehaviour
         for (int i = 0; i < mUsers.Count; i++)
         {
             mUsers[i].place = i + 1;
+            mUsers[i].isChampion = i == 0;
         }
 
         // The player is on the last row once lower places are reached, with the ones to beat above.

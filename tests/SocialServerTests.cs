@@ -83,6 +83,15 @@ public class SocialServerTests : GameTest
             Assert.Contains("Social.ReportScore leaderboard_stars 1", GameStart.Command("records ReportScore"));
             Assert.Contains("vk avatar vk-local", GameStart.SocialCore.Requests);
             Assert.True(File.Exists(Path.Combine(SavePath, "AvatarCache", "VK_vk-local.png")));
+
+            // The race panel of level 2: once the player overtakes the rival, the player's row is the champion's
+            // (no place shown) and the rival's shows its place.
+            server.AddPlayer("Second", 2, 100);
+            string race = Run("press WinPanelUIController OnPlayNextLevelButtonPressed", "wait 3",
+                              "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 3 5 4 5", "wait 3",
+                              "swap 4 4 4 5", "show");
+            Assert.Contains("placeMesh: 2. \n", race);
+            Assert.DoesNotContain("placeMesh: 1.", race);
         }
     }
 
