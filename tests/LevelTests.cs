@@ -254,7 +254,9 @@ public class LevelTests : GameTest
     public void SpellIsPaidAndClearsTheRowAndColumnOfTheTouchedGem()
     {
         Launch();
-        string bomb = Run(StartLevelOne.Concat(new[] { "press SpellUIController:2 OnClick", "show" }).ToArray());
+        // The spell list offers the three spells that work.
+        Assert.Equal(3, Run(StartLevelOne.Concat(new[] { "show" }).ToArray()).Split('\n').Count(l => l.StartsWith("foreground: spell_")));
+        string bomb = Run("press SpellUIController:2 OnClick", "show");
         Assert.Contains("spellDescriptionMesh: Blows up the gems around one gem", bomb);
         string offered = Run("press GamePanelUIController OnSpellUsageDelcined", "press SpellUIController:1 OnClick", "show");
         Assert.Contains("spellDescriptionMesh: Clears a whole row and column", offered);
