@@ -7,6 +7,7 @@ public class StoneGem : Gem
         CanBeEaten = false;
 		_isSpecialGem = true;
 		gemType = Gem.GemType.Stone;
+		ColorIndex = -1;
   	}
 	
 	/// <summary>

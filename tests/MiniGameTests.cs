@@ -21,6 +21,8 @@ public class MiniGameTests : GameTest
     [Fact]
     public void MatchThreeMiniGamePaysTheBonusGemsBroughtDownAndIsNotOfferedAgain()
     {
+        // The mini game panel shows the lives (the top panel is hidden).
+        Assert.Contains("life5: life", Play("minigame-match3.txt", "Three gems under"));
         string won = Play("minigame-match3.txt", "The free spell is");
         Assert.Contains("Advertisement.Show ", Host.Records);
         Assert.Contains("levelNumberMesh: 1/2", won);
