@@ -999,7 +999,7 @@ public class PlayerManager : ISaveManagerListener
         if (m_State.CanFreeRespinRoullete)
         {
             m_State.NewRoulleteCreateTime = DateTime.UtcNow + Configuration.ROULETTE_TIMEOUT;   // start new timer
-            mLastSecond = 0;
+            mLastSecond = -1;
         }
 
         m_State.CanFreeRespinRoullete = false;                                                  // spend free respin
