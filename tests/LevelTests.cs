@@ -6,10 +6,7 @@ using Xunit;
 /// <summary>Playing a level from the level select to its result (J3-J8), from the start.</summary>
 public class LevelTests : GameTest
 {
-    const string Accept = "press PregamePanelUIController OnAcceptButtonPressed";
     const string PlayNext = "press WinPanelUIController OnPlayNextLevelButtonPressed";
-
-    static readonly string[] StartLevelOne = { "island 1", "level 1", Accept, "wait 3" };
 
     // The field `show` prints while a level is open (rows of gem colours, '.' where no plain gem is), or null.
     static string[] Field(string shown)
@@ -60,11 +57,6 @@ public class LevelTests : GameTest
     {
         Match m = Regex.Match(shown, "^" + name + ": ([0-9 ,]+)$", RegexOptions.Multiline);
         return m.Success ? int.Parse(Regex.Replace(m.Groups[1].Value, "[^0-9]", "")) : -1;
-    }
-
-    static int Count(string shown, string line)
-    {
-        return shown.Split('\n').Count(l => l == line);
     }
 
     // Plays matching swaps until the level is over (no field) or its moves ran out; the offer of a mini game
@@ -185,7 +177,7 @@ public class LevelTests : GameTest
     public void ExplodedBombLeavesItsPlaceToTheGemThatFallsIn()
     {
         Launch();
-        string[] file = System.IO.File.ReadAllLines(System.IO.Path.Combine(GameStart.FindDataPath(), "..", "example", "level-bomb.txt"));
+        string[] file = System.IO.File.ReadAllLines(Example("level-bomb.txt"));
         string made = Run(file.TakeWhile(l => !l.StartsWith("# a match with the bomb")).ToArray());
         Assert.Equal('B', Field(made)[4][2]);
         string[] blown = Field(Run("swap 1 4 1 5", "wait 3", "show"));

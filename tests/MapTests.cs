@@ -18,8 +18,8 @@ public class MapTests : GameTest
         Assert.Contains("m_NumberMesh: 1", levels);
         // Seven entries, each with three stars; only the first is open (the item prefab is no entry).
         Assert.Single(levels.Split('\n'), l => l.StartsWith("m_NumberMesh"));
-        Assert.Equal(6, levels.Split('\n').Count(l => l == "m_LockedObject: lock"));
-        Assert.Equal(21, levels.Split('\n').Count(l => l == "notTakenObject: no star"));
+        Assert.Equal(6, Count(levels, "m_LockedObject: lock"));
+        Assert.Equal(21, Count(levels, "notTakenObject: no star"));
     }
 
     [Fact]

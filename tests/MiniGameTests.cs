@@ -7,14 +7,19 @@ using Xunit;
 public class MiniGameTests : GameTest
 {
     // Runs the typed commands of an example file (levels 1 to 3 are won there with the same swaps each run) on a
-    // new save, up to the comment line that starts with `until`, and returns what the screen shows then.
-    string Play(string file, string until = null)
+    // new save, up to the comment line that starts with `until`, and returns what the screen shows then. Given
+    // `from`, it goes on in the same game from that comment line instead.
+    string Play(string file, string until = null, string from = null)
     {
-        string[] lines = File.ReadAllLines(Path.Combine(Path.GetDirectoryName(GameStart.FindDataPath()), "example", file));
-        if (Directory.Exists(SavePath))
-            Directory.Delete(SavePath, true);
-        Launch();
-        Run(lines.TakeWhile(l => until == null || !l.StartsWith("# " + until)).ToArray());
+        string[] lines = File.ReadAllLines(Example(file));
+        if (from == null)
+        {
+            if (Directory.Exists(SavePath))
+                Directory.Delete(SavePath, true);
+            Launch();
+        }
+        Run(lines.SkipWhile(l => from != null && !l.StartsWith("# " + from))
+            .TakeWhile(l => until == null || !l.StartsWith("# " + until)).ToArray());
         return Run("show");
     }
 
@@ -23,7 +28,7 @@ public class MiniGameTests : GameTest
     {
         // The mini game panel shows the lives (the top panel is hidden).
         Assert.Contains("life5: life", Play("minigame-match3.txt", "Three gems under"));
-        string won = Play("minigame-match3.txt", "The free spell is");
+        string won = Play("minigame-match3.txt", "The free spell is", "Three gems under");
         Assert.Contains("Advertisement.Show ", Host.Records);
         Assert.Contains("levelNumberMesh: 1/2", won);
         Assert.Contains("moneyCount: 220", won);

@@ -10,12 +10,12 @@ public class MiscTests : GameTest
 {
     static readonly string[] WinLevelOne =
     {
-        "island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 0 2 1 2", "wait 3",
+        "island 1", "level 1", Accept, "wait 3", "swap 0 2 1 2", "wait 3",
     };
 
     static readonly string[] LeaveLevelEarly =
     {
-        "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "back",
+        Accept, "wait 3", "back",
         "press GameExitPanelUIController OnAcceptButtonPressed", "wait 3",
     };
 
@@ -62,7 +62,7 @@ public class MiscTests : GameTest
     // Starts on example/rate-save (island 1 finished, 600 coins), buys the open paywall and presses rate panel buttons.
     void BuyPaywallAndPress(params string[] ratePanelButtons)
     {
-        File.Copy(Path.Combine(GameStart.FindDataPath(), "..", "example", "rate-save", "save.xml"), Path.Combine(SavePath, "save.xml"), true);
+        UseSave("rate-save");
         Launch();
         Run("back", "island 2", "press PaywallPanelUIController OnBuyPaywallPressed");
         Assert.Equal("", Run(ratePanelButtons.Select(b => "press " + b).ToArray()));
@@ -72,7 +72,6 @@ public class MiscTests : GameTest
     [Fact]
     public void RatePanelAfterAPaywallSendsAMailOrOpensTheStoreRateWindowOnce()
     {
-        Directory.CreateDirectory(SavePath);
         BuyPaywallAndPress("RateStarViewController:star2 OnClick", "RateViewController OnMailButtonPressed");
         Assert.Contains("mail support@example.com Match-3 feedback", GameStart.Sqba.Requests);
         Assert.True(PlayerManager.instance.state.CanRateGame);
@@ -107,8 +106,8 @@ public class MiscTests : GameTest
         Run(WinLevelOne);
         Run("press WinPanelUIController OnPlayNextLevelButtonPressed", "wait 1");
         Run(LeaveLevelEarly);
-        Run("press LiveGiftPanelController CloseButtonPressed", "press LoosePanelUIController OnCloseButtonPressed",
-            "press LevelSelectPanelUIController OnDeclineButtonPressed", "press MapPanelUIController OnSoundSwitchButtonPressed");
+        Run(BackToMap);
+        Run("press MapPanelUIController OnSoundSwitchButtonPressed");
         string progress = Progress();
         Assert.StartsWith("lives 4, coins ", progress);
         Assert.Contains("stars 1:1 2:0, spells ", progress);
@@ -163,8 +162,7 @@ public class MiscTests : GameTest
     public void MapOpensOnTheLastOpenIslandAndMovesToAnotherLoadingItsArtAndDroppingTheArtLeft()
     {
         // The save of example/island3-save: islands 1 to 3 open, so the map opens on island 3.
-        Directory.CreateDirectory(SavePath);
-        File.Copy(Path.Combine(Path.GetDirectoryName(GameStart.FindDataPath()), "example", "island3-save", "save.xml"), Path.Combine(SavePath, "save.xml"));
+        UseSave("island3-save");
         Launch();
         string map = Run("back", "wait 1", "show");
         Assert.Contains("Island_1: open", map);

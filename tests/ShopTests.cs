@@ -12,13 +12,8 @@ public class ShopTests : GameTest
 {
     static readonly string[] LeaveLevelOne =
     {
-        "island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3",
+        "island 1", "level 1", Accept, "wait 3",
         "press GamePanelUIController OnExitButtonPressed", "press GamePanelUIController OnExitAcceptButtonPressed", "wait 5",
-    };
-
-    static readonly string[] BackToMap =
-    {
-        "press LoosePanelUIController OnCloseButtonPressed", "press LevelSelectPanelUIController OnDeclineButtonPressed",
     };
 
     string SaveFile
@@ -43,7 +38,6 @@ public class ShopTests : GameTest
     {
         Launch();
         Run(LeaveLevelOne);
-        Run("press LiveGiftPanelController CloseButtonPressed");
         Run(BackToMap);
         string lost = Run("show");
         Assert.Contains("life4: life", lost);
@@ -61,7 +55,6 @@ public class ShopTests : GameTest
         Run(LeaveLevelOne);
         Run("press LiveGiftPanelController CloseButtonPressed", "press LoosePanelUIController OnRestartButtonPressed");
         Run(LeaveLevelOne.Skip(2).ToArray());
-        Run("press LiveGiftPanelController CloseButtonPressed");
         Run(BackToMap);
         Run("pause");
         Assert.Contains("life4: no life", Run("show"));
@@ -96,7 +89,6 @@ public class ShopTests : GameTest
     {
         Launch();
         Run(LeaveLevelOne);
-        Run("press LiveGiftPanelController CloseButtonPressed");
         Run(BackToMap);
         string offer = Run("press TopPanelUIController OnBuyLivesButtonPressed", "show");
         Assert.Contains("RestoreLivePriceMesh: 100", offer);

@@ -29,10 +29,10 @@ public class SocialServerTests : GameTest
     public void SharingALevelWonOnTheFifthTryPostsThroughEachNetworksAdapter()
     {
         Launch();
-        Run("island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3");
+        Run(StartLevelOne);
         for (int i = 0; i < 4; i++)
             Run("back", "press GameExitPanelUIController OnAcceptButtonPressed", "wait 3", "press LiveGiftPanelController CloseButtonPressed",
-                "wait 2", "press LoosePanelUIController OnRestartButtonPressed", "wait 3", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3");
+                "wait 2", "press LoosePanelUIController OnRestartButtonPressed", "wait 3", Accept, "wait 3");
 
         Assert.Contains("priceCountText: 20", Run("swap 1 0 2 0", "wait 5", "press WinPanelUIController OnCloseButtonPressed", "wait 3", "show"));
         Assert.Contains("priceCountText: 10", Run("press SocialButtonUIController:vkButtonController OnClick", "wait 1", "show"));
@@ -76,11 +76,11 @@ public class SocialServerTests : GameTest
             Assert.Contains("firstNameMesh: Rival", pregame);
             Assert.Contains("scoreMesh: 100", pregame);
 
-            string won = Run("press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 2 0 3 0", "wait 5", "show");
+            string won = Run(Accept, "wait 3", "swap 2 0 3 0", "wait 5", "show");
             Assert.Contains("points: Your place: 1", won);
             Assert.Contains("firstNameMesh: Local", won);
             Assert.Contains(server.Requests, r => r.StartsWith("result player_id=2 level=1 score=30 star=1 "));
-            Assert.Contains("Social.ReportScore leaderboard_stars 1", GameStart.Command("records ReportScore"));
+            Assert.Contains("Social.ReportScore leaderboard_stars 1", Run("records ReportScore"));
             Assert.Contains("vk avatar vk-local", GameStart.SocialCore.Requests);
             Assert.True(File.Exists(Path.Combine(SavePath, "AvatarCache", "VK_vk-local.png")));
 
@@ -88,7 +88,7 @@ public class SocialServerTests : GameTest
             // (no place shown) and the rival's shows its place.
             server.AddPlayer("Second", 2, 100);
             string race = Run("press WinPanelUIController OnPlayNextLevelButtonPressed", "wait 3",
-                              "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 3 5 4 5", "wait 3",
+                              Accept, "wait 3", "swap 3 5 4 5", "wait 3",
                               "swap 4 4 4 5", "show");
             Assert.Contains("placeMesh: 2. \n", race);
             Assert.DoesNotContain("placeMesh: 1.", race);
@@ -102,7 +102,8 @@ public class SocialServerTests : GameTest
         {
             Launch(server: server.Url);
             server.Unavailable = true;
-            Run("island 1", "level 1", "press PregamePanelUIController OnAcceptButtonPressed", "wait 3", "swap 2 0 3 0", "wait 10");
+            Run(StartLevelOne);
+            Run("swap 2 0 3 0", "wait 10");
             Launch(server: server.Url);
             Run("wait 10");
             Assert.DoesNotContain(server.Requests, r => r.StartsWith("result"));
