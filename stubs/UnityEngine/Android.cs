@@ -81,8 +81,7 @@ namespace UnityEngine
             }
             for (int i = 0; i < ps.Length; i++)
             {
-                Type t = ps[i].ParameterType;
-                if (args[i] == null ? t.IsValueType : !t.IsInstanceOfType(args[i]))
+                if (!Engine.Fits(ps[i].ParameterType, args[i]))
                 {
                     return false;
                 }

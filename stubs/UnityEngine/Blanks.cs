@@ -25,20 +25,7 @@ namespace UnityEngine
             }
         }
 
-        internal static GameObject CreatePrefab(string name, Type root)
-        {
-            Engine.buildingPrefab++;
-            try
-            {
-                return Build(name, new[] { root });
-            }
-            finally
-            {
-                Engine.buildingPrefab--;
-            }
-        }
-
-        static GameObject Build(string name, Type[] types)
+        internal static GameObject Build(string name, Type[] types)
         {
             GameObject go = new GameObject(name);
             foreach (Type t in types)
@@ -52,9 +39,10 @@ namespace UnityEngine
             return go;
         }
 
-        static IEnumerable<FieldInfo> AllFields(Type type)
+        // The instance fields of type and its bases below stop.
+        static IEnumerable<FieldInfo> AllFields(Type type, Type stop)
         {
-            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+            for (Type t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
@@ -72,7 +60,7 @@ namespace UnityEngine
         // chain: the instances being filled from the root down to target (target last).
         static void Fill(object target, GameObject owner, List<object> chain)
         {
-            foreach (FieldInfo f in AllFields(target.GetType()))
+            foreach (FieldInfo f in AllFields(target.GetType(), typeof(object)))
             {
                 if (!Serialized(f) || f.GetValue(target) != null)
                 {
@@ -92,8 +80,7 @@ namespace UnityEngine
             {
                 return "";
             }
-            Type elem = ft.IsArray ? ft.GetElementType()
-                : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
+            Type elem = ElementOf(ft);
             if (elem != null)
             {
                 object one = typeof(Object).IsAssignableFrom(elem) ? BlankValue(elem, name, owner, chain) : null;
@@ -249,17 +236,15 @@ namespace UnityEngine
         // own classes only the fields Unity serializes are copied; the others keep what the constructor gave.
         static void CopyFields(object from, object to, Type stop, Dictionary<object, object> map)
         {
-            for (Type t = from.GetType(); t != null && t != stop && t != typeof(object); t = t.BaseType)
+            foreach (FieldInfo f in AllFields(from.GetType(), stop))
             {
-                foreach (FieldInfo f in t.GetFields(Fields))
+                Type t = f.DeclaringType;
+                if (t == typeof(Behaviour) && f.Name.Contains("enabledCalled") || t == typeof(MonoBehaviour)
+                    || t.Assembly != typeof(Object).Assembly && !(Serialized(f) && SerializedType(f.FieldType)))
                 {
-                    if (t == typeof(Behaviour) && f.Name.Contains("enabledCalled") || t == typeof(MonoBehaviour)
-                        || t.Assembly != typeof(Object).Assembly && !(Serialized(f) && SerializedType(f.FieldType)))
-                    {
-                        continue;
-                    }
-                    f.SetValue(to, Remap(f.GetValue(from), map));
+                    continue;
                 }
+                f.SetValue(to, Remap(f.GetValue(from), map));
             }
         }
 
@@ -267,14 +252,21 @@ namespace UnityEngine
         // structs, and arrays or lists of them (not dictionaries, linked lists, interfaces or delegates).
         static bool SerializedType(Type t)
         {
-            if (t.IsArray || t.IsGenericType)
+            Type elem = ElementOf(t);
+            if (elem != null || t.IsGenericType)
             {
-                Type elem = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-                return (t.IsArray || t.GetGenericTypeDefinition() == typeof(List<>)) && SerializedType(elem);
+                return elem != null && SerializedType(elem);
             }
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
                 || t.IsValueType && t.Assembly == typeof(Object).Assembly
                 || t.IsSerializable && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+        }
+
+        // The element type of an array or a List<>, else null.
+        static Type ElementOf(Type t)
+        {
+            return t.IsArray ? t.GetElementType()
+                : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
         }
 
         static object Remap(object v, Dictionary<object, object> map)
@@ -296,7 +288,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+            if (v is IList list && ElementOf(v.GetType()) != null)
             {
                 IList copy = (IList)Activator.CreateInstance(v.GetType());
                 foreach (object item in list)

@@ -36,9 +36,16 @@ namespace UnityEngine
             frame = 0;
         }
 
+        // Not destroyed, and on an object active in the hierarchy.
         internal static bool Alive(Component c)
         {
-            return !c.destroyed && c.owner != null && !c.owner.destroyed;
+            return !c.destroyed && c.owner != null && c.owner.activeInHierarchy;
+        }
+
+        // A value that can be passed as a parameter of type t.
+        internal static bool Fits(Type t, object value)
+        {
+            return t.IsInstanceOfType(value) || value == null && !t.IsValueType;
         }
 
         internal static void Attach(GameObject go, Component c)
@@ -93,7 +100,7 @@ namespace UnityEngine
         // Awake (once) and OnEnable, when the component is alive, active in hierarchy and not held.
         internal static void Activate(Component c)
         {
-            if (c.pending || !Alive(c) || !c.owner.activeInHierarchy)
+            if (c.pending || !Alive(c))
             {
                 return;
             }
@@ -102,7 +109,7 @@ namespace UnityEngine
                 c.awoken = true;
                 Call(c, "Awake");
             }
-            if (c is Behaviour b && b.enabled && !b.enabledCalled && Alive(c) && c.owner.activeInHierarchy)
+            if (c is Behaviour b && b.enabled && !b.enabledCalled && Alive(c))
             {
                 b.enabledCalled = true;
                 Call(c, "OnEnable");
@@ -201,15 +208,7 @@ namespace UnityEngine
                 {
                     Disable(b);
                 }
-                if (c is MonoBehaviour mb)
-                {
-                    StopCoroutines(mb);
-                }
-                if (c.awoken)
-                {
-                    Call(c, "OnDestroy");
-                }
-                c.destroyed = true;
+                Kill(c);
                 RemoveRef(c.owner.components, c);
             }
             else
@@ -218,19 +217,24 @@ namespace UnityEngine
             }
         }
 
+        static void Kill(Component c)
+        {
+            if (c is MonoBehaviour mb)
+            {
+                StopCoroutines(mb);
+            }
+            if (c.awoken)
+            {
+                Call(c, "OnDestroy");
+            }
+            c.destroyed = true;
+        }
+
         static void DestroyTree(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
             {
-                if (c is MonoBehaviour mb)
-                {
-                    StopCoroutines(mb);
-                }
-                if (c.awoken)
-                {
-                    Call(c, "OnDestroy");
-                }
-                c.destroyed = true;
+                Kill(c);
             }
             foreach (Transform child in go.transform.children.ToArray())
             {
@@ -324,8 +328,7 @@ namespace UnityEngine
                     {
                         none = m;
                     }
-                    else if (ps.Length == 1 && (one == null || hasValue && (ps[0].ParameterType.IsInstanceOfType(value)
-                        || value == null && !ps[0].ParameterType.IsValueType)))
+                    else if (ps.Length == 1 && (one == null || hasValue && Fits(ps[0].ParameterType, value)))
                     {
                         one = m;
                     }
@@ -335,7 +338,7 @@ namespace UnityEngine
                     continue;
                 }
                 Type pt = one != null ? one.GetParameters()[0].ParameterType : null;
-                if (one != null && hasValue && (pt.IsInstanceOfType(value) || value == null && !pt.IsValueType))
+                if (one != null && hasValue && Fits(pt, value))
                 {
                     Invoke(one, c, new[] { value });
                 }
@@ -359,7 +362,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            if (!Alive(owner) || !owner.owner.activeInHierarchy)
+            if (!Alive(owner))
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
@@ -461,7 +464,7 @@ namespace UnityEngine
             }
             foreach (Coroutine co in coroutines.ToArray())
             {
-                if (!co.done && (!Alive(co.owner) || !co.owner.owner.activeInHierarchy))
+                if (!co.done && !Alive(co.owner))
                 {
                     co.done = true;
                 }
@@ -486,7 +489,7 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour b)
         {
-            return Alive(b) && b.enabled && b.owner.activeInHierarchy;
+            return Alive(b) && b.enabled;
         }
     }
 }

@@ -72,19 +72,19 @@ namespace UnityEngine.StandIn
             {
                 return null;
             }
-            made = Blanks.CreatePrefab(Path.GetFileName(path), entry.Key);
-            prefabs[path] = made;
-            if (entry.Value != null)
+            Engine.buildingPrefab++;
+            try
             {
-                Engine.buildingPrefab++;
-                try
+                made = Blanks.Build(Path.GetFileName(path), new[] { entry.Key });
+                prefabs[path] = made;
+                if (entry.Value != null)
                 {
                     entry.Value(made);
                 }
-                finally
-                {
-                    Engine.buildingPrefab--;
-                }
+            }
+            finally
+            {
+                Engine.buildingPrefab--;
             }
             return made;
         }
@@ -112,7 +112,7 @@ namespace UnityEngine.StandIn
             nativeAnswers.Clear();
             foreach (string[] a in answers)
             {
-                GameObject target = Engine.objects.Find(o => !o.destroyed && o.activeInHierarchy && o.name == a[0]);
+                GameObject target = Engine.objects.Find(o => o.activeInHierarchy && o.name == a[0]);
                 if (target == null)
                 {
                     Debug.LogError("UnitySendMessage: no active GameObject named " + a[0]);
@@ -156,13 +156,7 @@ namespace UnityEngine.StandIn
                 {
                     continue;
                 }
-                foreach (Component c in go.components)
-                {
-                    if (c is T t && !c.destroyed)
-                    {
-                        found.Add(t);
-                    }
-                }
+                found.AddRange(go.GetComponents<T>());
             }
             return found;
         }
