@@ -59,19 +59,15 @@ public static partial class GameStart
         container.pregamePanelController.stars = ThreeStars(container.pregamePanelController.stars);
         container.winPanelController.stars = ThreeStars(container.winPanelController.stars);
         container.loosePanelController.stars = ThreeStars(container.loosePanelController.stars);
-        foreach (StarView star in Children<StarView>(container.transform))
+        foreach (StarView star in container.pregamePanelController.stars.Concat(container.winPanelController.stars).Concat(container.loosePanelController.stars))
             StarPictures(star);
 
         // The main camera shakes when a special gem or spell explodes; the water camera has the water effect.
-        Host.AllObjects<Manager>().First().mainCamera.gameObject.AddComponent<CameraShakeController>();
-        Host.AllObjects<GUIManager>().First().WaterCamera.gameObject.AddComponent<WaterEffect>();
-
-        // A cell view plays its clips on its own animation; lava's particles draw on their own layer.
-        foreach (KeyValuePair<int, Type> cell in CellViews)
-            Host.RegisterPrefab("Prefabs/Cells/Cell_" + cell.Key, cell.Value, CellPrefab);
+        Manager.instance.mainCamera.gameObject.AddComponent<CameraShakeController>();
+        GUIManager.instance.WaterCamera.gameObject.AddComponent<WaterEffect>();
 
         // The gem factory and the effect pool of the scene hold prefabs, not objects of the scene.
-        GemControllerFactory factory = Host.AllObjects<GemControllerFactory>().First();
+        GemControllerFactory factory = GemControllerFactory.instance;
         factory.defaultGemPrefab = GemPrefab<GemViewController>(factory.defaultGemPrefab, "Gem");
         factory.horisontalGemPrefab = GemPrefab<LineGemViewController>(factory.horisontalGemPrefab, "HorisontalGem");
         factory.verticalGemPrefab = GemPrefab<LineGemViewController>(factory.verticalGemPrefab, "VerticalGem");
@@ -86,7 +82,7 @@ public static partial class GameStart
         particle.AddComponent<Renderer>();
         particle.AddComponent<StepParticleController>();
         // One explosion effect serves every kind the field asks the pool for.
-        GemFxPull fxPull = Host.AllObjects<GemFxPull>().First();
+        GemFxPull fxPull = GemFxPull.instance;
         UnityEngine.Object.DestroyImmediate(fxPull.fxPrefabs[0].gameObject);
         Host.RegisterPrefab("Prefabs/Fx/Explosion", typeof(BigBombExplodeFx));
         fxPull.fxPrefabs = new[] { Resources.Load<GameObject>("Prefabs/Fx/Explosion").GetComponent<BigBombExplodeFx>() };
@@ -115,6 +111,7 @@ public static partial class GameStart
         return Resources.Load<GameObject>(path).GetComponent<T>();
     }
 
+    // A cell view plays its clips on its own animation; lava's particles draw on their own layer.
     static void CellPrefab(GameObject cell)
     {
         cell.AddComponent<Animation>();
@@ -139,15 +136,6 @@ public static partial class GameStart
         }
         UnityEngine.Object.DestroyImmediate(blank[0].gameObject);
         return stars;
-    }
-
-    static IEnumerable<T> Children<T>(Transform parent)
-    {
-        foreach (Transform child in parent)
-        {
-            foreach (T found in child.gameObject.GetComponents<T>().Concat(Children<T>(child)))
-                yield return found;
-        }
     }
 
     /// <summary>

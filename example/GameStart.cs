@@ -74,7 +74,7 @@ public static partial class GameStart
             Host.RegisterPrefab("Prefabs/" + field[2], Type.GetType(field[2] + ", Game"));
         Host.RegisterPrefab("Prefabs/Map", typeof(MapViewController), map => SetUpMapArt(map));
         foreach (KeyValuePair<int, Type> cell in CellViews)
-            Host.RegisterPrefab("Prefabs/Cells/Cell_" + cell.Key, cell.Value);
+            Host.RegisterPrefab("Prefabs/Cells/Cell_" + cell.Key, cell.Value, CellPrefab);
 
         Host.BeginScene();
         Host.CreateBlank("SaveManager", typeof(SaveManager));
@@ -270,8 +270,8 @@ public static partial class GameStart
                 break;
             case "pause":
             case "resume":
-                foreach (MonoBehaviour behaviour in Host.AllObjects<MonoBehaviour>())
-                    behaviour.SendMessage("OnApplicationPause", w[0] == "pause", SendMessageOptions.DontRequireReceiver);
+                foreach (GameObject go in BehaviourObjects())
+                    go.SendMessage("OnApplicationPause", w[0] == "pause", SendMessageOptions.DontRequireReceiver);
                 break;
             case "quit":
                 Quit();
@@ -311,8 +311,14 @@ public static partial class GameStart
         if (quit)
             return;
         quit = true;
-        foreach (GameObject behaviour in Host.AllObjects<MonoBehaviour>().Select(b => b.gameObject).Distinct())
-            behaviour.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+        foreach (GameObject go in BehaviourObjects())
+            go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
+    }
+
+    // Each object with behaviours once: SendMessage on it reaches all of them, as Unity's application messages do.
+    static IEnumerable<GameObject> BehaviourObjects()
+    {
+        return Host.AllObjects<MonoBehaviour>().Select(b => b.gameObject).Distinct();
     }
 
     static bool quit;
