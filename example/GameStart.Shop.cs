@@ -60,13 +60,7 @@ public static partial class GameStart
 
     static void KeyPictures(StarView key)
     {
-        Picture(key.takenObject).spriteName = "key";
-        Picture(key.notTakenObject).spriteName = "no key";
-    }
-
-    static UISprite Picture(GameObject holder)
-    {
-        UISprite picture = holder.GetComponent<UISprite>();
-        return picture != null ? picture : holder.AddComponent<UISprite>();
+        key.takenObject.AddComponent<UISprite>().spriteName = "key";
+        key.notTakenObject.AddComponent<UISprite>().spriteName = "no key";
     }
 }

@@ -35,7 +35,7 @@ public class CoinPackView : MonoBehaviour
             }
 
             countMesh.text = mModel.count.ToString();
-            priceMesh.text = string.IsNullOrEmpty(mModel.cost) ? string.Empty : mModel.cost;
+            priceMesh.text = mModel.cost ?? string.Empty;
             gameObject.SetActive(true);
         }
     }

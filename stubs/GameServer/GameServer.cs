@@ -12,6 +12,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
+using SimpleJSON;
 
 namespace Servers
 {
@@ -100,7 +101,8 @@ namespace Servers
                 lock (players)
                 {
                     answer = Answer(path, form);
-                    Keep();
+                    if (path == "register" || path == "update" || path == "result")
+                        Keep();
                     string line = path + string.Concat(form.Select(f => " " + f.Key + "=" + f.Value)) + " -> " + answer;
                     Requests.Add(line);
                     if (Log != null)
@@ -142,8 +144,8 @@ namespace Servers
                     int.TryParse(Field(form, "level"), out level);
                     IEnumerable<string> rows = players.Values.Where(p => p.scores.ContainsKey(level))
                         .OrderByDescending(p => p.scores[level])
-                        .Select(p => "{\"player_id\":" + p.id + ",\"nick\":" + Quote(p.nick) + ",\"score\":" + p.scores[level]
-                                     + ",\"soc\":[" + (p.network == "" ? "" : "{\"network\":" + Quote(p.network) + ",\"soc_id\":" + Quote(p.socId) + "}") + "]}");
+                        .Select(p => "{\"player_id\":" + p.id + ",\"nick\":" + JSONNode.Quote(p.nick) + ",\"score\":" + p.scores[level]
+                                     + ",\"soc\":[" + (p.network == "" ? "" : "{\"network\":" + JSONNode.Quote(p.network) + ",\"soc_id\":" + JSONNode.Quote(p.socId) + "}") + "]}");
                     return Ok("{\"players\":[" + string.Join(",", rows) + "]}");
             }
             return "{\"error_code\":1,\"response\":{}}";
@@ -172,11 +174,6 @@ namespace Servers
         static string Ok(string response)
         {
             return "{\"error_code\":0,\"response\":" + response + "}";
-        }
-
-        static string Quote(string text)
-        {
-            return "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
 
         public void Dispose()

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
+using SimpleJSON;
 
 namespace Natives
 {
@@ -18,11 +19,6 @@ namespace Natives
 
         /// <summary>What was asked: "vk login", "fb friends", "vk post ID TEXT IMAGE", "fb avatar ID".</summary>
         public readonly List<string> Requests = new List<string>();
-
-        static string Quote(string text)
-        {
-            return "\"" + (text ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-        }
 
         void Answer(string network, string method, string text)
         {
@@ -36,7 +32,7 @@ namespace Natives
 
         static string User(string network)
         {
-            return "{\"user\":{\"first_name\":\"Local\",\"last_name\":\"Player\",\"id\":" + Quote(network + "-local") + "}}";
+            return "{\"user\":{\"first_name\":\"Local\",\"last_name\":\"Player\",\"id\":" + JSONNode.Quote(network + "-local") + "}}";
         }
 
         // At init the session kept by an earlier sign-in answers its player; with none, nobody is signed in.
@@ -64,7 +60,7 @@ namespace Natives
         {
             bool signedIn = File.Exists(Session(network));
             Requests.Add(network + " post " + postId + " " + text + " " + image + (signedIn ? "" : " refused"));
-            Answer(network, "OnPostImage", "{\"postId\":" + Quote(postId) + (signedIn ? "" : ",\"error\":\"Code=6 not logged in\"") + "}");
+            Answer(network, "OnPostImage", "{\"postId\":" + JSONNode.Quote(postId) + (signedIn ? "" : ",\"error\":\"Code=6 not logged in\"") + "}");
         }
 
         void DownloadUserAvatar(string network, string userId, string savePath)
@@ -72,7 +68,7 @@ namespace Natives
             Requests.Add(network + " avatar " + userId);
             Directory.CreateDirectory(Path.GetDirectoryName(savePath));
             File.WriteAllBytes(savePath, new Texture2D(100, 100).EncodeToPNG());
-            Answer(network, "OnDownloadUserAvatar", "{\"userId\":" + Quote(userId) + "}");
+            Answer(network, "OnDownloadUserAvatar", "{\"userId\":" + JSONNode.Quote(userId) + "}");
         }
 
         public void vkUnityInit(string objectName) { Init("vk", objectName); }

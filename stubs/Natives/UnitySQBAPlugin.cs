@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine.StandIn;
+using SimpleJSON;
 
 namespace Natives
 {
@@ -39,11 +40,6 @@ namespace Natives
             Host.UnitySendMessage(answerTo, method, text);
         }
 
-        static string Quote(string text)
-        {
-            return "\"" + text.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
-        }
-
         public void init(string gameObjectName)
         {
             answerTo = gameObjectName;
@@ -52,12 +48,12 @@ namespace Natives
 
         public void getDefaultsFilePath()
         {
-            Answer("OnDefaultsFilePath", "{\"path\":" + Quote(new Uri(Path.Combine(dataFolder, "defaults.json")).AbsoluteUri) + "}");
+            Answer("OnDefaultsFilePath", "{\"path\":" + JSONNode.Quote(new Uri(Path.Combine(dataFolder, "defaults.json")).AbsoluteUri) + "}");
         }
 
         public void getLevelsFilePath()
         {
-            Answer("OnLevelsFilePath", "{\"path\":" + Quote(new Uri(Path.Combine(dataFolder, "levels.json")).AbsoluteUri) + "}");
+            Answer("OnLevelsFilePath", "{\"path\":" + JSONNode.Quote(new Uri(Path.Combine(dataFolder, "levels.json")).AbsoluteUri) + "}");
         }
 
         public void getInAppPrices(string[] packs)
@@ -66,19 +62,19 @@ namespace Natives
             // An id the store does not sell gets no price.
             foreach (string pack in packs)
                 if (Prices.ContainsKey(pack))
-                    prices.Add(Quote(pack) + ":" + Quote(Prices[pack]));
+                    prices.Add(JSONNode.Quote(pack) + ":" + JSONNode.Quote(Prices[pack]));
             Answer("OnPricesGetSuccess", "{\"prices\":{" + string.Join(",", prices) + "}}");
         }
 
         public void inAppPurshareRequest(string inAppId)
         {
             Requests.Add("purchase " + inAppId);
-            Answer(AnswerPaid ? "OnPurshareSuccess" : "OnPurshareCanceled", "{\"iap\":" + Quote(inAppId) + "}");
+            Answer(AnswerPaid ? "OnPurshareSuccess" : "OnPurshareCanceled", "{\"iap\":" + JSONNode.Quote(inAppId) + "}");
         }
 
         public void registerForPushes()
         {
-            Answer("OnTokenUpdate", "{\"token\":" + Quote(Token) + "}");
+            Answer("OnTokenUpdate", "{\"token\":" + JSONNode.Quote(Token) + "}");
         }
 
         public void addLocalNotification(int id, int delaySeconds, string body, string title, string ticker, string repeat)

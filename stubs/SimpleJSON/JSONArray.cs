@@ -23,11 +23,6 @@ namespace SimpleJSON
             get { return mItems.Count; }
         }
 
-        public override void Add(string aKey, JSONNode aItem)
-        {
-            Add(aItem);
-        }
-
         public override void Add(JSONNode aItem)
         {
             mItems.Add(aItem ?? new JSONData(null, JSONData.Kind.Null));

@@ -27,12 +27,6 @@ namespace SimpleJSON
             get { return mKind == Kind.Null; }
         }
 
-        internal override void SetText(string text, Kind kind)
-        {
-            mText = text;
-            mKind = kind;
-        }
-
         internal override void Write(StringBuilder sb)
         {
             if (mKind == Kind.String)

@@ -43,7 +43,7 @@ namespace SimpleJSON
         {
         }
 
-        // Stores a scalar in this node (a value node changes, a missing node is created in its parent).
+        // Stores a scalar in a missing node: it is created in its parent.
         internal virtual void SetText(string text, JSONData.Kind kind)
         {
         }
@@ -109,6 +109,14 @@ namespace SimpleJSON
 
         internal virtual void Write(StringBuilder sb)
         {
+        }
+
+        // The text as a JSON string (null as "").
+        internal static string Quote(string s)
+        {
+            StringBuilder sb = new StringBuilder();
+            WriteString(sb, s ?? "");
+            return sb.ToString();
         }
 
         internal static void WriteString(StringBuilder sb, string s)
@@ -199,29 +207,6 @@ namespace SimpleJSON
         internal override void SetText(string text, JSONData.Kind kind)
         {
             Set(new JSONData(text, kind));
-        }
-
-        public override JSONNode this[string aKey]
-        {
-            get { return new JSONLazyCreator(this, aKey); }
-            set
-            {
-                JSONClass c = new JSONClass();
-                c.Add(aKey, value);
-                Set(c);
-            }
-        }
-
-        public override void Add(string aKey, JSONNode aItem)
-        {
-            this[aKey] = aItem;
-        }
-
-        public override void Add(JSONNode aItem)
-        {
-            JSONArray a = new JSONArray();
-            a.Add(aItem);
-            Set(a);
         }
     }
 }
