@@ -204,9 +204,12 @@ public class GameManager : MatchThreeManager
 		switch(State.MainPlayer.selectedSpell.ActivateParameters)
 		{
 			case Spell.SpellActivateParams.NeedOneGem:
-				// Too few or null gems return false without reopening input.
+				// Too few or null gems reopen input and return false.
 				if(gems.Length < 1 || (g1 = gems[0]) == null)
+				{
+					State.CanMoveNow = true;
 		  			return false;
+				}
 				
 				if(State.MainPlayer.selectedSpell.Activate(this, g1))
 				{
@@ -229,7 +232,10 @@ public class GameManager : MatchThreeManager
 
 			case Spell.SpellActivateParams.NeedTwoGems:
 				if(gems.Length < 2 || (g1 = gems[0]) == null || (g2 = gems[1]) == null)
+				{
+					State.CanMoveNow = true;
 		  			return false;
+				}
 	
 				if(State.MainPlayer.selectedSpell.Activate(this, g1, g2))
 				{

@@ -190,10 +190,12 @@ public class MatchThreeMiniGameManager : MatchThreeManager, IMiniGame
         switch (State.MainPlayer.selectedSpell.ActivateParameters)
         {
             case Spell.SpellActivateParams.NeedOneGem:
-                // Missing or null gems return before CanMoveNow is restored, so moving stays
-                // blocked.
+                // Missing or null gems restore CanMoveNow and return false.
                 if (gems.Length < 1 || (gem1 = gems[0]) == null)
+                {
+                    State.CanMoveNow = true;
                     return false;
+                }
 
                 if (State.MainPlayer.selectedSpell.Activate(this, gem1))
                 {
@@ -215,7 +217,10 @@ public class MatchThreeMiniGameManager : MatchThreeManager, IMiniGame
                 return false;
             case Spell.SpellActivateParams.NeedTwoGems:
                 if (gems.Length < 2 || (gem1 = gems[0]) == null || (gem2 = gems[1]) == null)
+                {
+                    State.CanMoveNow = true;
                     return false;
+                }
 
                 if (State.MainPlayer.selectedSpell.Activate(this, gem1, gem2))
                 {

@@ -52,6 +52,25 @@ public abstract class GameTest : IDisposable
         return output;
     }
 
+    // A spell that asks for two gems (no spell of the game does).
+    class TwoGemsSpell : Spell
+    {
+        public TwoGemsSpell() : base(0, "", "", 0, 0) { ActivateParameters = SpellActivateParams.NeedTwoGems; }
+        public override Spell Copy() { return this; }
+    }
+
+    // A chosen spell that is given a null gem, or too few gems, leaves the board open to moves.
+    protected static void AssertSpellWithoutItsGemsLeavesTheBoardOpen(MatchThreeManager gm)
+    {
+        foreach (Spell spell in new Spell[] { new RemoveCrossSpell(0, 1, "", "", 0, 0, null), new TwoGemsSpell() })
+        {
+            Assert.True(gm.State.CanMoveNow);
+            gm.State.MainPlayer.selectedSpell = spell;
+            Assert.False(gm.TickByGemsSelection(new Gem[] { null }));
+            Assert.True(gm.State.CanMoveNow);
+        }
+    }
+
     public void Dispose()
     {
         UnityEngine.StandIn.Host.Reset();

@@ -248,6 +248,7 @@ public class LevelTests : GameTest
         Launch();
         // The spell list offers the three spells that work.
         Assert.Equal(3, Run(StartLevelOne.Concat(new[] { "show" }).ToArray()).Split('\n').Count(l => l.StartsWith("foreground: spell_")));
+        AssertSpellWithoutItsGemsLeavesTheBoardOpen(Manager.instance.GameManager);
         string bomb = Run("press SpellUIController:2 OnClick", "show");
         Assert.Contains("spellDescriptionMesh: Blows up the gems around one gem", bomb);
         string offered = Run("press GamePanelUIController OnSpellUsageDelcined", "press SpellUIController:1 OnClick", "show");

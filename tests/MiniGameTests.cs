@@ -28,6 +28,7 @@ public class MiniGameTests : GameTest
     {
         // The mini game panel shows the lives (the top panel is hidden).
         Assert.Contains("life5: life", Play("minigame-match3.txt", "Three gems under"));
+        AssertSpellWithoutItsGemsLeavesTheBoardOpen((MatchThreeManager)Manager.instance.miniGameManager);
         string won = Play("minigame-match3.txt", "The free spell is", "Three gems under");
         Assert.Contains("Advertisement.Show ", Host.Records);
         Assert.Contains("levelNumberMesh: 1/2", won);
