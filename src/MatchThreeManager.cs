@@ -2866,6 +2866,11 @@ public abstract class MatchThreeManager : GameStateSender
     public void OnActivateSpellRequest(int spellID)
     {
         Spell actSpell = null;
+        // While moves are locked the spell stays on the list.
+        if (!State.CanMoveNow)
+        {
+            return;
+        }
         for (int i = 0; i < State.MainPlayer.availableSpells.Count; i++) 
         {
             if (State.MainPlayer.availableSpells[i] == null)
@@ -2880,7 +2885,7 @@ public abstract class MatchThreeManager : GameStateSender
             }
         }
 
-        if (!State.CanMoveNow || actSpell == null)
+        if (actSpell == null)
         {
             return;
         }

@@ -249,6 +249,14 @@ public class LevelTests : GameTest
         // The spell list offers the three spells that work.
         Assert.Equal(3, Run(StartLevelOne.Concat(new[] { "show" }).ToArray()).Split('\n').Count(l => l.StartsWith("foreground: spell_")));
         AssertSpellWithoutItsGemsLeavesTheBoardOpen(Manager.instance.GameManager);
+        // A spell asked for while the board settles stays on the level's list.
+        GameState state = Manager.instance.GameManager.State;
+        Spell cross = new RemoveCrossSpell(1, 1, "", "", 0, 0, null);
+        state.MainPlayer.availableSpells.Add(cross);
+        state.CanMoveNow = false;
+        Manager.instance.GameManager.OnActivateSpellRequest(1);
+        Assert.Contains(cross, state.MainPlayer.availableSpells);
+        state.CanMoveNow = true;
         string bomb = Run("press SpellUIController:2 OnClick", "show");
         Assert.Contains("spellDescriptionMesh: Blows up the gems around one gem", bomb);
         string offered = Run("press GamePanelUIController OnSpellUsageDelcined", "press SpellUIController:1 OnClick", "show");
