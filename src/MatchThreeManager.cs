@@ -1374,6 +1374,11 @@ public abstract class MatchThreeManager : GameStateSender
                         }
                     }
                 }
+                // A left gem that can't drift is not the one moved.
+                if (driftCounter == 0)
+                {
+                    leftDownGem = null;
+                }
 
                 if (State.GemField.TryGetValue(new GamePoint(i + 1, j - 1), out rightDownGem) && !rightDownGem.WasProcessed)
                 {

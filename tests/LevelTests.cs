@@ -188,6 +188,26 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void GemHeldByBricksStaysAndItsFreeNeighbourDriftsIntoTheGap()
+    {
+        Launch();
+        Run(StartLevelOne);
+        GameState state = Manager.instance.GameManager.State;
+        // Bricks under the empty cell 2 1 and beside its lower left gem: only the lower right gem may drift in.
+        foreach (GamePoint brick in new[] { new GamePoint(2, 0), new GamePoint(1, 1) })
+        {
+            state.GemField.Remove(brick);
+            state.Field.AddCell(new Brick(brick, 1), brick);
+        }
+        state.GemField.Remove(new GamePoint(2, 1));
+        Gem left = state.GemField[new GamePoint(1, 0)], right = state.GemField[new GamePoint(3, 0)];
+        typeof(MatchThreeManager).GetMethod("CheckDrift", System.Reflection.BindingFlags.NonPublic
+            | System.Reflection.BindingFlags.Instance).Invoke(Manager.instance.GameManager, null);
+        Assert.Same(left, state.GemField[new GamePoint(1, 0)]);
+        Assert.Same(right, state.GemField[new GamePoint(2, 1)]);
+    }
+
+    [Fact]
     public void LevelLostWhenItsMovesRunOutSpendsALifeAndCanBeRestarted()
     {
         Launch();
