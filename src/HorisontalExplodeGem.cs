@@ -58,8 +58,8 @@ public class HorisontalExplodeGem : CrossExplodeGem
 	
 			for(int x = 0; x < gm.State.Field.Width; x++)
 			{
-				// The gem's own column is skipped in every swept row.
-				if(x == Point.x)
+				// Only the gem's own cell is skipped.
+				if(x == Point.x && i == 0)
 					continue;
 					
 				expl.StrongExplosion.AddLast(new GamePoint(x, y + i));

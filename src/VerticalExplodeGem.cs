@@ -52,18 +52,17 @@ public class VerticalExplodeGem : CrossExplodeGem
 		
 		int x = Point.x;
 		
-		// Offsets shift along y, not x, so width above 1 stretches the same column past the board
-		// instead of adding columns.
+		// Width spreads the blast to neighbouring columns, e.g. width 3 clears columns x-1, x and x+1.
 		for(int i = -startCount; i <= startCount; i++)
 		{
 	
 			for(int y = 0; y < gm.State.Field.Height; y++)
 			{
-				// Skips row Point.y before the offset, so the skipped cell moves with i.
-				if(y == Point.y)
+				// Only the gem's own cell is skipped.
+				if(y == Point.y && i == 0)
 					continue;
 					
-				expl.StrongExplosion.AddLast(new GamePoint(x, y + i));
+				expl.StrongExplosion.AddLast(new GamePoint(x + i, y));
 			}
 		}
 		

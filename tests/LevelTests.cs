@@ -188,6 +188,21 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void LineGemThreeWideClearsItsLineAndBothNeighbouringLinesButItsOwnCell()
+    {
+        Launch();
+        Run(StartLevelOne);
+        MatchThreeManager gm = Manager.instance.GameManager;
+        foreach (CrossExplodeGem gem in new CrossExplodeGem[] { new VerticalExplodeGem(0, 1, new GamePoint(2, 2)), new HorisontalExplodeGem(0, 1, new GamePoint(2, 2)) })
+        {
+            gem.Width = 3;
+            // Each cell hit as 10 * its line (the column of a vertical gem, the row of a horizontal one) + its place on it.
+            var hit = gem.DestroyGem(gm).StrongExplosion.Select(p => gem is VerticalExplodeGem ? p.x * 10 + p.y : p.y * 10 + p.x);
+            Assert.Equal(new[] { 10, 11, 12, 13, 14, 20, 21, 23, 24, 30, 31, 32, 33, 34 }, hit.OrderBy(n => n));
+        }
+    }
+
+    [Fact]
     public void GemHeldByBricksStaysAndItsFreeNeighbourDriftsIntoTheGap()
     {
         Launch();
