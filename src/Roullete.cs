@@ -88,9 +88,10 @@ public class Roullete
         float A = wheelPosition / 10f;
         float vPr = 0f;
 
+        // A taken item weighs nothing, so it can't be drawn again.
         foreach (var roulleteItem in Items)
         {
-            if (roulleteItem == null)
+            if (roulleteItem == null || roulleteItem.isTaken)
             {
                 continue;
             }
@@ -110,7 +111,7 @@ public class Roullete
 
         for (int i = 0; i < sideProbarray.Length; i++)
         {
-            sideProbarray[i] = ((Items[i] != null ? Items[i].probability : 0) + (i == 0 ? 0 : sideProbarray[i - 1]));
+            sideProbarray[i] = ((Items[i] != null && !Items[i].isTaken ? Items[i].probability : 0) + (i == 0 ? 0 : sideProbarray[i - 1]));
         }
 
         for (int i = 0; i < sideProbarray.Length; i++)
@@ -215,7 +216,7 @@ public class Roullete
     {
         int res = 0;
 
-        for (int counter = selectedNumber - 1;
+        for (int counter = (selectedNumber == 0 ? Items.Length : selectedNumber) - 1;
             counter >= 0 && counter < Items.Length && counter != selectedNumber;
             counter--)
         {

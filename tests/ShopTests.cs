@@ -193,6 +193,20 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void WheelDrawsNoTakenPrizeAndCountsTheEmptyCellsBeforeTheFirstFromTheLast()
+    {
+        Roullete wheel = new Roullete(30, 1, 1f, 2) { Items = new[] {
+            new RoulleteItem(RoulleteItem.ItemType.money, 1, 0, 20, 1000), new RoulleteItem(RoulleteItem.ItemType.money, 2, 0, 50, 1), null } };
+        // The first prize weighs 1000 of 1001: every draw lands on it while it is there.
+        Assert.Equal(0, wheel.GenerateReward());
+        wheel.GetReward();
+        wheel.OnRespinIsBought(true);
+        Assert.Equal(1, wheel.GenerateReward());
+        // Before the first cell come the last (empty), then the second prize.
+        Assert.Equal(1, wheel.GetEmptyCellsBefore(0));
+    }
+
+    [Fact]
     public void WheelOpensByItselfOnALaterStartOnceTheTimeoutHasPassed()
     {
         Launch();
