@@ -788,17 +788,18 @@ public class Manager : MonoBehaviour ,ISQBAPurshareListener
                 return;
             }
             Configuration.LEVELS.TryGetValue(currIsland.levelsId[0], out level);
-            if (level == null || !level.isOpen)
-            {
-                GUIManager.instance.NextLevelNotFounded();
-                return;
-            }
         }
         else
         {
             Configuration.LEVELS.TryGetValue(nextLevelID, out level);
         }
+        if (level == null || !level.isOpen)
+        {
+            GUIManager.instance.NextLevelNotFounded();
+            return;
+        }
 
+        PlayerManager.instance.ReserveLive();
         GameManager = gameObject.AddComponent<GameManager>();
         GameManager.State.SetDefaultparams(Configuration.FIELD_WIDTH, Configuration.FIELD_HEIGHT, level);
         GameManager.Collector = mStatCollector;

@@ -174,6 +174,17 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void NextLevelStartedAfterAWinReservesALife()
+    {
+        Launch();
+        Run(StartLevelOne);
+        Play();
+        Manager.instance.StartLevelAfter(1);
+        Assert.Equal(2, Manager.instance.GameManager.State.Field.Level.Id);
+        Assert.Equal(1, PlayerManager.instance.state.ReservedLives);
+    }
+
+    [Fact]
     public void ExplodedBombLeavesItsPlaceToTheGemThatFallsIn()
     {
         Launch();
