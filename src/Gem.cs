@@ -126,8 +126,8 @@ public class Gem {
             return gem;
         }
 
-        // Rolls up to prob*100 go on: with 0.2, rolls 0–20 pass, which is 21 of 100.
-        if (RAND.Next(100) > Configuration.ADD_TIME_GEM_PROB * 100)
+        // Rolls below prob*100 go on: with 0.2, rolls 0–19 pass, which is 20 of 100.
+        if (RAND.Next(100) >= Configuration.ADD_TIME_GEM_PROB * 100)
         {
             return gem;
         }
