@@ -1612,7 +1612,7 @@ public abstract class MatchThreeManager : GameStateSender
                             case Gem.GemType.Vertical:
                                 if (Collector != null)
                                 {
-                                    Collector.OnLineCreated();
+                                    Collector.OnLineDestroyed();
                                 }
                             break;
                             case Gem.GemType.Bomb:
@@ -2506,6 +2506,10 @@ public abstract class MatchThreeManager : GameStateSender
             }
             if (specGem != null)
             {
+                if (Collector != null)
+                {
+                    Collector.OnLineCreated();
+                }
                 specGem.WasProcessed = true;
                 foreach (Gem gem in unitedGems)
                 {

@@ -276,8 +276,6 @@ public class MemoryMiniGameManager : GameStateSender, IMiniGame
             }
 
             RemoveCard(mState.cardsToCheck[i]);
-            // RemoveCard has already sent OnCardRemove, so the delegate hears it twice per card.
-            gameDelegate.OnCardRemove(mState.cardsToCheck[i].id);
         }
         mState.cardsToCheck.Clear();
     }
