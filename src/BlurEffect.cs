@@ -52,6 +52,5 @@ public class BlurEffect : MonoBehaviour
 	{
 
 		Graphics.Blit (source, destination, material);
-		RenderTexture.ReleaseTemporary(destination);
 }
 }

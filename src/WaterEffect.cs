@@ -159,6 +159,5 @@ public class WaterEffect : MonoBehaviour
 	private void OnRenderImage(RenderTexture source, RenderTexture destination)
 	{
 		Graphics.Blit(source, destination, material);
-		RenderTexture.ReleaseTemporary(destination);
 	}
 }
