@@ -227,6 +227,7 @@ public class CageViewController : CellViewController, GemViewController.IGemStre
     /// </summary>
     private void PlayParticles()
     {
+        if (cagePiecesContainer == null) return;
         LinkedListNode<GameElementPieceContainer> nextNode = null;
         LinkedListNode<GameElementPieceContainer> currentNode = PIECE_CONTAINERS.First;
 

@@ -803,14 +803,14 @@ public class FieldViewController : MonoBehaviour, IGameViewControllerListener, I
                     Gem gemModel = null;
                     if (!this.mGameManager.State.GemField.TryGetValue(cell.point, out gemModel) || gemModel == null)
                     {
-                        // These early returns leave the method before the jelly check and before
-                        // the cage view is removed from the cell list and destroyed.
-                        return;
+                        // With no gem or gem view to unlink, the cage view is still removed and
+                        // destroyed below, after the jelly check.
+                        break;
                     }
                     GemViewController gemVC = null;
                     if (!this.mGemVCs.TryGetValue(gemModel.ID, out gemVC) || gemVC == null)
                     {
-                        return;
+                        break;
                     }
                     gemVC.isStretchEnabled = false;
                     gemVC.stretchListener = null;
@@ -1084,7 +1084,7 @@ public class FieldViewController : MonoBehaviour, IGameViewControllerListener, I
 
     /// <summary>
     /// Dragging onto an orthogonally adjacent gem swaps the two; the first block does that in every
-    /// mode. In two-gem mode any other gem completes the selection, even if it is not adjacent.
+    /// mode but two-gem mode, where any other gem completes the selection, adjacent or not.
     /// </summary>
     public void OnGemEnter(GemViewController gvc)
     {
@@ -1093,7 +1093,7 @@ public class FieldViewController : MonoBehaviour, IGameViewControllerListener, I
             return;
         }
 
-        if (this.mFirstGem != null && this.mFirstGem != gvc)
+        if (this._state != DelegateState.NeedTwoGemsState && this.mFirstGem != null && this.mFirstGem != gvc)
         {
             this.mSecondGem = gvc;
             GamePoint gamePoint1 = this.mFirstGem.model.Point;

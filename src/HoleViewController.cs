@@ -19,6 +19,7 @@ public class HoleViewController : CellViewController
 
     protected override void OnDestroyCellEvent(float duration, int eventTicket)
     {
+        localEventManager.UnsubscribeFromEventQueue(eventTicket);
         Destroy(cachedGameObject);
     }
 }

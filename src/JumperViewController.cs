@@ -13,9 +13,8 @@ public class JumperViewController : CellViewController
 
         protected override void OnShowCellEvent(bool onPregame, int eventTicket)
         {
-                // This override never releases its ticket, so later queued events on this cell
-                // would wait in CanStart.
                 cachedGameObject.SetActive(true);
+                localEventManager.UnsubscribeFromEventQueue(eventTicket);
         }
 
         protected override void UpdateView(bool withEffects, float duration = 0)

@@ -128,7 +128,7 @@ public class LavaViewController : CellViewController
         destroyParticleSystem.transform.parent = cachedTransform.parent;
         destroyParticleSystem.Play();
 
-        Destroy(destroyParticleSystem, 2f);
+        Destroy(destroyParticleSystem.gameObject, 2f);
 
         while (cachedAnimation.IsPlaying(destroyAnimationName)) yield return null;
         while (aSource.isPlaying) yield return null;

@@ -36,6 +36,7 @@ public class WallViewController : CellViewController
 
 		while (cachedAnimation.IsPlaying("UniteGemAnimation")) yield return null;
 
+		localEventManager.UnsubscribeFromEventQueue(eventTicket);
 		Destroy(cachedGameObject);
 	}
 	#endregion

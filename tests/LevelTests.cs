@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Playing a level from the level select to its result (J3-J8), from the start.</summary>
@@ -258,5 +259,30 @@ public class LevelTests : GameTest
         Assert.Contains("moneyCount: 140", used);
         Assert.Contains("levelNumberMesh: 1/1", used);
         Assert.Equal(3, Count(used, "takenObject: star"));
+    }
+
+    [Fact]
+    public void CageViewGoesWhenItsCellIsDestroyedWithNoGemOrPiecesInIt()
+    {
+        Launch();
+        Run(System.IO.File.ReadAllLines(Example("level-cells.txt")).TakeWhile(l => !l.StartsWith("# level 6")).ToArray());
+        CageViewController cage = Host.FindActive<CageViewController>().First();
+        cage.cagePiecesContainer = null;
+        Manager.instance.GameManager.State.GemField.Remove(cage.model.point);
+        Host.FindActive<FieldViewController>().Single().DestroyCell(cage.model);
+        Run("wait 3");
+        Assert.True(cage == null);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TwoGemSelectionTakesANeighbourWithoutSwappingIt()
+    {
+        Launch();
+        string[] before = Field(Run(StartLevelOne.Concat(new[] { "show" }).ToArray()));
+        Host.FindActive<FieldViewController>().Single().NeedTwoGemsRequest();
+        string after = Run(Swap(before, true), "wait 1", "show");
+        Assert.Equal(before, Field(after));
+        Assert.Contains("moves: 10", after);
     }
 }
