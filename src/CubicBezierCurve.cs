@@ -30,7 +30,7 @@ public class CubicBezierCurve {
 		}
 		
 		if(time >= endTime) {
-			return p2;
+			return p3;
 		}
 		
 		float t = time / endTime;

@@ -72,7 +72,7 @@ public class CurveMover : MonoBehaviour {
 	}
 	
 	private void LocalMoveTo(Vector2 pos, float moveDuration, Action callback) {
-		pos = cachedTransform.InverseTransformPoint(pos);
+		pos = cachedTransform.parent == null ? pos : (Vector2)cachedTransform.parent.InverseTransformPoint(pos);
 		
 		float dev = RANDOM.Next((int)(maxDeviation * 200)) * 0.01f - maxDeviation;
 		

@@ -136,7 +136,7 @@ public class DestroyerGemViewController : GemViewController
             StepParticleController spc = ps.GetComponent<StepParticleController>();
             spc.transform.localScale = Vector3.one;
             spc.transform.localPosition = CalculateGemPosition(model.Point);
-            spc.MoveToPoint(spc.transform.TransformPoint(CalculateGemPosition(gp)), moveDuration, true, null);
+            spc.MoveToPoint(spc.transform.parent.TransformPoint(CalculateGemPosition(gp)), moveDuration, true, null);
 
 
         }

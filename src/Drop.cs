@@ -59,13 +59,13 @@ public class Drop : MonoBehaviour {
 		// Scaled only below the start of a downward drop; while rising above it the scale stays
 		// minScale.
 		if(y < mStartPoint.y && mStartPoint.y > mEndPoint.y) {
-			float scale = scaleA * Mathf.Abs(mHalfPoint.y - y) + scaleB;
+			float scale = scaleA * y + scaleB;
 			transform.localScale = new Vector3(scale, scale, localScale.z);
 		} else {
 			transform.localScale = new Vector3(minScale, minScale, localScale.z);
 		}
 
-		// y is clamped at the target, and reaching it ends the drop.
+		// y is clamped at the target, and reaching it with x there too ends the drop.
 		y = (y > mEndPoint.y) ? y : mEndPoint.y;
 
 		// main position change
@@ -77,7 +77,7 @@ public class Drop : MonoBehaviour {
 		}
 
 		// finish
-		if(y == mEndPoint.y) {
+		if(y == mEndPoint.y && (x == mEndPoint.x || xSpeed == 0)) {
 			isBusy = false;
 		}
 	}
@@ -92,6 +92,7 @@ public class Drop : MonoBehaviour {
 				mCallback();
 			}
 
+			mCallback = null;
 			return;
 		}
 
@@ -104,7 +105,7 @@ public class Drop : MonoBehaviour {
 
 		// Zero DropTime is replaced before it is used as a divisor.
 		if(DropTime == 0) {
-			DropTime = float.MinValue;
+			DropTime = float.Epsilon;
 		}
 
 		xPath = position.x - myPosition.x;

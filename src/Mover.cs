@@ -36,7 +36,7 @@ public class Mover : MonoBehaviour {
 		bool isMoveToRightSide = movePosition.x - currentPosition.x >= 0;
 		bool isMoveToUpSide = movePosition.y - currentPosition.y >= 0;
 
-		Vector3 nextPosition = Vector3.zero;
+		Vector3 nextPosition = currentPosition;
 		nextPosition.x = currentPosition.x + Time.deltaTime * speed * (isMoveToRightSide ? 1 : -1);
 		nextPosition.y = currentPosition.y + Time.deltaTime * speed * (isMoveToUpSide ? 1 : -1);
 
@@ -46,6 +46,8 @@ public class Mover : MonoBehaviour {
 
 		if(moveMode == MoveMode.local) {
 			moveTransform.localPosition = nextPosition;
+		} else {
+			moveTransform.position = nextPosition;
 		}
 	}
 }

@@ -23,8 +23,8 @@ public class StepParticleController : MonoBehaviour
     }
 
     /// <summary>
-    /// With local set the world point is turned into this transform's local space and the move runs
-    /// on localPosition (as CurveMover does); otherwise it runs on position.
+    /// With local set the world point is turned into the parent's space and the move runs on
+    /// localPosition (as CurveMover does); otherwise it runs on position.
     /// </summary>
     public void MoveToPoint(Vector3 point, float duration, bool local, Action callback)
     {
@@ -33,7 +33,7 @@ public class StepParticleController : MonoBehaviour
             gameObject.SetActive(true);
 
         if (local)
-            point = cachedTransform.InverseTransformPoint(point);
+            point = cachedTransform.parent == null ? point : cachedTransform.parent.InverseTransformPoint(point);
 
         StartCoroutine(OnMoving(point, duration, local, callback));
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -284,5 +285,21 @@ public class LevelTests : GameTest
         string after = Run(Swap(before, true), "wait 1", "show");
         Assert.Equal(before, Field(after));
         Assert.Contains("moves: 10", after);
+    }
+
+    [Fact]
+    public void DestroyerSendsItsParticleToTheCellItDestroys()
+    {
+        Launch();
+        Run(StartLevelOne);
+        DestroyerGem gem = new DestroyerGem(999, 0, new GamePoint(0, 0));
+        gem.allDestroyedPoints.AddLast(new GamePoint(4, 4));
+        Host.FindActive<FieldViewController>().Single().GemAdded(gem);
+        Run("wait 1");
+        DestroyerGemViewController view = Host.FindActive<DestroyerGemViewController>().Single();
+        view.StartUniteAnimation(0.1f);
+        Run("wait 0.4");
+        // Cell 4 4 of the 5x5 field, in the field's space.
+        Assert.Equal(new Vector3(1, -3), Host.FindActive<StepParticleController>().Single(p => p.transform.parent == view.transform.parent).transform.localPosition);
     }
 }

@@ -232,4 +232,21 @@ public class ShopTests : GameTest
         Run("press VKPrizePanelUIController OnCloseRequest");
         Assert.Empty(Host.FindActive<VKPrizePanelUIController>());
     }
+
+    [Fact]
+    public void CurveMoveEndsOnTheWorldPointItIsSentToAndACubicCurveOnItsEnd()
+    {
+        Host.Reset();
+        Transform parent = new GameObject("parent").transform;
+        parent.position = new Vector3(5, 0);
+        CurveMover item = new GameObject("item").AddComponent<CurveMover>();
+        item.transform.parent = parent;
+        item.transform.localPosition = new Vector3(1, 0);
+        item.MoveTo(new Vector2(8, 0), 0.1f);
+        Host.Advance(0.2f);
+        Assert.Equal(new Vector3(8, 0), item.transform.position);
+
+        CubicBezierCurve curve = new CubicBezierCurve(Vector2.zero, new Vector2(0.2f, 0.8f), new Vector2(0.5f, 1), Vector2.one, 1, false);
+        Assert.Equal(Vector2.one, curve.GetValue(1));
+    }
 }

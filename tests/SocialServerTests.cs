@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using Servers;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Social sign-in and posting (J15), the level leaderboards (J16) and the game server sync (J23).</summary>
@@ -122,5 +124,42 @@ public class SocialServerTests : GameTest
             Launch(server: server.Url);
             Assert.Single(server.Requests, r => r.StartsWith("result"));
         }
+    }
+
+    // Drops the coin price of the posting panel from start to target and returns the times its callback ran.
+    static int DropTo(Drop drop, Vector3 start, Vector3 target)
+    {
+        int calls = 0;
+        drop.transform.position = start;
+        drop.DropTo(target, () => calls++);
+        Host.Advance(2);
+        return calls;
+    }
+
+    [Fact]
+    public void PriceDropAndMoverEndOnTheirTargets()
+    {
+        Host.Reset();
+        Drop drop = new GameObject("price").AddComponent<Drop>();
+        drop.minScale = 1;
+        drop.maxScale = 2;
+        // A target above: the callback runs once, at once.
+        Assert.Equal(1, DropTo(drop, Vector3.zero, new Vector3(0, 1)));
+        // A target at the same height is reached across too.
+        Assert.Equal(1, DropTo(drop, Vector3.zero, new Vector3(2, 0)));
+        Assert.Equal(new Vector3(2, 0), drop.transform.position);
+        // No drop time, below zero: the scale ends at maxScale (a frame's fall past it aside).
+        drop.DropTime = 0;
+        Assert.Equal(1, DropTo(drop, Vector3.zero, new Vector3(3, -1)));
+        Assert.Equal(new Vector3(3, -1), drop.transform.position);
+        Assert.InRange(drop.transform.localScale.x, 2, 2.2f);
+
+        Mover mover = new GameObject("mover").AddComponent<Mover>();
+        mover.transform.position = new Vector3(0, 0, 5);
+        mover.moveMode = Mover.MoveMode.global;
+        mover.movePosition = new Vector3(1, 2, 5);
+        Host.Advance(3);
+        Assert.Equal(new Vector3(1, 2, 5), mover.transform.position);
+        Assert.False(mover.enabled);
     }
 }
