@@ -67,8 +67,8 @@ public abstract class AbstractGemFx : MonoBehaviour
         mIsFirstSettuped = true;
     }
     /// <summary>
-    /// Listener is cleared before the callback so a relaunch started from inside the callback is
-    /// not overwritten.
+    /// Listener is cleared and the object deactivated before the callback, so a relaunch started
+    /// from inside the callback is neither overwritten nor stopped.
     /// </summary>
     protected virtual void End()
     {
@@ -94,11 +94,11 @@ public abstract class AbstractGemFx : MonoBehaviour
         mWaitingGems.Clear();
         IGemFxListener listener = mListener;
         mListener = null;
+        gameObject.SetActive(false);
         if (listener != null)
         {
             listener.OnFxIsEnded(this);
         }
-        gameObject.SetActive(false);
     }
 
     public Vector3 positionFromPoint (GamePoint point)

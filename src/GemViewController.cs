@@ -477,7 +477,7 @@ public class GemViewController : MonoBehaviour {
             cachedTransform.localPosition = curve.GetValue(timer);
             yield return null;
         }
-        cachedTransform.localPosition = p1;
+        cachedTransform.localPosition = p2;
         mEventManager.UnsubscribeFromEventQueue(eventTicket);
     }
 
@@ -500,7 +500,7 @@ public class GemViewController : MonoBehaviour {
             cachedTransform.localPosition = curve.GetValue(timer);
             yield return null;
         }
-        cachedTransform.localPosition = p1;
+        cachedTransform.localPosition = p2;
         mEventManager.UnsubscribeFromEventQueue(eventTicket);
     }
 
@@ -537,7 +537,7 @@ public class GemViewController : MonoBehaviour {
             // and Lerp holds it there.
             container.transform.localScale = Vector3.Lerp(startScale, endScale, timer * scaleSpeed);
         }
-        cachedTransform.localPosition = p1;
+        cachedTransform.localPosition = p2;
         mEventManager.UnsubscribeFromEventQueue(eventTicket);
     }
 

@@ -19,6 +19,7 @@ public class LineGemViewController : GemViewController
 
     private float mTimeToHelpShow;
     private bool mCanShowHelp;
+    private bool mIsUniting;
 
     public float minTimeBetweenHelp = 3f;
     public float maxTimeBetweenHelp = 10f;
@@ -94,6 +95,7 @@ public class LineGemViewController : GemViewController
     protected override void OnUnitingIsStarted()
     {
         // Stops the random replays for good once the piece starts merging.
+        mIsUniting = true;
         mCanShowHelp = false;
     }
 
@@ -108,8 +110,9 @@ public class LineGemViewController : GemViewController
         {
             yield return null;
         }
-        // Random replays in Update begin only after the first show has finished.
-        mCanShowHelp = true;
+        // Random replays in Update begin only after the first show has finished, unless the piece
+        // is already merging.
+        mCanShowHelp = !mIsUniting;
         mEventManager.UnsubscribeFromEventQueue(eventTicket);
     }
 }

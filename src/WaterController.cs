@@ -78,6 +78,8 @@ public class WaterController : MonoBehaviour {
 		mStartingFillAmount = Configuration.STARTING_WATER_FILL;
 		mCurrentFillAmount = mStartingFillAmount;
 		SetScaleToWater(mCurrentFillAmount);
+		// Turns screen pixels into a 0..1 fraction of screen height for the shader limit.
+		mWaterEffectCoefficient = 1f / Screen.height;
 		UpdateWaterEffect(true);
 
 		waterStarsController.gameObject.SetActive(true);
@@ -85,8 +87,6 @@ public class WaterController : MonoBehaviour {
 		// Fill changes per second of remaining time. At time 0 the target is mTopPos; at TimeToEnd
 		// it is the starting fill. For example, start 100, top 600 and 60 s give -8.33 per second.
 		mWaterFillCoefficient = (mStartingFillAmount - mTopPos) / Manager.instance.GameManager.TimeToEnd;
-		// Turns screen pixels into a 0..1 fraction of screen height for the shader limit.
-		mWaterEffectCoefficient = 1f / Screen.height;
 
 		waterCamera.gameObject.SetActive(true);
 		waterEffect.enabled = Configuration.CanUseEffectOnThisDevice();

@@ -66,7 +66,7 @@ public class WaterStarsViewController : MonoBehaviour
 		{
 			if (droppedStars[i] == true || time > starsEndTimes[i])
 			{
-				if(droppedStars[i] && time > starsEndTimes[i])
+				if(droppedStars[i] && time > starsEndTimes[i] && i < stars.Length && stars[i] != null)
 				{
 					stars[i].cachedGameObject.SetActive(true);
 					stars[i].Reset();

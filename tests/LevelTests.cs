@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -301,5 +303,53 @@ public class LevelTests : GameTest
         Run("wait 0.4");
         // Cell 4 4 of the 5x5 field, in the field's space.
         Assert.Equal(new Vector3(1, -3), Host.FindActive<StepParticleController>().Single(p => p.transform.parent == view.transform.parent).transform.localPosition);
+    }
+
+    // An effect that ends a frame after its launch and, as its own listener, launches itself again from its first end.
+    class RelaunchedFx : AbstractGemFx, IGemFxListener
+    {
+        public int ends;
+
+        protected override void Launching()
+        {
+            StartCoroutine(EndNextFrame());
+        }
+
+        IEnumerator EndNextFrame()
+        {
+            yield return null;
+            End();
+        }
+
+        public void OnFxIsEnded(AbstractGemFx fx)
+        {
+            if (++ends == 1)
+                LaunchFx(mStartPoint, new LinkedList<GemViewController>(), null, this, cachedTransform.parent);
+        }
+    }
+
+    [Fact]
+    public void EffectRelaunchedFromItsEndRunsToItsOwnEnd()
+    {
+        Host.Reset();
+        RelaunchedFx fx = new GameObject("fx").AddComponent<RelaunchedFx>();
+        fx.LaunchFx(new GamePoint(0, 0), new LinkedList<GemViewController>(), null, fx, new GameObject("field").transform);
+        Host.Advance(0.2f);
+        Assert.Equal(2, fx.ends);
+        Assert.False(fx.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WaterStarsComeBackWhenTimeRisesAgainThoughOneTimeHasNoStarView()
+    {
+        Host.Reset();
+        WaterStarsViewController water = new GameObject("water").AddComponent<WaterStarsViewController>();
+        water.stars = new[] { new GameObject("star").AddComponent<StarDropView>() };
+        water.PrepareView(10, 0, 10, new[] { 5, 3 });
+        water.OnUpdateTime(2);
+        Host.Advance(1);
+        Assert.False(water.stars[0].gameObject.activeSelf);
+        water.OnUpdateTime(6);
+        Assert.True(water.stars[0].gameObject.activeSelf);
     }
 }
