@@ -1,6 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Playing a level from the level select to its result (J3-J8), from the start.</summary>
@@ -313,5 +317,94 @@ public class LevelTests : GameTest
         Assert.Contains("moneyCount: 140", used);
         Assert.Contains("levelNumberMesh: 1/1", used);
         Assert.Equal(3, Count(used, "takenObject: star"));
+    }
+
+    [Fact]
+    public void CageViewGoesWhenItsCellIsDestroyedWithNoGemOrPiecesInIt()
+    {
+        Launch();
+        Run(System.IO.File.ReadAllLines(Example("level-cells.txt")).TakeWhile(l => !l.StartsWith("# level 6")).ToArray());
+        CageViewController cage = Host.FindActive<CageViewController>().First();
+        cage.cagePiecesContainer = null;
+        Manager.instance.GameManager.State.GemField.Remove(cage.model.point);
+        Host.FindActive<FieldViewController>().Single().DestroyCell(cage.model);
+        Run("wait 3");
+        Assert.True(cage == null);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TwoGemSelectionTakesANeighbourWithoutSwappingIt()
+    {
+        Launch();
+        string[] before = Field(Run(StartLevelOne.Concat(new[] { "show" }).ToArray()));
+        Host.FindActive<FieldViewController>().Single().NeedTwoGemsRequest();
+        string after = Run(Swap(before, true), "wait 1", "show");
+        Assert.Equal(before, Field(after));
+        Assert.Contains("moves: 10", after);
+    }
+
+    [Fact]
+    public void DestroyerSendsItsParticleToTheCellItDestroys()
+    {
+        Launch();
+        Run(StartLevelOne);
+        DestroyerGem gem = new DestroyerGem(999, 0, new GamePoint(0, 0));
+        gem.allDestroyedPoints.AddLast(new GamePoint(4, 4));
+        Host.FindActive<FieldViewController>().Single().GemAdded(gem);
+        Run("wait 1");
+        DestroyerGemViewController view = Host.FindActive<DestroyerGemViewController>().Single();
+        view.StartUniteAnimation(0.1f);
+        Run("wait 0.4");
+        // Cell 4 4 of the 5x5 field, in the field's space.
+        Assert.Equal(new Vector3(1, -3), Host.FindActive<StepParticleController>().Single(p => p.transform.parent == view.transform.parent).transform.localPosition);
+    }
+
+    // An effect that ends a frame after its launch and, as its own listener, launches itself again from its first end.
+    class RelaunchedFx : AbstractGemFx, IGemFxListener
+    {
+        public int ends;
+
+        protected override void Launching()
+        {
+            StartCoroutine(EndNextFrame());
+        }
+
+        IEnumerator EndNextFrame()
+        {
+            yield return null;
+            End();
+        }
+
+        public void OnFxIsEnded(AbstractGemFx fx)
+        {
+            if (++ends == 1)
+                LaunchFx(mStartPoint, new LinkedList<GemViewController>(), null, this, cachedTransform.parent);
+        }
+    }
+
+    [Fact]
+    public void EffectRelaunchedFromItsEndRunsToItsOwnEnd()
+    {
+        Host.Reset();
+        RelaunchedFx fx = new GameObject("fx").AddComponent<RelaunchedFx>();
+        fx.LaunchFx(new GamePoint(0, 0), new LinkedList<GemViewController>(), null, fx, new GameObject("field").transform);
+        Host.Advance(0.2f);
+        Assert.Equal(2, fx.ends);
+        Assert.False(fx.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void WaterStarsComeBackWhenTimeRisesAgainThoughOneTimeHasNoStarView()
+    {
+        Host.Reset();
+        WaterStarsViewController water = new GameObject("water").AddComponent<WaterStarsViewController>();
+        water.stars = new[] { new GameObject("star").AddComponent<StarDropView>() };
+        water.PrepareView(10, 0, 10, new[] { 5, 3 });
+        water.OnUpdateTime(2);
+        Host.Advance(1);
+        Assert.False(water.stars[0].gameObject.activeSelf);
+        water.OnUpdateTime(6);
+        Assert.True(water.stars[0].gameObject.activeSelf);
     }
 }
