@@ -111,10 +111,11 @@ public class HorisontalListView : MonoBehaviour
         // offset pieces.
         float panelHalfHeight = panel.clipRange.w;
         panelHalfWidth = panel.clipRange.z * 0.5f;
+        mLeftOffset = leftOffset;
+        mRightOffset = rightOffset;
         if (leftOffsetTransform != null)
         {
             mLeftOffsetObject = leftOffsetTransform.gameObject;
-            mLeftOffset = leftOffset;
             if (leftOffset < 0.0f)
             {
                 mLeftOffsetObject.SetActive(false);
@@ -133,7 +134,6 @@ public class HorisontalListView : MonoBehaviour
         if (rightOffsetTransform != null)
         {
             mRightOffsetObject = rightOffsetTransform.gameObject;
-            mRightOffset = rightOffset;
             if (rightOffset < 0)
             {
                 mRightOffsetObject.SetActive(false);
@@ -298,7 +298,7 @@ public class HorisontalListView : MonoBehaviour
         }
         // The right piece starts after the left piece and all items; e.g. left centre -190,
         // offsets 20 and 10, 5 items of 100 gives 325.
-        rightOffsetTransform.localPosition = new Vector3(leftOffsetTransform.localPosition.x + leftOffset * 0.5f + itemsCount * itemWidth + rightOffset * 0.5f, 0.0f);
+        rightOffsetTransform.localPosition = new Vector3((leftOffsetTransform != null ? leftOffsetTransform.localPosition.x : -panelHalfWidth + leftOffset * 0.5f) + leftOffset * 0.5f + itemsCount * itemWidth + rightOffset * 0.5f, 0.0f);
     }
 
     void UpdateItemsPositions()
@@ -311,7 +311,7 @@ public class HorisontalListView : MonoBehaviour
         {
             // The first slot centre lies just past the left offset piece; each following slot is
             // one item width further right.
-            positions.Add(leftOffsetTransform.localPosition.x + leftOffset * 0.5f + itemWidth * 0.5f);
+            positions.Add((leftOffsetTransform != null ? leftOffsetTransform.localPosition.x : -panelHalfWidth + leftOffset * 0.5f) + leftOffset * 0.5f + itemWidth * 0.5f);
         }
         
         for (int i = 1; i < itemsCount; i++)

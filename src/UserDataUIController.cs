@@ -141,7 +141,8 @@ public class UserDataUIController
         if (texture == null)
             return;
 
-        if (avatarRenderer == null)
+        // Like ClearAvatarTexture, a row with a UITexture takes the avatar there.
+        if (avatarTexture == null && avatarRenderer == null)
         {
             var socialData = metadata as SocialData;
             // Matched by reference here, but by Equals on the UITexture branch; a null model

@@ -246,7 +246,7 @@ public class VerticalListView : MonoBehaviour
         }
         // The bottom piece goes below the top piece and all items; e.g. top centre 280, offsets 40
         // and 20, 5 items of 80 gives -190.
-        bottomOffsetTransform.localPosition = new Vector3(0.0f, topOffsetTransform.localPosition.y - topOffset * 0.5f - itemsCount * itemHeight - bottomOffset * 0.5f);
+        bottomOffsetTransform.localPosition = new Vector3(0.0f, (topOffsetTransform != null ? topOffsetTransform.localPosition.y : panelHalfHeight - topOffset * 0.5f) - topOffset * 0.5f - itemsCount * itemHeight - bottomOffset * 0.5f);
     }
 
     void UpdateItemsPositions()
@@ -259,7 +259,7 @@ public class VerticalListView : MonoBehaviour
         {
             // The first slot centre lies just below the top offset piece; later ones step down by
             // one item height.
-            positions.Add(topOffsetTransform.localPosition.y - topOffset * 0.5f - itemHeight * 0.5f);
+            positions.Add((topOffsetTransform != null ? topOffsetTransform.localPosition.y : panelHalfHeight - topOffset * 0.5f) - topOffset * 0.5f - itemHeight * 0.5f);
         }
         
         for (int i = 1; i < itemsCount; i++)

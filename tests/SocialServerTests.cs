@@ -1,6 +1,8 @@
 using System.IO;
 using System.Linq;
 using Servers;
+using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Social sign-in and posting (J15), the level leaderboards (J16) and the game server sync (J23).</summary>
@@ -71,6 +73,9 @@ public class SocialServerTests : GameTest
         {
             server.AddPlayer("Rival", 1, 100);
             Launch(server: server.Url);
+            // Rows whose avatar is a UITexture, with no SpriteRenderer, show it there.
+            foreach (UserDataUIController row in Host.AllObjects<UserDataUIController>())
+                row.avatarRenderer = null;
             string pregame = Run("island 1", "level 1", "press PregamePanelUIController OnSocialNetworkConnectRequest",
                                  "press SocialNetworkSelectPanelUIController OnVKSocialNetworkSelected", "show");
             Assert.Contains("firstNameMesh: Rival", pregame);
@@ -83,6 +88,9 @@ public class SocialServerTests : GameTest
             Assert.Contains("Social.ReportScore leaderboard_stars 1", Run("records ReportScore"));
             Assert.Contains("vk avatar vk-local", GameStart.SocialCore.Requests);
             Assert.True(File.Exists(Path.Combine(SavePath, "AvatarCache", "VK_vk-local.png")));
+            UserDataUIController local = Host.FindActive<UserDataUIController>().Single(r => r.firstNameMesh.text == "Local");
+            Assert.NotNull(local.avatarTexture.mainTexture);
+            Assert.Null(local.avatarTextureObject.GetComponent<SpriteRenderer>());
 
             // The race panel of level 2: once the player overtakes the rival, the player's row is the champion's
             // (no place shown) and the rival's shows its place.
@@ -122,5 +130,27 @@ public class SocialServerTests : GameTest
             Launch(server: server.Url);
             Assert.Single(server.Requests, r => r.StartsWith("result"));
         }
+    }
+
+    [Fact]
+    public void ListsWithoutOffsetPiecesShowTheirItems()
+    {
+        // A row with a right offset but neither offset piece, and a column with no top piece.
+        HorisontalListView row = Host.CreateBlank("row", typeof(HorisontalListView)).GetComponent<HorisontalListView>();
+        row.leftOffsetTransform = row.rightOffsetTransform = null;
+        row.rightOffset = 10f;
+        row.itemWidth = 100f;
+        row.itemsCount = 1;
+        row.panel.clipRange = new Vector4(0f, 0f, 400f, 100f);
+        VerticalListView column = Host.CreateBlank("column", typeof(VerticalListView)).GetComponent<VerticalListView>();
+        column.topOffsetTransform = null;
+        column.itemHeight = 100f;
+        column.itemsCount = 1;
+        column.panel.clipRange = new Vector4(0f, 0f, 100f, 400f);
+
+        Host.Advance(0.2f);
+        Assert.True(row.elements[0].gameObject.activeSelf);
+        Assert.True(column.elements[0].gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
     }
 }
