@@ -176,6 +176,7 @@ public class BundleTextureLoader : MonoBehaviour {
 		if (_IsOnRemoving)
 		{
 			e.assets.Clear();
+			_IsOnLoadingFromCache = false;
 			return;
 		}
 

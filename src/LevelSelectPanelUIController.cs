@@ -121,22 +121,21 @@ public class LevelSelectPanelUIController : ParentUIController
 		else
 		{
 			int starsCount = 0;
-			// Starts at -1 so the first increment gives index 0; it counts every id, including
-			// ones skipped below.
+			// Starts at -1 so the first increment gives index 0; it counts the ids found in the
+			// configuration only.
 			int levelIndex = -1;
 			var parent = m_LevelsGrid.transform;
 			m_AltarNameTextMesh.text = LanguageManager.GetLangString(string.Format("island_{0}", Island.number));
 
 			foreach(var levelId in Island.levelsId)
 			{
-				levelIndex++;
-
 				Level debugLevel = null;
 				Configuration.LEVELS.TryGetValue(levelId, out debugLevel);
-				// Ids missing from the configuration are skipped, but their index is still used,
-				// so those slots are not filled.
+				// Ids missing from the configuration are skipped and take no index, so each level
+				// found gets the next item.
 				if(debugLevel == null)
 					continue;
+				levelIndex++;
 
 				// Only completed levels add stars, so stale starsCollected on an unfinished level
 				// is ignored.

@@ -154,14 +154,14 @@ public class MapManager : MonoBehaviour, IEventManagerListener, IPlayerStateList
     }
 
     /// <summary>
-    /// Only the player-state listener is removed here; the event-manager listener added in Awake
-    /// stays registered.
+    /// Removes the player-state and event-manager listeners added in Awake.
     /// </summary>
     public void Destroy()
     {
         #region Listeners
 
         PlayerManager.instance.RemoveStateListener(this);
+        EventManager.instance.RemoveListener(this);
         
         #endregion
 

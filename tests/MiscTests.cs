@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using Com.Drasara.Match3.Controller.Map;
 using com.drasara.notification;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -176,6 +177,16 @@ public class MiscTests : GameTest
         Assert.Contains("UnloadUnusedAssets file://" + Path.Combine(SavePath, "AssetBundles", "island_3_1", "ground.png"), Run("records png"));
         Assert.Equal("sea", Host.FindActive<TexturePositionLoader>().Single().spriteRenderer.sprite.name);
         Assert.Empty(Host.Errors);
+
+        // Back to island 3 and away again while its art is still loading: on the next visit it loads.
+        MapViewController view = Host.FindActive<MapViewController>().Single();
+        view.MoveToIsland(3, false, null);
+        Host.Frame();
+        view.MoveToIsland(2, false, null);
+        Run("wait 1");
+        view.MoveToIsland(3, false, null);
+        Run("wait 1");
+        Assert.Contains("island_3 art: ground", IslandArt());
     }
 
     static string[] IslandArt()
