@@ -131,8 +131,8 @@ public class PaywallInactivePanelUIController : ParentUIController
         }
     
         // Positions are indexed by shown count minus one, e.g. 2 keys uses position 1. When the
-        // count reaches the table length, the first entry is used instead.
-        if (activeKeysCount >= activeKeysPosition.Length)
+        // count reaches the table length, or no key is needed, the first entry is used instead.
+        if (activeKeysCount == 0 || activeKeysCount >= activeKeysPosition.Length)
         {
             keysContainer.transform.localPosition = activeKeysPosition[0];
         }

@@ -80,8 +80,10 @@ public class PaywallOpenController : MonoBehaviour
     /// </summary>
     private void UpdateKeys(int keys)
     {
-        // Needs Island to be set, since a key change event before an island is assigned would
-        // dereference null.
+        // A key change before an island is assigned shows nothing; UpdateView shows the keys
+        // once the island is set.
+        if (Island == null)
+            return;
         for (int i = 0; i < m_PaywallKeys.Length; i++)
         {
             bool isVisible = i < Island.valueCount;

@@ -184,9 +184,8 @@ public class PaywallPanelUIController : ParentUIController
         }
 
         // The container offset is picked by the number of shown keys, one-based; a count at or
-        // past the table length falls back to entry 0. A model needing zero keys leaves index at
-        // 0, so index - 1 is -1.
-        if (index >= m_ActiveKeysPosition.Length)
+        // past the table length, or a model needing zero keys, falls back to entry 0.
+        if (index == 0 || index >= m_ActiveKeysPosition.Length)
         {
             m_KeysContainer.transform.localPosition = m_ActiveKeysPosition[0];
         }

@@ -200,13 +200,13 @@ public class RouletteViewController : MonoBehaviour
 			else
 				itemView.model = _model.Items[_model.Items.Length - 1];
 			
+            if (needPositionsRecalc)
+				_angles[i] = 0 + _angleStep * i;
             // Views that already existed keep their place and only get a new model, so they are
             // never moved twice.
             if (!isNew)
                 continue;
             
-            if (needPositionsRecalc)
-				_angles[i] = 0 + _angleStep * i;
 			Vector3 localScale = itemView.transform.localScale; // because when setting parent scale will change
 			itemView.transform.parent = m_ItemsPanel.transform;
 			itemView.transform.localScale = localScale;
@@ -265,7 +265,8 @@ public class RouletteViewController : MonoBehaviour
 			
 			// The stop is pulled back into the empty cells by at least 20% of 0.6 times that span,
 			// so it visibly lands before the prize.
-			angle -= addLeft * 0.6f * _RAND.Next(selectedEmpty ? 20: 0, 100)/100.0f; //shift
+			if (selectedEmpty)
+				angle -= addLeft * 0.6f * _RAND.Next(20, 100)/100.0f; //shift
 		}
 		if (!selectedEmpty)
 		{
@@ -503,10 +504,14 @@ public class RouletteViewController : MonoBehaviour
 		m_ButtonRespin.gameObject.SetActive(false);
 		float roulTime = 0;	
 		// Handles a release across the top of the wheel. For example, a start of 5 and an end of
-		// 355 become a speed of -10, not +350.
+		// 355 become a speed of -10, not +350, and a start of 355 and an end of 5 a speed of +10.
 		if (mStartAngle < 10 && mEndAngle > 350)
 		{
 			mEndAngle -= 360;
+		}
+		else if (mStartAngle > 350 && mEndAngle < 10)
+		{
+			mEndAngle += 360;
 		}
 		
 		float speed = mEndAngle - mStartAngle;

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
 using UnityEngine;
@@ -231,5 +233,122 @@ public class ShopTests : GameTest
         Assert.Contains("m_PrizeTextMesh: 100", prize);
         Run("press VKPrizePanelUIController OnCloseRequest");
         Assert.Empty(Host.FindActive<VKPrizePanelUIController>());
+    }
+
+    [Fact]
+    public void PaywallNeedingNoKeyShowsItsPanelAndPrice()
+    {
+        Launch();
+        foreach (bool open in new[] { false, true })
+        {
+            Island gate = new Island(2, 2, "paywall_1", Island.IslandType.Paywall, 0, new int[0], Vector2.zero, 0, 0) { isOpen = open };
+            GUIManager.instance.gameObject.SendMessage("OnPaywallSelected", gate);
+            string shown = Run("show", "back");
+            Assert.Empty(Host.Errors);
+            Assert.Equal(open, shown.Contains("m_BuyPaywallPriceMesh: 500"));
+        }
+    }
+
+    [Fact]
+    public void KeyCountChangingBeforeAPaywallIslandIsSetShowsNothing()
+    {
+        Launch();
+        Host.CreateBlank("paywallKeys", typeof(PaywallOpenController));
+        Run("wait 1");
+        ((PlayerState)PlayerManager.instance.state).Keys = 1;
+        Assert.Empty(Host.Errors);
+    }
+
+    static object Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    // A generator that gives the samples it was made with, then 0.5.
+    class Rolls : System.Random
+    {
+        readonly Queue<double> samples;
+
+        public Rolls(params double[] given)
+        {
+            samples = new Queue<double>(given);
+        }
+
+        protected override double Sample()
+        {
+            return samples.Count > 0 ? samples.Dequeue() : 0.5;
+        }
+    }
+
+    // Spins the free spin and checks the wheel stopped within the half sector around the prize's sector.
+    static void AssertWheelStopsInThePrizeSector()
+    {
+        RouletteViewController wheel = Host.FindActive<RouletteViewController>().Single();
+        long money;
+        int spells;
+        Spin(out money, out spells);
+        int sector = Array.IndexOf(PlayerManager.instance.state.RoulleteItems, null);
+        float stop = ((GameObject)Field(wheel, "m_Field")).transform.eulerAngles.z;
+        Assert.InRange(Turn(stop, sector * 60f), -30f, 30f);
+    }
+
+    [Fact]
+    public void WheelStopsInThePrizeSector()
+    {
+        // Sector views the wheel holds before it first shows get their sectors' angles too (the prize drawn is the
+        // last sector's).
+        Launch();
+        RouletteViewController wheel = Host.AllObjects<RouletteViewController>().Single();
+        List<RoulleteItemView> views = (List<RoulleteItemView>)Field(wheel, "ItemVCs");
+        for (int i = 0; i < 6; i++)
+            views.Add(UnityEngine.Object.Instantiate((GameObject)Field(wheel, "m_ItemPrefab")).GetComponent<RoulleteItemView>());
+        typeof(Roullete).GetField("_RAND", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new Rolls(0.999));
+        Run("press MapPanelUIController OnRoulleteButtonPressed");
+        AssertWheelStopsInThePrizeSector();
+
+        // An empty stop rolled for a prize with no empty sector before it is an ordinary stop, however far it is
+        // shifted (a new player again, with the free spin).
+        Directory.Delete(SavePath, true);
+        Launch();
+        typeof(RouletteViewController).GetField("_RAND", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new Rolls(0, 0.99, 0, 0.99));
+        Run("press MapPanelUIController OnRoulleteButtonPressed");
+        AssertWheelStopsInThePrizeSector();
+    }
+
+    [Fact]
+    public void DragAcrossTheTopOfTheWheelSpinsItTheWayItWasDragged()
+    {
+        Launch();
+        Run("press MapPanelUIController OnRoulleteButtonPressed");
+        RouletteViewController wheel = Host.FindActive<RouletteViewController>().Single();
+        Transform field = ((GameObject)Field(wheel, "m_Field")).transform;
+        // From just left of the top to just right of it: the drag turns the wheel by -10 degrees.
+        Touch(95f);
+        wheel.gameObject.SendMessage("OnPress", true);
+        Touch(85f);
+        wheel.gameObject.SendMessage("OnDrag");
+        float turned = 0f, z = field.eulerAngles.z;
+        wheel.gameObject.SendMessage("OnPress", false);
+        for (int i = 0; i < 30; i++)
+        {
+            Host.Frame();
+            turned += Turn(z, field.eulerAngles.z);
+            z = field.eulerAngles.z;
+        }
+        Assert.True(turned < 0f, "turned " + turned);
+    }
+
+    // Touches the screen at that angle (degrees from the x axis) around the centre of the GUI camera.
+    static void Touch(float degrees)
+    {
+        Camera camera = UICamera.currentCamera;
+        double a = degrees * Math.PI / 180;
+        UICamera.currentTouch.pos = camera.WorldToScreenPoint(camera.transform.position + new Vector3((float)Math.Cos(a), (float)Math.Sin(a), 0f) * 100f);
+    }
+
+    // The shortest turn from one angle to another, in degrees (-180 to 180).
+    static float Turn(float from, float to)
+    {
+        return ((to - from) % 360f + 540f) % 360f - 180f;
     }
 }
