@@ -101,6 +101,8 @@ public class PointsPanelUIController: MonoBehaviour
 		fill.localScale = fillScale;
 
 
+		if (_requiredPoints == null) return;
+
 		if(calcType == CalculateType.Points)
 		{
 	        for(int i = 0; i < _requiredPoints.Length; i++)
@@ -207,11 +209,11 @@ public class PointsPanelUIController: MonoBehaviour
 
             // Places the divider at the threshold's share of the range between startDivX and
             // endDivX. Example: threshold 50 of max 100 gives ratio 1, halfway. The top threshold
-            // divides by zero, giving infinity and a position of NaN.
+            // has no rest to divide by and sits at endDivX.
             int secPart = mMaxValue - _requiredPoints[i];
             float firstPart = _requiredPoints[i] / (float) secPart;
 
-            float xCoord = (startDivX + firstPart*endDivX)/(1 + firstPart);
+            float xCoord = secPart == 0 ? endDivX : (startDivX + firstPart*endDivX)/(1 + firstPart);
 
             dividers[i].localPosition = new Vector3(xCoord, 0, 0);
         }

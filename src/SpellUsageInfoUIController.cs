@@ -50,9 +50,9 @@ public class SpellUsageInfoUIController
         spellDescriptionMesh.text = LanguageManager.GetLangString(sampleModel.Description, false);
         priceMesh.text = sampleModel.Price.ToString();
 
-        // Exactly one of price and use is shown: price when none are owned.
-        priceRoot.SetActive(model.spellDescription.count <= 0);
-        useRoot.SetActive(model.spellDescription.count > 0);
+        // Exactly one of price and use is shown: price when none are owned (or no count is known).
+        priceRoot.SetActive(model.spellDescription == null || model.spellDescription.count <= 0);
+        useRoot.SetActive(model.spellDescription != null && model.spellDescription.count > 0);
     }
 
     #endregion

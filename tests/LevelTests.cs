@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>Playing a level from the level select to its result (J3-J8), from the start.</summary>
@@ -113,6 +114,13 @@ public class LevelTests : GameTest
         Assert.Contains("score: 0", game);
         Assert.Contains("pointsToGo: 30", game);
         Assert.Equal(new[] { 5, 5, 5, 5, 5 }, Field(game).Select(r => r.Length));
+
+        // On a score bar 100 wide the divider of the top score sits at its end.
+        PointsPanelUIController points = Host.FindActive<GamePanelUIController>().Single().pointsPanelController;
+        points.maxFillWidth = points.endDivX = 100f;
+        points.requiredPoints = new[] { 30 };
+        points.UpdateView();
+        Assert.Equal(100f, points.dividers[0].localPosition.x);
     }
 
     [Fact]
@@ -258,5 +266,15 @@ public class LevelTests : GameTest
         Assert.Contains("moneyCount: 140", used);
         Assert.Contains("levelNumberMesh: 1/1", used);
         Assert.Equal(3, Count(used, "takenObject: star"));
+    }
+
+    [Fact]
+    public void SpellTheSaveHoldsNoCountForIsOfferedAtItsPrice()
+    {
+        Launch();
+        PlayerManager.instance.state.SpellsDescription.Clear();
+        string offered = Run(StartLevelOne.Concat(new[] { "press SpellUIController:1 OnClick", "show" }).ToArray());
+        Assert.Contains("priceMesh: 60", offered);
+        Assert.Empty(Host.Errors);
     }
 }
