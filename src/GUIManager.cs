@@ -818,6 +818,7 @@ public class GUIManager : MonoBehaviour, IRouletteListener, IEventManagerListene
                 // has its own copy, so each callback deactivates its own panel. The panels are
                 // hidden but stay in _activePanels, so closing the restore panel can switch them
                 // back on.
+                isBlocked = true;
                 ap.OnSwitchHide(() => {
                     --activatedCount;
                     if (activatedCount == 0) {

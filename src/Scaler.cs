@@ -108,19 +108,19 @@ public class Scaler : MonoBehaviour
 
         float endTime = time;
 
-        // Ends after time seconds or when the press state flips; the target scale is then set
-        // directly.
+        // Ends after time seconds or when the press state flips; after the full time the target
+        // scale is then set directly, while a flip leaves the scale to the new animation.
         while (isPressed == pressValue && endTime > 0f)
         {
             curScale = scaledTransform.localScale;
             curScale.x += speedX * Time.deltaTime;
             curScale.y += speedY * Time.deltaTime;
 
-            if (curScale.x * xCoeff >= scale.x)
+            if (curScale.x * xCoeff >= scale.x * xCoeff)
             {
                 curScale.x = scale.x;
             }
-            if (curScale.y * yCoeff >= scale.y)
+            if (curScale.y * yCoeff >= scale.y * yCoeff)
             {
                 curScale.y = scale.y;
             }
@@ -131,6 +131,7 @@ public class Scaler : MonoBehaviour
 
             yield return null;
         }
-        scaledTransform.localScale = scale;
+        if (isPressed == pressValue)
+            scaledTransform.localScale = scale;
     }
 }

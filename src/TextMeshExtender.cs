@@ -44,25 +44,25 @@ public class TextMeshExtender : MonoBehaviour {
 
         // Scene-view guide lines for the measured width and for the height above, below or both
         // ways from the anchor.
-        Debug.DrawLine(transform.TransformPoint(transform.transform.position), transform.TransformPoint(new Vector3(transform.position.x + Width, transform.position.y)));
+        Debug.DrawLine(transform.position, transform.TransformPoint(new Vector3(Width, 0)));
         switch(TextMesh.anchor) {
             case TextAnchor.LowerCenter:
             case TextAnchor.LowerLeft:
             case TextAnchor.LowerRight:
-                Debug.DrawLine(transform.TransformPoint(transform.position), transform.TransformPoint(new Vector3(transform.position.x, transform.position.y + Height)));
+                Debug.DrawLine(transform.position, transform.TransformPoint(new Vector3(0, Height)));
                 break;
             
             case TextAnchor.MiddleCenter:
             case TextAnchor.MiddleLeft:
             case TextAnchor.MiddleRight:
-                Debug.DrawLine(transform.TransformPoint(transform.position), transform.TransformPoint(new Vector3(transform.position.x, transform.position.y + mHalfHeight)));
-                Debug.DrawLine(transform.TransformPoint(transform.position), transform.TransformPoint(new Vector3(transform.position.x, transform.position.y - mHalfHeight)));
+                Debug.DrawLine(transform.position, transform.TransformPoint(new Vector3(0, mHalfHeight)));
+                Debug.DrawLine(transform.position, transform.TransformPoint(new Vector3(0, -mHalfHeight)));
                 break;
 
             case TextAnchor.UpperCenter:
             case TextAnchor.UpperLeft:
             case TextAnchor.UpperRight:
-                Debug.DrawLine(transform.TransformPoint(transform.position), transform.TransformPoint(new Vector3(transform.position.x, transform.position.y - Height)));
+                Debug.DrawLine(transform.position, transform.TransformPoint(new Vector3(0, -Height)));
                 break;
         }
 	}
@@ -170,9 +170,10 @@ public class TextMeshExtender : MonoBehaviour {
             }
 			
 			// Stored as last-seen and as Text, so the wrapped text is not taken for a new edit
-			// next frame.
+			// next frame; the sizes are measured again on the wrapped text.
 			_text = TextMesh.text;
 			Text = TextMesh.text;
+			CalculateTextWidth();
 		}
 	}
 	
