@@ -117,6 +117,13 @@ public class LevelTests : GameTest
         Assert.Contains("score: 0", game);
         Assert.Contains("pointsToGo: 30", game);
         Assert.Equal(new[] { 5, 5, 5, 5, 5 }, Field(game).Select(r => r.Length));
+
+        // On a score bar 100 wide the divider of the top score sits at its end.
+        PointsPanelUIController points = Host.FindActive<GamePanelUIController>().Single().pointsPanelController;
+        points.maxFillWidth = points.endDivX = 100f;
+        points.requiredPoints = new[] { 30 };
+        points.UpdateView();
+        Assert.Equal(100f, points.dividers[0].localPosition.x);
     }
 
     [Fact]
@@ -406,5 +413,15 @@ public class LevelTests : GameTest
         Assert.False(water.stars[0].gameObject.activeSelf);
         water.OnUpdateTime(6);
         Assert.True(water.stars[0].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SpellTheSaveHoldsNoCountForIsOfferedAtItsPrice()
+    {
+        Launch();
+        PlayerManager.instance.state.SpellsDescription.Clear();
+        string offered = Run(StartLevelOne.Concat(new[] { "press SpellUIController:1 OnClick", "show" }).ToArray());
+        Assert.Contains("priceMesh: 60", offered);
+        Assert.Empty(Host.Errors);
     }
 }
