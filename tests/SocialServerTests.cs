@@ -25,6 +25,19 @@ public class SocialServerTests : GameTest
         }
     }
 
+    [Theory]
+    [InlineData(SocialNetworkType.VK)]
+    [InlineData(SocialNetworkType.Facebook)]
+    public void AFriendsRequestAnsweredWithAnErrorStillAnswersItsCaller(SocialNetworkType network)
+    {
+        Launch();
+        SocialNetworkAdapter adapter = SocialNetwork.SocialManager.instance.GetAdapterByType(network);
+        bool answered = false;
+        adapter.GetFriends(friends => answered = true, true);
+        adapter.gameObject.SendMessage("OnGetFriends", "{\"error\":\"Code=1 no token\"}");
+        Assert.True(answered);
+    }
+
     [Fact]
     public void SharingALevelWonOnTheFifthTryPostsThroughEachNetworksAdapter()
     {

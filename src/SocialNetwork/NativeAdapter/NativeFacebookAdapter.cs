@@ -442,7 +442,7 @@ namespace SocialNetwork.NativeAdapter
 
         /// <summary>
         /// Friends answer. On error the old list is kept, and callbacks queued under FRIENDS_KEY
-        /// stay pending until a later successful answer.
+        /// get that list.
         /// </summary>
         private void OnGetFriends(string answer)
         {
@@ -509,26 +509,26 @@ namespace SocialNetwork.NativeAdapter
                 // Set before the callbacks run, so a GetFriends call made from inside one gets the
                 // cache right away.
                 mFriendsIsLoaded = true;
+            }
 
-                LinkedList<object> callbacks = null;
-                mCallbacks.TryGetValue(FRIENDS_KEY, out callbacks);
-                if (callbacks != null)
+            LinkedList<object> callbacks = null;
+            mCallbacks.TryGetValue(FRIENDS_KEY, out callbacks);
+            if (callbacks != null)
+            {
+                foreach (object o in callbacks)
                 {
-                    foreach (object o in callbacks)
+                    GetSocialCallback c = o as GetSocialCallback;
+
+                    if (c == null)
                     {
-                        GetSocialCallback c = o as GetSocialCallback;
-
-                        if (c == null)
-                        {
-                            continue;
-                        }
-
-                        // All callers get the same live list object, so entries later changed
-                        // through CopyFrom show up in what they hold.
-                        c(mFriendsList);
+                        continue;
                     }
-                    callbacks.Clear();
+
+                    // All callers get the same live list object, so entries later changed
+                    // through CopyFrom show up in what they hold.
+                    c(mFriendsList);
                 }
+                callbacks.Clear();
             }
         }
 

@@ -415,8 +415,7 @@ namespace SocialNetwork.NativeAdapter
         }
 
         /// <summary>
-        /// On error the old list is kept, and queued friend callbacks wait for a later successful
-        /// answer.
+        /// On error the old list is kept, and queued friend callbacks get that list.
         /// </summary>
         private void OnGetFriends(string answer)
         {
@@ -476,24 +475,24 @@ namespace SocialNetwork.NativeAdapter
                 // Set before the callbacks, so a GetFriends call made inside one is served from
                 // the cache.
                 mFriendsIsLoaded = true;
+            }
 
-                LinkedList<object> callbacks = null;
-                mCallbacks.TryGetValue(FRIENDS_KEY, out callbacks);
-                if (callbacks != null)
+            LinkedList<object> callbacks = null;
+            mCallbacks.TryGetValue(FRIENDS_KEY, out callbacks);
+            if (callbacks != null)
+            {
+                foreach (object o in callbacks)
                 {
-                    foreach (object o in callbacks)
+                    GetSocialCallback c = o as GetSocialCallback;
+
+                    if (c == null)
                     {
-                        GetSocialCallback c = o as GetSocialCallback;
-
-                        if (c == null)
-                        {
-                            continue;
-                        }
-
-                        c(mFriendsList);
+                        continue;
                     }
-                    callbacks.Clear();
+
+                    c(mFriendsList);
                 }
+                callbacks.Clear();
             }
         }
 
