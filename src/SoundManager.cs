@@ -130,7 +130,7 @@ public class SoundManager : MonoBehaviour, IGameStateListener, IGlobalEventListe
     }
     public void OnKeyIsTaken()
     {
-        keyTakenAudioSource.Play();
+        Play(keyTakenAudioSource);
     }
     /// <summary>
     /// Mute is applied per call, so sources outside the list above still follow the setting.
@@ -197,7 +197,7 @@ public class SoundManager : MonoBehaviour, IGameStateListener, IGlobalEventListe
         if (mOnMiniGame)
         {
             mOnMiniGame = false;
-            miniGameWinSource.Play();
+            Play(miniGameWinSource);
         }
     }
     /// <summary>

@@ -28,6 +28,7 @@ public class MiniGameTests : GameTest
     {
         // The mini game panel shows the lives (the top panel is hidden).
         Assert.Contains("life5: life", Play("minigame-match3.txt", "Three gems under"));
+        SoundManager.instance.soundEnabled = false;
         string won = Play("minigame-match3.txt", "The free spell is", "Three gems under");
         Assert.Contains("Advertisement.Show ", Host.Records);
         Assert.Contains("levelNumberMesh: 1/2", won);
@@ -35,6 +36,7 @@ public class MiniGameTests : GameTest
         Assert.Equal(220, PlayerManager.instance.state.Money);
         Assert.Equal(1, PlayerManager.instance.state.SpellsDescription.Sum(s => s.count));
         Assert.True(PlayerManager.instance.state.LevelInformation.First(l => l.Id == 2).miniIsCompleted);
+        Assert.True(SoundManager.instance.miniGameWinSource.mute);
     }
 
     [Fact]

@@ -51,6 +51,8 @@ public class MiscTests : GameTest
         Assert.Contains("soundSprite: sound off", Run("press MapPanelUIController OnSoundSwitchButtonPressed", "show"));
         Assert.False(SoundManager.instance.soundEnabled);
         Assert.False(MusicManager.instance.soundEnabled);
+        SoundManager.instance.OnKeyIsTaken();
+        Assert.True(SoundManager.instance.keyTakenAudioSource.mute);
 
         Launch();
         Assert.False(SoundManager.instance.soundEnabled);
