@@ -24,8 +24,8 @@ public class TimerAudioController : MonoBehaviour
     }
 
     /// <summary>
-    /// Only a change from off to on starts the coroutine, so there is never more than one tick loop
-    /// running.
+    /// Only a change from off to on starts the coroutine, and a change to off stops it, so there is
+    /// never more than one tick loop running.
     /// </summary>
     public void SetTimerEnabled(bool isEnabled)
     {
@@ -36,6 +36,8 @@ public class TimerAudioController : MonoBehaviour
 
         if (timerIsEnabled)
             StartCoroutine(OnTimerWork());
+        else
+            StopAllCoroutines();
     }
 
     private IEnumerator OnTimerWork()

@@ -61,6 +61,43 @@ public class MiscTests : GameTest
         Assert.True(MusicManager.instance.soundEnabled);
     }
 
+    [Fact]
+    public void TheTimerTurnedOffAndOnWithinASecondTicksOnce()
+    {
+        Launch();
+        TimerAudioController timer = SoundManager.instance.timerAudioController;
+        timer.SetTimerEnabled(true);
+        Run("wait 0.5");
+        timer.SetTimerEnabled(false);
+        timer.SetTimerEnabled(true);
+        // Each tick applies the sound setting to the source: no tick comes half a second after this one.
+        timer.aSource.mute = true;
+        Run("wait 0.7");
+        Assert.True(timer.aSource.mute);
+    }
+
+    [Fact]
+    public void APushListenerMayRemoveItselfAndTheNextStillGetsThePush()
+    {
+        PushListener first = new PushListener(), second = new PushListener();
+        com.drasara.sqba.SQBA.AddPushListener(first);
+        com.drasara.sqba.SQBA.AddPushListener(second);
+        com.drasara.sqba.SQBA.OnGotPush("gift");
+        Assert.Equal("gift", first.push);
+        Assert.Equal("gift", second.push);
+    }
+
+    class PushListener : com.drasara.sqba.ISQBAPushListener
+    {
+        public string push;
+
+        public void OnGotPush(string push)
+        {
+            this.push = push;
+            com.drasara.sqba.SQBA.RemovePushListener(this);
+        }
+    }
+
     // Starts on example/rate-save (island 1 finished, 600 coins), buys the open paywall and presses rate panel buttons.
     void BuyPaywallAndPress(params string[] ratePanelButtons)
     {

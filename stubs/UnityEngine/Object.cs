@@ -172,6 +172,11 @@ namespace UnityEngine
                 }
             }
         }
+
+        public void StopAllCoroutines()
+        {
+            Engine.StopCoroutines(this);
+        }
     }
 
     public class YieldInstruction

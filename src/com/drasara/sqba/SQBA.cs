@@ -471,9 +471,8 @@ namespace com.drasara.sqba
         /// </summary>
         public static void OnGotPush(string push)
 		{
-			// A listener that adds or removes a listener during this loop modifies the list while
-			// it is being enumerated, which throws.
-			foreach(var l in mListeners)
+			// A copy is walked, so a listener may add or remove listeners in its handler.
+			foreach(var l in new List<ISQBAPushListener>(mListeners))
 				l.OnGotPush(push);
 		}
 
