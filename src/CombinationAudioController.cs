@@ -29,9 +29,8 @@ public class CombinationAudioController : MonoBehaviour
         if (combinationCount == 3)
         {
 
-            // Only blocked once all three flags are set in this frame; a repeated 3-match alone
-            // replays the sound.
-            if (!mThreeSourceActivated || !mFourSourceActivated || !mFiveSourceActivated)
+            // Blocked once any combination sound has started in this frame.
+            if (!mThreeSourceActivated && !mFourSourceActivated && !mFiveSourceActivated)
             {
                 mThreeSourceActivated = true;
                 SoundManager.instance.Play(threeGemSource);
@@ -39,7 +38,7 @@ public class CombinationAudioController : MonoBehaviour
         }
         else if (combinationCount == 4)
         {
-            if (!mFourSourceActivated || !mFiveSourceActivated)
+            if (!mFourSourceActivated && !mFiveSourceActivated)
             {
                 if (mThreeSourceActivated)
                     threeGemSource.Stop();

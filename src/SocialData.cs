@@ -72,6 +72,8 @@ public class SocialData : ICloneable, IEquatable<SocialData> {
 		// Rebuilds fullName from the two parts, so the copy can differ from the source when
 		// fullName was set from a longer string.
 		SocialData d = new SocialData (this.userNetworkID, this.networkType, this.firstName, this.lastName);
+		d.avatarUrl = this.avatarUrl;
+		d.isFriend = this.isFriend;
 		return d;
 	}
 	#endregion
