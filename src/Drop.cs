@@ -9,7 +9,6 @@ public class Drop : MonoBehaviour {
 	float scaleB;
 
 	Vector3 mStartPoint;
-	Vector3 mHalfPoint;
 	Vector3 mEndPoint;
 
 	float xPath;
